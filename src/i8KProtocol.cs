@@ -1,6 +1,4 @@
 using System;
-using IO.Serial;
-using Utility;
 
 namespace LANNOTRA
 {
