@@ -5,6 +5,8 @@ using System.Threading;
 using LANNOTRA;
 using ModuleStandIn;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LANNOTRA.Tests
 {
     /// <summary>
