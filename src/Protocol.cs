@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 
 namespace LANNOTRA
@@ -64,7 +63,7 @@ namespace LANNOTRA
             p.cmd = string.Format("{0:X2} 46 00", io.netAddress);
             byte[] buf = ModbusStrToByte(p.cmd);
             short ret = IOAPI.doModbusCmd(io, p, (short)buf.Length, buf, ref rlen, rec, ref respTime);
-            if (ret == 0) name = ModbusByteToStr(rec, rlen).Substring(9).Replace(" ", "");
+            if (ret == 0) name = BitConverter.ToString(rec, 3, rlen - 3).Replace("-", "");
             return ret;
         }
 
