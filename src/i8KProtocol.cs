@@ -1195,10 +1195,8 @@ namespace LANNOTRA
             if (hilo == 1) hilostr = "H";
             else hilostr = "L";
 
-            // The H/L string is computed above but is not part of this command; the same command
-            // text is produced for both hilo values.
-            cmd = string.Format("${0:X2}S{1}C{2:X1}",
-                (byte)io.netAddress, io.slotLocate, chIndex);
+            cmd = string.Format("${0:X2}S{1}C{2:X1}C{3}",
+                (byte)io.netAddress, io.slotLocate, chIndex, hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
                 ref cmdLen, cmd, ref inRecv, ref inRecvlen);
