@@ -33,16 +33,14 @@ namespace LANNOTRA
 
             if (chIndex == -1)
             {
-                // tt is masked to a byte but written with X1, so values above 0xF produce two
-                // digits and shift every later field.
-                cmd = string.Format("${0:X2}S{1:X1}A{2:X1}{3:X2}",
+                cmd = string.Format("${0:X2}S{1:X1}A{2:X2}{3:X2}",
                 io.netAddress, io.slotLocate,
                 (tt & 0xff), (ff & 0xff));
             }
             else
             {
                 //CxA时 模块是7021C类似 具有多组参数的模块
-                cmd = string.Format("${0:X2}S{1:X1}C{2:X1}A{3:X1}{4:X2}",
+                cmd = string.Format("${0:X2}S{1:X1}C{2:X1}A{3:X2}{4:X2}",
                 io.netAddress, io.slotLocate, chIndex,
                 (tt & 0xff), (ff & 0xff));
             }
@@ -102,10 +100,9 @@ namespace LANNOTRA
                 if (inRecv[0] != '!') d = 12;
                 else
                 {
-                    // TT and FF are parsed as decimal, not hex, even though Set8KConfig writes FF
-                    // as two hex digits. A reply field such as "0A" makes Convert.ToInt16 throw.
-                    tt = Convert.ToInt16(inRecv.Substring(3, 2));
-                    ff = Convert.ToInt16(inRecv.Substring(5, 2));
+                    // TT and FF are two hex digits each, as Set8KConfig writes them.
+                    tt = Convert.ToInt16(inRecv.Substring(3, 2), 16);
+                    ff = Convert.ToInt16(inRecv.Substring(5, 2), 16);
                     d = 0;
                 }
             }
