@@ -230,9 +230,9 @@ namespace LANNOTRA
             {
                 if (inRecv[0] == '!')
                 {
-                    // The EEPROM value is taken from offset 1, not 3 like the other replies, and
-                    // is parsed as decimal.
-                    data = Convert.ToInt16(inRecv.Substring(1, 2));
+                    // The EEPROM value follows the "!AA" header as two hex digits, as WriteWDTEEP
+                    // writes it.
+                    data = Convert.ToInt16(inRecv.Substring(3, 2), 16);
                     d = 0;
                 }
                 else
