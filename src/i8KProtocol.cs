@@ -33,16 +33,14 @@ namespace LANNOTRA
 
             if (chIndex == -1)
             {
-                // tt is masked to a byte but written with X1, so values above 0xF produce two
-                // digits and shift every later field.
-                cmd = string.Format("${0:X2}S{1:X1}A{2:X1}{3:X2}",
+                cmd = string.Format("${0:X2}S{1:X1}A{2:X2}{3:X2}",
                 io.netAddress, io.slotLocate,
                 (tt & 0xff), (ff & 0xff));
             }
             else
             {
                 //CxA时 模块是7021C类似 具有多组参数的模块
-                cmd = string.Format("${0:X2}S{1:X1}C{2:X1}A{3:X1}{4:X2}",
+                cmd = string.Format("${0:X2}S{1:X1}C{2:X1}A{3:X2}{4:X2}",
                 io.netAddress, io.slotLocate, chIndex,
                 (tt & 0xff), (ff & 0xff));
             }
@@ -102,10 +100,9 @@ namespace LANNOTRA
                 if (inRecv[0] != '!') d = 12;
                 else
                 {
-                    // TT and FF are parsed as decimal, not hex, even though Set8KConfig writes FF
-                    // as two hex digits. A reply field such as "0A" makes Convert.ToInt16 throw.
-                    tt = Convert.ToInt16(inRecv.Substring(3, 2));
-                    ff = Convert.ToInt16(inRecv.Substring(5, 2));
+                    // TT and FF are two hex digits each, as Set8KConfig writes them.
+                    tt = Convert.ToInt16(inRecv.Substring(3, 2), 16);
+                    ff = Convert.ToInt16(inRecv.Substring(5, 2), 16);
                     d = 0;
                 }
             }
@@ -233,9 +230,9 @@ namespace LANNOTRA
             {
                 if (inRecv[0] == '!')
                 {
-                    // The EEPROM value is taken from offset 1, not 3 like the other replies, and
-                    // is parsed as decimal.
-                    data = Convert.ToInt16(inRecv.Substring(1, 2));
+                    // The EEPROM value follows the "!AA" header as two hex digits, as WriteWDTEEP
+                    // writes it.
+                    data = Convert.ToInt16(inRecv.Substring(3, 2), 16);
                     d = 0;
                 }
                 else
@@ -1195,10 +1192,8 @@ namespace LANNOTRA
             if (hilo == 1) hilostr = "H";
             else hilostr = "L";
 
-            // The H/L string is computed above but is not part of this command; the same command
-            // text is produced for both hilo values.
-            cmd = string.Format("${0:X2}S{1}C{2:X1}",
-                (byte)io.netAddress, io.slotLocate, chIndex);
+            cmd = string.Format("${0:X2}S{1}C{2:X1}C{3}",
+                (byte)io.netAddress, io.slotLocate, chIndex, hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
                 ref cmdLen, cmd, ref inRecv, ref inRecvlen);
