@@ -4,7 +4,7 @@
 //
 //   dotnet run --project stubs/ModuleStandIn -- --tcp PORT | --serial PATH [--modbus] --replies FILE
 //
-// Reply table, one pair a line ('#' starts a comment):
+// Reply table, one pair a line ("# " starts a comment; a DCON request may start with '#'):
 //   $01M => !017060
 //   01 03 00 60 00 02 => 01 03 04 12 34 00 01     (Modbus: address, function, data; no CRC or header)
 // A DCON request not in the table gets '?' and the request's two address digits, a broadcast
@@ -44,7 +44,7 @@ namespace ModuleStandIn
             foreach (string line in lines)
             {
                 int i = line.IndexOf("=>");
-                if (line.TrimStart().StartsWith("#") || i < 0) continue;
+                if (i < 0 || line.TrimStart().StartsWith("# ")) continue;
                 table[line.Substring(0, i).Trim()] = line.Substring(i + 2).Trim();
             }
             return table;
