@@ -308,9 +308,8 @@ namespace LANNOTRA {
                         // The fractional part is lost.
                         p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);
                     } else {
-                        // A negative lValue gives negative quotient and remainder parts here, and
-                        // these format as multi-digit two's-complement hex.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (short)(lValue / 256), (short)lValue % 256);
+                        // The 16-bit value is sent as its high and low byte.
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
 
@@ -501,7 +500,7 @@ namespace LANNOTRA {
                 // For slot-located modules, buf stays empty, so an empty command is sent.
                 if(io.module.moduleType < 0) {
                     if(io.module.aoCh == 1) {                               /* I-7021 I-7024 */
-                        if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") buf = string.Format("${0:X2}80", io.netAddress); else buf = string.Format("${0:X2}6", io.netAddress);
+                        if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") buf = string.Format("${0:X2}60", io.netAddress); else buf = string.Format("${0:X2}6", io.netAddress);
                     } else {
                         buf = string.Format("${0:X2}6{1:X1}", io.netAddress, chIndex);
                     }
@@ -750,7 +749,7 @@ namespace LANNOTRA {
                                                 if (io.module.ID == "87028C")
                                                     str1 = string.Format("{0:X1}{1:X3}", chIndex, hValue & 0xFFF);        // PO output 12bit hex for 87028C
                                                 else
-                                                    str1 = string.Format("{0:X1}{1:X4}", chIndex, hValue & 0xFFF);        // PO output 16bit hex for 87024C
+                                                    str1 = string.Format("{0:X1}{1:X4}", chIndex, hValue & 0xFFFF);       // PO output 16bit hex for 87024C
                                             } else {
                                                 if (io.module.ID.IndexOf("22") >= 0)                                          // if 12 bits I/O
                                                     str1 = string.Format("{0:X1}{1:X3}", chIndex, hValue & 0xFFF);
@@ -860,16 +859,16 @@ namespace LANNOTRA {
                     retLast = AOProtocol.Read_AO(io, ref p, -1, 0, ref fValue2, ref lValue);
                     // Register 0xC0 holds the 7016 power-on excitation, in thousandths like the
                     // output register.
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, len, (short)(fValue2 * 1000) / 256, (short)(fValue2 * 1000) % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, len, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
                 } else {
                     retLast = AOProtocol.Read_LastAO(io, ref p, chIndex, fmt, ref fValue2, ref lValue);
 
-                    if(fmt == 0) {
+                    if(fmt != 2) {
                         // Power-on registers start at 192 (0xC0) plus the channel. For example,
                         // channel 2 uses 0xC2.
                         p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
                     } else {
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (Int16)lValue / 256, (Int16)lValue % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
@@ -1232,15 +1231,15 @@ namespace LANNOTRA {
                 float fValue2 = 0;
                 retLast = 0;
                 if(io.module.ID.IndexOf("7016") >= 0) {               							/* I-7016M       */
-                    retLast = AOProtocol.Read_AO(io, ref p, -1, fmt, ref fValue2, ref lValue);
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, len, (short)(fValue2 * 1000) / 256, (short)(fValue2 * 1000) % 256);
+                    retLast = AOProtocol.Read_AO(io, ref p, -1, 0, ref fValue2, ref lValue);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 60 {2:X2} {3:X2}", io.netAddress, len, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
                 } else {
                     retLast = AOProtocol.Read_LastAO(io, ref p, chIndex, fmt, ref fValue2, ref lValue);
-                    if(fmt == 0) {
+                    if(fmt != 2) {
                         // Safe-value registers start at 96 (0x60) plus the channel.
                         p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
                     } else {
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (Int16)lValue / 256, (Int16)lValue % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
