@@ -429,7 +429,7 @@ namespace LANNOTRA {
                         if(fmt == 2) {
                             if(msg.Length < 5) return 4;
                             // The hex reply is parsed as a signed 16-bit value, so a reading of
-                            // 8000 or more throws in Convert.ToInt16.
+                            // 8000 or more comes out negative.
                             lValue = Convert.ToInt16(msg.Substring(3), 16);
                         } else {
                             if(msg.Length < 7) return 4;
