@@ -7,9 +7,6 @@ namespace LANNOTRA.Tests
 {
     public class AOProtocolTests
     {
-        // The stand-in reads a table line that starts with '#' as a comment, so a '#' output
-        // command can't be given a reply (it gets "?01"): only the request is checked for those.
-
         // 1. Output value over DCON, 4-channel 7024C, in EU, %FSR and hex
         [Theory]
         [InlineData(0, 5.5f, "#012+05.500", "!01+05.500")]
@@ -17,14 +14,14 @@ namespace LANNOTRA.Tests
         [InlineData(2, 0f, "#0121234", "!011234")]
         public void OutputValue_DCON(short fmt, float value, string write, string reply)
         {
-            using (Rig r = new Rig(-1, "$0182 => " + reply, "$0162 => " + reply))
+            using (Rig r = new Rig(-1, write + " => >", "$0182 => " + reply, "$0162 => " + reply))
             {
                 r.io.module.ID = "7024C";
                 r.io.module.aoCh = 4;
                 CmdDebug p = new CmdDebug("AO");
                 float f = 0, f2 = 0;
                 int l = 0, l2 = 0;
-                AOProtocol.Write_AO(r.io, ref p, 2, fmt, value, 0x1234);
+                Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, fmt, value, 0x1234));
                 Assert.Equal(0, AOProtocol.Read_AO(r.io, ref p, 2, fmt, ref f, ref l));
                 Assert.Equal(0, AOProtocol.Read_LastAO(r.io, ref p, 2, fmt, ref f2, ref l2));
                 Assert.Equal(new[] { write, "$0182", "$0162" }, r.Sent);
@@ -41,14 +38,14 @@ namespace LANNOTRA.Tests
         [Fact]
         public void OutputValue_SingleChannel_DCON()
         {
-            using (Rig r = new Rig(-1, "$0180 => !01-01.500", "$0160 => !01+02.000", "$017+02.500 => !01", "$016 => !01+02.500"))
+            using (Rig r = new Rig(-1, "#010-01.500 => >", "$0180 => !01-01.500", "$0160 => !01+02.000", "$017+02.500 => !01", "$016 => !01+02.500"))
             {
                 r.io.module.ID = "LC221";
                 r.io.module.aoCh = 1;
                 CmdDebug p = new CmdDebug("AO");
                 float f = 0, last = 0;
                 int l = 0;
-                AOProtocol.Write_AO(r.io, ref p, 0, 0, -1.5f, 0);
+                Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 0, 0, -1.5f, 0));
                 Assert.Equal(0, AOProtocol.Read_AO(r.io, ref p, 0, 0, ref f, ref l));
                 Assert.Equal(0, AOProtocol.Read_LastAO(r.io, ref p, 0, 0, ref last, ref l));
                 Assert.Equal(-1.5f, f);
