@@ -773,9 +773,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    // This branch builds an '@' prefix although the set method uses '$'. The
-                    // stored trailer below also rebuilds "24", the code of '$'.
-                    cmd = String.Format("@{0:X2}S{1:X1}C{2:X1}3", io.netAddress, io.slotLocate, chIndex);
+                    cmd = String.Format("${0:X2}S{1:X1}C{2:X1}3", io.netAddress, io.slotLocate, chIndex);
                 }
                 p.cmd = cmd;
                 if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
@@ -1766,21 +1764,20 @@ namespace LANNOTRA
                     // Modbus start-----------------------------------------
                     short cmdtemp = 0x0F;  // 立即命令
 
-                    // In Modbus mode 0, status is written as the data byte for two coils at
-                    // 0x8800.
+                    // Function 0x0F writes the two alarm coils at 0x88 (byte count 1). In mode 0,
+                    // status is the data byte.
                     if (mode == 0)
-                        p.cmd = String.Format("{0:X2} {1:X2} 88 00 02 01 {2:X2} 01", io.netAddress, cmdtemp, status);
+                        p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02 01 {2:X2}", io.netAddress, cmdtemp, status);
                     else
                     {
-                        // This format has a {2:X2} placeholder but only two arguments are given.
-                        // String.Format throws FormatException on these lines. A status other than
+                        // Other modes write 00 (off), 01 ('M') or 03 ('L'). A status other than
                         // 0, 'M' or 'L' leaves p.cmd as it was.
                         if (status == 0)
-                            p.cmd = String.Format("{0:X2} {1:X2} 88 00 02 01 {2:X2} 01 00", io.netAddress, cmdtemp);
+                            p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02 01 00", io.netAddress, cmdtemp);
                         else if (status == (byte)'M')
-                            p.cmd = String.Format("{0:X2} {1:X2} 88 00 02 01 {2:X2} 01 01", io.netAddress, cmdtemp);
+                            p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02 01 01", io.netAddress, cmdtemp);
                         else if (status == (byte)'L')
-                            p.cmd = String.Format("{0:X2} {1:X2} 88 00 02 01 {2:X2} 01 03", io.netAddress, cmdtemp);
+                            p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02 01 03", io.netAddress, cmdtemp);
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
@@ -2985,16 +2982,14 @@ namespace LANNOTRA
                             {
                                 tempCmd = "LOW_LEVEL_MIN_WIDTH";
                                 tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
-                                // The stored trailer and letter here reuse the "1L"/"1H" text of
-                                // the trigger commands, not the "0L"/"0H" used to set widths.
-                                tempData = "241L" + tempValue + "21F";
+                                tempData = "240L" + tempValue + "21F";
                                 String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                             }
                             else
                             {
                                 tempCmd = "HIGH_LEVEL_MAX_WIDTH";
                                 tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
-                                tempData = "241H" + tempValue + "21F";
+                                tempData = "240H" + tempValue + "21F";
                                 String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                             }
                         }
@@ -4761,9 +4756,8 @@ namespace LANNOTRA
                             if (resp[0] != '!') { cmdErr = (short)12; }
                             else
                             {
-                                // Convert.ToInt16 fails above 32767 although the register range is
-                                // 0 to 65535.
-                                filter = Convert.ToInt16(resp.Substring(3, 5));
+                                // Five decimal digits, 0 to 65535.
+                                filter = Convert.ToInt32(resp.Substring(3, 5));
                                 if (io.slotLocate >= 0)
                                 {
                                     offLinekeep = -1;
@@ -4771,7 +4765,7 @@ namespace LANNOTRA
                                     tempCmd = String.Format("CH{0}_LOWPASS_FILTERTIME", chIndex);
                                     tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
                                     String tempValue = resp.Substring(3);
-                                    tempData = "240" + tempValue + "21F";
+                                    tempData = "240" + chIndex.ToString() + tempValue + "21F";
                                     String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                                 }
                             }
@@ -4810,7 +4804,7 @@ namespace LANNOTRA
                     cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
-                        filter = (short)(rsp[3] * 256 + rsp[4]);
+                        filter = rsp[3] * 256 + rsp[4];
                         p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(rsp, keep);
                         cmdErr = (short)0;
@@ -4843,7 +4837,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -5013,7 +5006,6 @@ namespace LANNOTRA
 			{
 				case -1:
 				case 0:
-					if (io.module.moduleType == -1)
 					{
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -5059,7 +5051,6 @@ namespace LANNOTRA
 			{
 				case -1:
 				case 0:
-					if (io.module.moduleType == -1)
 					{
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -5266,8 +5257,7 @@ namespace LANNOTRA
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
             }
-            // The Modbus path always ends by returning 13, whatever the two reads returned.
-            return 13;
+            return cmdErr;
         }
 
         /// <summary>
@@ -5485,9 +5475,7 @@ namespace LANNOTRA
 
                             else
                             {
-                                // Convert.ToInt16 on 8 hex digits overflows for values above
-                                // 0xFFFF.
-                                EncoderVal = Convert.ToInt16(resp.Substring(1, 8), 16);
+                                EncoderVal = Convert.ToInt32(resp.Substring(1, 8), 16);
                             }
                         }
                         return cmdErr;
