@@ -30,7 +30,7 @@ namespace LANNOTRA
         public static Int16 DALI_GoToSecene(CIO io, ref CmdDebug p, Int16 address, Int16 seceneIndex)
         {
             // Scene commands are 0x10 plus the index. Out-of-range indexes fall back to 0x10,
-            // which is scene 0. The check allows 16, which gives 0x20.
+            // which is scene 0.
             Int16 cmd = (Int16)(0x10 + seceneIndex);
             Int16 daliAddr = address;
             Int16 result = -1;
@@ -39,7 +39,7 @@ namespace LANNOTRA
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            if ((seceneIndex > 16) || (seceneIndex < 0)) //illegal
+            if ((seceneIndex > 15) || (seceneIndex < 0)) //illegal
                 cmd = 0x10;
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
