@@ -670,10 +670,8 @@ namespace LANNOTRA
                     {
 
                         // The status byte is the two hex characters after the reply prefix.
-                        // bitArry is a by-value parameter, so reassigning it here does not reach
-                        // the caller's array.
                         status = System.Convert.ToInt16(rec.Substring(3, 2), 16);
-                        bitArry = Utility.ToBitArray((uint)status, 8);
+                        Utility.ToBitArray((uint)status, 8).CopyTo(bitArry, 0);
                         p.responseTime = Product1;
                         p.rec = rec;
                     }
@@ -691,9 +689,8 @@ namespace LANNOTRA
                     if (resultMain == 0)
                     {
                         status = (Int16)regValue[0];
-                        // The status sits in holding register 0x100. As above, the new bit array
-                        // stays local and the caller only gets status.
-                        bitArry = Utility.ToBitArray((uint)status, 8);
+                        // The status sits in holding register 0x100.
+                        Utility.ToBitArray((uint)status, 8).CopyTo(bitArry, 0);
                         resultMain = 0;
 
                     }
