@@ -492,8 +492,8 @@ namespace LANNOTRA
             if (subR == 0)
             {
                 // Polls the status without any pause until a final status arrives or io.useTimeout
-                // milliseconds pass. On timeout the last poll result is returned, which may be 0
-                // even though no final status was seen.
+                // milliseconds pass. On timeout the last poll result is returned, or COMMUU_ERR
+                // when that poll succeeded but no final status was seen.
                 while (((hiresT.Value - t0) * 1000L / hiresT.Frequency) < io.useTimeout)
                 {
                     result = GetDaliRespAndStatus(io, ref p2, 0x00, ref daliResp, ref respStatus);
@@ -513,6 +513,8 @@ namespace LANNOTRA
                         }
                     }
                 }
+                if ((result == 0) && (respStatus < 3))
+                    result = (Int16)Constants.COMMUU_ERR;
             }
             // Packs both stages into one Int16: send result in the high byte, poll result in the
             // low byte. 0 only when the send and the last poll both returned 0. If the send fails
@@ -551,6 +553,8 @@ namespace LANNOTRA
                         }
                     }
                 }
+                if ((result == 0) && (respStatus < 3))
+                    result = (Int16)Constants.COMMUU_ERR;
             }
             return (Int16)((subR << 8) | result);
         }
