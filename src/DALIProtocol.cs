@@ -30,7 +30,7 @@ namespace LANNOTRA
         public static Int16 DALI_GoToSecene(CIO io, ref CmdDebug p, Int16 address, Int16 seceneIndex)
         {
             // Scene commands are 0x10 plus the index. Out-of-range indexes fall back to 0x10,
-            // which is scene 0. The check allows 16, which gives 0x20.
+            // which is scene 0.
             Int16 cmd = (Int16)(0x10 + seceneIndex);
             Int16 daliAddr = address;
             Int16 result = -1;
@@ -39,7 +39,7 @@ namespace LANNOTRA
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            if ((seceneIndex > 16) || (seceneIndex < 0)) //illegal
+            if ((seceneIndex > 15) || (seceneIndex < 0)) //illegal
                 cmd = 0x10;
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
@@ -492,8 +492,8 @@ namespace LANNOTRA
             if (subR == 0)
             {
                 // Polls the status without any pause until a final status arrives or io.useTimeout
-                // milliseconds pass. On timeout the last poll result is returned, which may be 0
-                // even though no final status was seen.
+                // milliseconds pass. On timeout the last poll result is returned, or COMMUU_ERR
+                // when that poll succeeded but no final status was seen.
                 while (((hiresT.Value - t0) * 1000L / hiresT.Frequency) < io.useTimeout)
                 {
                     result = GetDaliRespAndStatus(io, ref p2, 0x00, ref daliResp, ref respStatus);
@@ -513,6 +513,8 @@ namespace LANNOTRA
                         }
                     }
                 }
+                if ((result == 0) && (respStatus < 3))
+                    result = (Int16)Constants.COMMUU_ERR;
             }
             // Packs both stages into one Int16: send result in the high byte, poll result in the
             // low byte. 0 only when the send and the last poll both returned 0. If the send fails
@@ -551,6 +553,8 @@ namespace LANNOTRA
                         }
                     }
                 }
+                if ((result == 0) && (respStatus < 3))
+                    result = (Int16)Constants.COMMUU_ERR;
             }
             return (Int16)((subR << 8) | result);
         }
@@ -670,10 +674,8 @@ namespace LANNOTRA
                     {
 
                         // The status byte is the two hex characters after the reply prefix.
-                        // bitArry is a by-value parameter, so reassigning it here does not reach
-                        // the caller's array.
                         status = System.Convert.ToInt16(rec.Substring(3, 2), 16);
-                        bitArry = Utility.ToBitArray((uint)status, 8);
+                        Utility.ToBitArray((uint)status, 8).CopyTo(bitArry, 0);
                         p.responseTime = Product1;
                         p.rec = rec;
                     }
@@ -691,9 +693,8 @@ namespace LANNOTRA
                     if (resultMain == 0)
                     {
                         status = (Int16)regValue[0];
-                        // The status sits in holding register 0x100. As above, the new bit array
-                        // stays local and the caller only gets status.
-                        bitArry = Utility.ToBitArray((uint)status, 8);
+                        // The status sits in holding register 0x100.
+                        Utility.ToBitArray((uint)status, 8).CopyTo(bitArry, 0);
                         resultMain = 0;
 
                     }
