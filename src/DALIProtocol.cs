@@ -483,7 +483,7 @@ namespace LANNOTRA
             CmdDebug p2 = new CmdDebug("DALISendRec");
             HiResTimer hiresT = new HiResTimer();
             long t0 = hiresT.Value;
-            Int16 result = -1;
+            Int16 result = 0;
             // Always uses command slot 0, and the polls read slot 0 back, so the reply read
             // belongs to this command only if nothing else writes slot 0 in between.
             Int16 subR = SendDaliCmd(io, ref p2, daliAddr, daliCmd, 0x00);
@@ -517,9 +517,7 @@ namespace LANNOTRA
                     result = (Int16)Constants.COMMUU_ERR;
             }
             // Packs both stages into one Int16: send result in the high byte, poll result in the
-            // low byte. 0 only when the send and the last poll both returned 0. If the send fails
-            // the low byte keeps -1, and OR-ing -1 sets every bit, so the value is -1 whatever the
-            // send code was.
+            // low byte. 0 only when the send and the last poll both returned 0.
             return (Int16)((subR << 8) | result);
         }
         /// <summary>
@@ -532,7 +530,7 @@ namespace LANNOTRA
             CmdDebug p2 = new CmdDebug("DALISendRec");
             HiResTimer hiresT = new HiResTimer();
             long t0 = hiresT.Value;
-            Int16 result = -1;
+            Int16 result = 0;
             Int16 subR = SendDaliCmd(io, ref p2, daliAddr, daliCmd, 0x00);
             p.cmdName = p2.cmdName;
             p.cmd = p2.cmd;
