@@ -100,8 +100,10 @@ namespace LANNOTRA
             else //Modbus Protocol
             {
                 // Modbus function 0F (write multiple coils) starts at coil 0. Its quantity is the
-                // DO channel count and its byte count is toByte(doCh).
+                // DO channel count and its byte count is toByte(doCh), then doValue low byte first.
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 0F 00 00 00 " + string.Format("{0:X2} {1:X2}", io.module.doCh, doByteLen);
+                for (short i = 0; i < doByteLen; i++)
+                    p.cmd += string.Format(" {0:X2}", (doValue >> (8 * i)) & 0xFF);
                 // ModbusStrToByte parses the space-separated hex text, so p.cmd must stay in "AA
                 // FF ..." form.
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2269,7 +2271,7 @@ namespace LANNOTRA
             {
                 if (bitCnt % 8 != 0)
                 {
-                    return (short)((bitCnt + 4) / 8);
+                    return (short)((bitCnt + 7) / 8);
                 }
                 else return (short)(bitCnt / 8);
             }
