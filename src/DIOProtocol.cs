@@ -3986,7 +3986,7 @@ namespace LANNOTRA
         {
             short retx = 0;
             short rlen = 0;
-            short retVal = 0;
+            short retVal = (int)ErrorCode.NotSupprot;
 
             if (io.useProtocol < 1)
             {
@@ -4005,7 +4005,7 @@ namespace LANNOTRA
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
-                        ChStatus = Convert.ToUInt32(ret1.Substring(3, 2));
+                        ChStatus = Convert.ToUInt32(ret1.Substring(3, 2), 16);
                         Protocol.toBinary(ChStatus, io.module.diCh, ChBitArr);
                         retVal = 0;
                     }
@@ -4013,7 +4013,7 @@ namespace LANNOTRA
                 }
                 #endregion
             }
-            return (int)ErrorCode.NotSupprot;
+            return retVal;
         }
 
         /// <summary>
