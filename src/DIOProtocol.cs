@@ -4044,7 +4044,7 @@ namespace LANNOTRA
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
@@ -4105,13 +4105,13 @@ namespace LANNOTRA
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
-                        enableFlag = Convert.ToInt16(ret1.Substring(3, 1));
                         if (ret1[0] == '!')
                         {
+                            enableFlag = Convert.ToInt16(ret1.Substring(3, 1));
                             retVal = (int)ErrorCode.Normal;
                         }
                         else
@@ -4162,12 +4162,12 @@ namespace LANNOTRA
                     string ret1 = string.Empty;
                     if (io.module.moduleType == (int)ModuleType.IO_CUMM)
                     {
-                        cmd1 = string.Format("${0:X2}LC2{1:X4}", io.netAddress, delayTime);
+                        cmd1 = string.Format("${0:X2}LC2{1:D4}", io.netAddress, delayTime);
                     }
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
@@ -4229,14 +4229,14 @@ namespace LANNOTRA
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
-                        // The delay comes back as 4 decimal digits.
-                        delayTime = Convert.ToInt16(ret1.Substring(3, 4));
                         if (ret1[0] == '!')
                         {
+                            // The delay comes back as 4 decimal digits.
+                            delayTime = Convert.ToInt16(ret1.Substring(3, 4));
                             retVal = (int)ErrorCode.Normal;
                         }
                         else
