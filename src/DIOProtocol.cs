@@ -4063,8 +4063,7 @@ namespace LANNOTRA
                     UInt16 addr = 0;
                     UInt16[] coils = new UInt16[14];
                     addr = 0x0111;//273
-                    // Modbus always writes true to coil 0x0111, whatever enableFlag is.
-                    retVal = ModFun.modWriteSingleCoil(io, ref p, addr, true);
+                    retVal = ModFun.modWriteSingleCoil(io, ref p, addr, (enableFlag & 0x01) == 1);
                     if (retVal == 0)
                     {
                         retVal = (int)ErrorCode.Normal;
