@@ -3359,9 +3359,6 @@ namespace LANNOTRA
                             {
                                 p.responseTime = rlen;
                                 p.rec = ret1;
-                            }
-                            else
-                            {
                                 if (ret1[0] == '?')
                                 {
                                     if (io.wdtTimeout)
@@ -3660,9 +3657,6 @@ namespace LANNOTRA
                             {
                                 p.responseTime = rlen;
                                 p.rec = ret1;
-                            }
-                            else
-                            {
                                 if (ret1[0] == '?')
                                 {
                                     if (io.wdtTimeout)
