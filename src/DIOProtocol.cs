@@ -2352,8 +2352,8 @@ namespace LANNOTRA
                     #region Set command string
                     Int16 slot = 6;
                     // Duty is sent in tenths as a high and a low byte. For example, 45.5 gives
-                    // 455, which is 01 C7. The register is 0x0C plus the channel index.
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0x0c + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
+                    // 455, which is 01 C7. The register is 0xC0 plus the channel index.
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0xc0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2459,7 +2459,7 @@ namespace LANNOTRA
             {
                 #region Set command string
                 Int16 slot = 3;
-                // Duty registers for reading start at 192 (0xC0) plus the channel index.
+                // Duty registers start at 192 (0xC0) plus the channel index.
                 p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01", io.netAddress, slot, 192 + chIndex);
                 #endregion
                 #region ModbusCmdExe
