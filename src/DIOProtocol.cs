@@ -4416,8 +4416,8 @@ namespace LANNOTRA
 
             if (retx == 0)
             {
-                // The config digits are parsed as decimal text. Their width is 2*doByteLen.
-                UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2));
+                // The config digits are parsed as hex, as SetUIOConfig sends them. Their width is 2*doByteLen.
+                UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2), 16);
                 Protocol.toBinary(UConfig, io.module.doCh, UBitArr);
                 retx = 0;
             }
