@@ -100,8 +100,10 @@ namespace LANNOTRA
             else //Modbus Protocol
             {
                 // Modbus function 0F (write multiple coils) starts at coil 0. Its quantity is the
-                // DO channel count and its byte count is toByte(doCh).
+                // DO channel count and its byte count is toByte(doCh), then doValue low byte first.
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 0F 00 00 00 " + string.Format("{0:X2} {1:X2}", io.module.doCh, doByteLen);
+                for (short i = 0; i < doByteLen; i++)
+                    p.cmd += string.Format(" {0:X2}", (doValue >> (8 * i)) & 0xFF);
                 // ModbusStrToByte parses the space-separated hex text, so p.cmd must stay in "AA
                 // FF ..." form.
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2269,7 +2271,7 @@ namespace LANNOTRA
             {
                 if (bitCnt % 8 != 0)
                 {
-                    return (short)((bitCnt + 4) / 8);
+                    return (short)((bitCnt + 7) / 8);
                 }
                 else return (short)(bitCnt / 8);
             }
@@ -2350,8 +2352,8 @@ namespace LANNOTRA
                     #region Set command string
                     Int16 slot = 6;
                     // Duty is sent in tenths as a high and a low byte. For example, 45.5 gives
-                    // 455, which is 01 C7. The register is 0x0C plus the channel index.
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0x0c + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
+                    // 455, which is 01 C7. The register is 0xC0 plus the channel index.
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0xc0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2457,7 +2459,7 @@ namespace LANNOTRA
             {
                 #region Set command string
                 Int16 slot = 3;
-                // Duty registers for reading start at 192 (0xC0) plus the channel index.
+                // Duty registers start at 192 (0xC0) plus the channel index.
                 p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01", io.netAddress, slot, 192 + chIndex);
                 #endregion
                 #region ModbusCmdExe
@@ -3357,9 +3359,6 @@ namespace LANNOTRA
                             {
                                 p.responseTime = rlen;
                                 p.rec = ret1;
-                            }
-                            else
-                            {
                                 if (ret1[0] == '?')
                                 {
                                     if (io.wdtTimeout)
@@ -3658,9 +3657,6 @@ namespace LANNOTRA
                             {
                                 p.responseTime = rlen;
                                 p.rec = ret1;
-                            }
-                            else
-                            {
                                 if (ret1[0] == '?')
                                 {
                                     if (io.wdtTimeout)
@@ -3984,7 +3980,7 @@ namespace LANNOTRA
         {
             short retx = 0;
             short rlen = 0;
-            short retVal = 0;
+            short retVal = (int)ErrorCode.NotSupprot;
 
             if (io.useProtocol < 1)
             {
@@ -4003,7 +3999,7 @@ namespace LANNOTRA
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
-                        ChStatus = Convert.ToUInt32(ret1.Substring(3, 2));
+                        ChStatus = Convert.ToUInt32(ret1.Substring(3, 2), 16);
                         Protocol.toBinary(ChStatus, io.module.diCh, ChBitArr);
                         retVal = 0;
                     }
@@ -4011,7 +4007,7 @@ namespace LANNOTRA
                 }
                 #endregion
             }
-            return (int)ErrorCode.NotSupprot;
+            return retVal;
         }
 
         /// <summary>
@@ -4042,7 +4038,7 @@ namespace LANNOTRA
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
@@ -4061,8 +4057,7 @@ namespace LANNOTRA
                     UInt16 addr = 0;
                     UInt16[] coils = new UInt16[14];
                     addr = 0x0111;//273
-                    // Modbus always writes true to coil 0x0111, whatever enableFlag is.
-                    retVal = ModFun.modWriteSingleCoil(io, ref p, addr, true);
+                    retVal = ModFun.modWriteSingleCoil(io, ref p, addr, (enableFlag & 0x01) == 1);
                     if (retVal == 0)
                     {
                         retVal = (int)ErrorCode.Normal;
@@ -4103,13 +4098,13 @@ namespace LANNOTRA
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
-                        enableFlag = Convert.ToInt16(ret1.Substring(3, 1));
                         if (ret1[0] == '!')
                         {
+                            enableFlag = Convert.ToInt16(ret1.Substring(3, 1));
                             retVal = (int)ErrorCode.Normal;
                         }
                         else
@@ -4160,12 +4155,12 @@ namespace LANNOTRA
                     string ret1 = string.Empty;
                     if (io.module.moduleType == (int)ModuleType.IO_CUMM)
                     {
-                        cmd1 = string.Format("${0:X2}LC2{1:X4}", io.netAddress, delayTime);
+                        cmd1 = string.Format("${0:X2}LC2{1:D4}", io.netAddress, delayTime);
                     }
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
@@ -4227,14 +4222,14 @@ namespace LANNOTRA
                     #endregion
                     p.cmd = cmd1;
                     retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
-                    if (retVal == 0 && ret1[0] == '!')
+                    if (retVal == 0)
                     {
                         p.responseTime = rlen;
                         p.rec = ret1;
-                        // The delay comes back as 4 decimal digits.
-                        delayTime = Convert.ToInt16(ret1.Substring(3, 4));
                         if (ret1[0] == '!')
                         {
+                            // The delay comes back as 4 decimal digits.
+                            delayTime = Convert.ToInt16(ret1.Substring(3, 4));
                             retVal = (int)ErrorCode.Normal;
                         }
                         else
@@ -4421,8 +4416,8 @@ namespace LANNOTRA
 
             if (retx == 0)
             {
-                // The config digits are parsed as decimal text. Their width is 2*doByteLen.
-                UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2));
+                // The config digits are parsed as hex, as SetUIOConfig sends them. Their width is 2*doByteLen.
+                UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2), 16);
                 Protocol.toBinary(UConfig, io.module.doCh, UBitArr);
                 retx = 0;
             }
