@@ -25,16 +25,15 @@ namespace LANNOTRA.Tests
             CmdDebug p = new CmdDebug("DO");
             uint v = 0;
             byte[] bits = new byte[16];
-            // the stand-in reads a table line starting with '#' as a comment, so the '#' request of
-            // WriteDOBit cannot be answered: it is checked in Errors_WrongLeadCharIs12
-            using (Rig r = new Rig(-1, "@010ABC => >", "@01 => >0ABC"))
+            using (Rig r = new Rig(-1, "@010ABC => >", "#01B201 => >", "@01 => >0ABC"))
             {
                 r.io.module.doCh = 12;
                 Assert.Equal(0, DIOProtocol.WriteDO(r.io, ref p, 0xABC));
+                Assert.Equal(0, DIOProtocol.WriteDOBit(r.io, ref p, 10, 1));
                 Assert.Equal(0, DIOProtocol.ReadDO(r.io, ref p, ref v, bits));
                 Assert.Equal(0xABCu, v);
                 Assert.Equal(new byte[] { 0, 0, 1, 1, 1, 1, 0, 1, 0, 1, 0, 1 }, bits[..12]);
-                Assert.Equal(new[] { "@010ABC", "@01" }, r.Sent);
+                Assert.Equal(new[] { "@010ABC", "#01B201", "@01" }, r.Sent);
             }
             // 10 coils take 2 bytes, and the 0F frame carries them
             using (Rig r = new Rig(3, "01 0F 00 00 00 0A 02 A5 02 => 01 0F 00 00 00 0A",
@@ -119,12 +118,13 @@ namespace LANNOTRA.Tests
         {
             CmdDebug p = new CmdDebug("Cnt");
             uint cnt = 0;
-            // ReadDICnt's DCON request "#013" cannot be put in the stand-in's table (see above)
-            using (Rig r = new Rig(-1, "$01C3 => !01"))
+            using (Rig r = new Rig(-1, "#013 => !0100256", "$01C3 => !01"))
             {
                 r.io.module.diCh = 8;
+                Assert.Equal(0, DIOProtocol.ReadDICnt(r.io, ref p, 3, ref cnt));
+                Assert.Equal(256u, cnt);
                 Assert.Equal(0, DIOProtocol.ClearDICnt(r.io, ref p, 3));
-                Assert.Equal(new[] { "$01C3" }, r.Sent);
+                Assert.Equal(new[] { "#013", "$01C3" }, r.Sent);
             }
             using (Rig r = new Rig(3, "01 04 00 03 00 01 => 01 04 02 01 00", "01 05 02 03 FF 00 => 01 05 02 03 FF 00"))
             {
@@ -373,17 +373,17 @@ namespace LANNOTRA.Tests
         [Fact]
         public void SlotUIOConfig_GetReadsHex()
         {
-            // SetUIOConfig's '#' request cannot be answered by the stand-in: see Errors_WrongLeadCharIs12
-            using (Rig r = Slot("$01S2U2 => !0100FF"))
+            using (Rig r = Slot("#01S2U00FF => >", "$01S2U2 => !0100FF"))
             {
                 r.io.module.doCh = 16;
                 CmdDebug p = new CmdDebug("UIO");
                 ushort cfg = 0;
                 byte[] bits = new byte[16];
+                Assert.Equal(0, DIOProtocol.SetUIOConfig(r.io, ref p, 0x00FF));
                 Assert.Equal(0, DIOProtocol.GetUIOConfig(r.io, ref p, ref cfg, bits));
                 Assert.Equal(0x00FF, cfg);
                 Assert.Equal(new byte[] { 1, 1, 1, 1, 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0 }, bits);
-                Assert.Equal(new[] { "$01S2U2" }, r.Sent);
+                Assert.Equal(new[] { "#01S2U00FF", "$01S2U2" }, r.Sent);
             }
         }
 
