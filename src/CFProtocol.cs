@@ -420,13 +420,11 @@ namespace LANNOTRA
             String tempCmd;
             String cmdName;
 
-            // Both -1 and 0 select the ASCII path. A moduleType other than -1 falls out of this
-            // case and returns cmdErr still at 0 without sending anything.
+            // Both -1 and 0 select the ASCII path.
             switch (io.useProtocol)
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -447,10 +445,10 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             offLinekeep = -1;
-                            // Substring(3) drops the one-character prefix and the two address
-                            // digits, so only the command body is stored. For example,
+                            // The body of the standalone command is stored, also for a slot
+                            // module, as GetPresetCounterValue_CF reads it. For example,
                             // "@01P000001234" stores "P000001234".
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = String.Format("P{0:X1}{1:X8}", chIndex, preset);
                             cmdName = String.Format("CH{0}_PRESET_COUNTER", chIndex);
                             // The prefix character is passed as its character code in two hex
                             // digits, for example '@' becomes "40".
@@ -666,7 +664,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -686,7 +683,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             offLinekeep = -1;
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = String.Format("3{0:X1}{1:X8}", chIndex, max);  // the standalone body, also for a slot module
                             cmdName = String.Format("CH{0}_MAX_COUNTER", chIndex);
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
                             if (offLinekeep < 0)
@@ -870,7 +867,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -890,7 +886,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("A{0:X1}", mode);  // the standalone body, also for a slot module
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), "CF_ALARM_MODE", tempCmd);
                             if (offLinekeep < 0)
                                 cmdErr = (short)15;
@@ -1068,7 +1064,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -1148,7 +1143,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -1165,7 +1159,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("6{0:X1}", chIndex);  // the standalone body, also for a slot module
                             String cmdName = String.Format("CH{0}_RESET_COUNTER", chIndex);
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
                             if (offLinekeep < 0)
@@ -1240,7 +1234,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -1261,10 +1254,7 @@ namespace LANNOTRA
                         {
                             if (chIndex == 0)
                             {
-                                // The placeholder {21:X8} refers to argument index 21, but only
-                                // three arguments are given. String.Format throws FormatException
-                                // whenever this branch runs.
-                                cmd = String.Format("@{0:X2}S{1:X1}PA{21:X8}", io.netAddress, io.slotLocate, limit);
+                                cmd = String.Format("@{0:X2}S{1:X1}PA{2:X8}", io.netAddress, io.slotLocate, limit);
                             }
                             else
                             {
@@ -1276,7 +1266,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = cmd.Substring(io.module.moduleType == -1 ? 3 : 5);  // the standalone body, also for a slot module
                             String cmdName = String.Format("CH{0}_CF_ALARM_VALUE", chIndex);
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
                             if (offLinekeep < 0)
@@ -1477,7 +1467,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -1496,7 +1485,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("DO{0:X2}", DOut);  // the standalone body, also for a slot module
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), "CF_DO_OUTPUT", tempCmd);
                             if (offLinekeep < 0)
                                 cmdErr = (short)15;
@@ -1563,11 +1552,12 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty, cmd2 = String.Empty;
                         String resp = String.Empty, resp2 = String.Empty;
-                        if (io.module.moduleType == -1)
+                        // Offline, a slot module takes this branch too: it stores the same
+                        // entries and sends nothing. The slot branch below sends without storing.
+                        if (io.module.moduleType == -1 || io.isOffline)
                         {
                             int offLinekeep;
                             String tempCmd;
@@ -1732,19 +1722,17 @@ namespace LANNOTRA
                             }
                             else
                             {
-                                // In the slotted branch every status value builds the same DA0
-                                // command.
                                 if (status == 0)
                                 {
-                                    cmd = String.Format("@{0:X2}S{1:X1}DA0", io.netAddress, io.slotLocate);
+                                    cmd = String.Format("@{0:X2}S{1:X1}DA", io.netAddress, io.slotLocate);
                                 }
                                 else if (status == (byte)'M')
                                 {
-                                    cmd = String.Format("@{0:X2}S{1:X1}DA0", io.netAddress, io.slotLocate);
+                                    cmd = String.Format("@{0:X2}S{1:X1}EAM", io.netAddress, io.slotLocate);
                                 }
                                 else
                                 {
-                                    cmd = String.Format("@{0:X2}S{1:X1}DA0", io.netAddress, io.slotLocate);
+                                    cmd = String.Format("@{0:X2}S{1:X1}EAL", io.netAddress, io.slotLocate);
                                 }
                                 p.cmd = cmd;
                                 cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
@@ -2068,7 +2056,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -2094,7 +2081,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             offLinekeep = -1;
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = io.module.moduleType == -1 ? cmd.Substring(3) : String.Format("5{0:X1}{1:X1}", chIndex, status);  // the standalone body, also for a slot module
                             cmdName = String.Empty;
                             // chIndex -1 stores the all-channel value under its own key instead of
                             // a per-channel key.
@@ -2336,7 +2323,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -2355,7 +2341,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             offLinekeep = -1;
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = String.Format("B{0:X1}", isolate);  // the standalone body, also for a slot module
                             cmdName = "INPUT_MODE";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
                             if (offLinekeep < 0)
@@ -2572,7 +2558,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -2603,7 +2588,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             offLinekeep = -1;
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = cmd.Substring(io.module.moduleType == -1 ? 3 : 5);  // the standalone body, also for a slot module
                             if (hilo == 0)
                                 resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), "LOW_TRIGGER_LEVEL", tempCmd);
                             else
@@ -2810,7 +2795,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -2843,7 +2827,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)    
                         {
                             offLinekeep = -1;
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = cmd.Substring(io.module.moduleType == -1 ? 3 : 5);  // the standalone body, also for a slot module
                             if (hilo == 0)
                                 resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), "LOW_LEVEL_MIN_WIDTH", tempCmd);
                             else
@@ -3044,7 +3028,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -3061,7 +3044,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("A{0:X1}", mode);  // the standalone body, also for a slot module
                             String cmdName = "GATE_MODE";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
                             if (offLinekeep < 0)
@@ -3233,7 +3216,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -3259,7 +3241,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format(io.module.cfCh == 8 ? "4{0:X2}" : "4{0:X1}", status);  // the standalone body, also for a slot module
                             String cmdName = String.Empty;
                             cmdName = "FILTER_STATUS";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
@@ -3816,7 +3798,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -3827,14 +3808,14 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmd = String.Format("${0:X2}S{1:X1}FH{2:X2}", io.netAddress, io.slotLocate, freqMode);
+                            cmd = String.Format("@{0:X2}S{1:X1}FH{2:X2}", io.netAddress, io.slotLocate, freqMode);
                         }
 
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("FH{0:X2}", freqMode);  // the standalone body, also for a slot module
                             String cmdName = String.Empty;
                             cmdName = "MODULE_FREQMODE";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
@@ -3910,7 +3891,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -4015,7 +3995,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -4025,14 +4004,14 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmd = String.Format("${0:X2}S{1:X1}H{2:X2}", io.netAddress, io.slotLocate, freqTimeout);
+                            cmd = String.Format("@{0:X2}S{1:X1}FT{2:X2}", io.netAddress, io.slotLocate, freqTimeout);
                         }
 
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("FT{0:X2}", freqTimeout);  // the standalone body, also for a slot module
                             String cmdName = String.Empty;
                             cmdName = "MODULE_FREQTIMEOUT";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
@@ -4104,7 +4083,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -4209,7 +4187,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -4226,7 +4203,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("X{0:X2}", xor);  // the standalone body, also for a slot module
                             String cmdName = String.Empty;
                             cmdName = "MODULE_XOR";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
@@ -4301,7 +4278,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -4404,7 +4380,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -4414,14 +4389,14 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmd = String.Format("${0:X2}S{1:X1}SC{2:X2}", io.netAddress, io.slotLocate, ovf);
+                            cmd = String.Format("@{0:X2}S{1:X1}SC{2:X2}", io.netAddress, io.slotLocate, ovf);
                         }
 
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             int offLinekeep = -1;
-                            String tempCmd = cmd.Substring(3);
+                            String tempCmd = String.Format("SC{0:X2}", ovf);  // the standalone body, also for a slot module
                             String cmdName = String.Empty;
                             cmdName = "MODULE_STOPONOVERFLOW";
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
@@ -4496,7 +4471,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -4604,7 +4578,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;
@@ -4623,7 +4596,7 @@ namespace LANNOTRA
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)
                         {
                             offLinekeep = -1;
-                            tempCmd = cmd.Substring(3);
+                            tempCmd = String.Format("0{0:X1}{1:D5}", chIndex, filter);  // the standalone body, also for a slot module
                             cmdName = String.Empty;
                             cmdName = String.Format("CH{0}_LOWPASS_FILTERTIME", chIndex);
                             resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), cmdName, tempCmd);
@@ -4716,7 +4689,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         cmd = String.Empty;
                         resp = String.Empty;

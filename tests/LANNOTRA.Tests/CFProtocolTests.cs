@@ -16,15 +16,19 @@ namespace LANNOTRA.Tests
         public void Counts()
         {
             int v = 0; float f = 0; short o = 0;
-            // the '#' reads (GetCounter_Freq_CF, FloatFreq_CF) cannot be served over DCON: the
-            // stand-in's table takes a line starting with '#' for a comment
-            using (Rig r = new Rig(-1, "$0171 => !013", "$0162 => !01"))
+            using (Rig r = new Rig(-1, "#013 => >00000070196", "#012 => >0001ABCD", "#010 => >0001.500", "$0171 => !013", "$0162 => !01"))
             {
                 r.io.module.cfCh = 2; r.io.module.ID = "7080";
+                Assert.Equal(0, CFProtocol.GetCounter_Freq_CF(r.io, ref p, 3, 0, ref v));
+                Assert.Equal(70196, v);
+                Assert.Equal(0, CFProtocol.GetCounter_Freq_CF(r.io, ref p, 2, 1, ref v));
+                Assert.Equal(0x1ABCD, v);
+                Assert.Equal(0, CFProtocol.FloatFreq_CF(r.io, ref p, 0, ref f));
+                Assert.Equal(1.5f, f);
                 Assert.Equal(0, CFProtocol.Get_CF_Overflow(r.io, ref p, 1, 1, ref o));
                 Assert.Equal(3, o);
                 Assert.Equal(0, CFProtocol.ClearCounter_CF(r.io, ref p, 2));
-                Assert.Equal(new[] { "$0171", "$0162" }, r.Sent);
+                Assert.Equal(new[] { "#013", "#012", "#010", "$0171", "$0162" }, r.Sent);
             }
             using (Rig r = new Rig(3, "01 03 00 06 00 02 => 01 03 04 12 34 00 01", "01 03 00 00 00 02 => 01 03 04 00 00 3F 80",
                 "01 01 00 42 00 01 => 01 01 01 01", "01 05 00 41 FF 00 => 01 05 00 41 FF 00"))
@@ -416,6 +420,48 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, CFProtocol.GetLowPassFilter_CF(io, ref p, 2, ref i)); Assert.Equal(40000, i);
             Assert.Equal(0, CFProtocol.EnableBatteryBackup_CF(io, ref p, 2));
             i = 0; Assert.Equal(0, CFProtocol.GetBatteryBackup_CF(io, ref p, ref i)); Assert.Equal(2, i);
+        }
+
+        [Fact]
+        public void SlotModuleSetsSendAndStore()
+        {
+            uint u = 0; short s = 0; int i = 0; int keep = 0;
+            // offline, a slot module's Set stores the standalone body under its slot and the Get returns it
+            CIO off = new CIO { isOffline = true, slotLocate = 2 };
+            off.module.moduleType = 5;
+            Assert.Equal(0, CFProtocol.SetPresetCounterValue_CF(off, ref p, 0, 0x1234));
+            Assert.Equal("40P00000123421F", OffLineIO.GetCmd(2, "CH0_PRESET_COUNTER", ref keep));
+            Assert.Equal(0, CFProtocol.GetPresetCounterValue_CF(off, ref p, 0, ref u)); Assert.Equal(0x1234u, u);
+            Assert.Equal(0, CFProtocol.SetAlarmHiLimit_CF(off, ref p, 0, 0x100));
+            Assert.Equal(0, CFProtocol.GetAlarmHiLimit_CF(off, ref p, 0, ref u)); Assert.Equal(0x100u, u);
+            Assert.Equal(0, CFProtocol.SetInputSignalMode_CF(off, ref p, 0, 3));
+            Assert.Equal(0, CFProtocol.GetInputSignalMode_CF(off, ref p, 0, ref s)); Assert.Equal(3, s);
+            Assert.Equal(0, CFProtocol.SetFreqTimeout_CF(off, ref p, 10));
+            Assert.Equal(0, CFProtocol.GetFreqTimeout_CF(off, ref p, ref s)); Assert.Equal(10, s);
+            Assert.Equal(0, CFProtocol.SetLowPassFilter_CF(off, ref p, 3, 40000));
+            Assert.Equal(0, CFProtocol.GetLowPassFilter_CF(off, ref p, 3, ref i)); Assert.Equal(40000, i);
+            Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(off, ref p, 1, (byte)'M'));
+            Assert.Equal("40EAM21F", OffLineIO.GetCmd(2, "CH0_CF_ALARM_STATUS", ref keep));
+            // online, the slot command is sent and the Get returns the module's value
+            using (Rig r = new Rig(-1, "@01S2C0P00005678 => !01", "@01S2C0G => !0100005678", "@01S2PA00000200 => !01", "@01S2RP => !0100000200",
+                "$01S2BB1 => !01", "$01S2BB => !011", "@01S2FT0B => !01", "@01S2FT => !010B", "$01S2C3010000 => !01", "$01S2C30 => !0110000",
+                "@01S2EAL => !01"))
+            {
+                r.io.module.moduleType = 5; r.io.slotLocate = 2;
+                Assert.Equal(0, CFProtocol.SetPresetCounterValue_CF(r.io, ref p, 0, 0x5678));
+                Assert.Equal(0, CFProtocol.GetPresetCounterValue_CF(r.io, ref p, 0, ref u)); Assert.Equal(0x5678u, u);
+                Assert.Equal(0, CFProtocol.SetAlarmHiLimit_CF(r.io, ref p, 0, 0x200));
+                Assert.Equal(0, CFProtocol.GetAlarmHiLimit_CF(r.io, ref p, 0, ref u)); Assert.Equal(0x200u, u);
+                Assert.Equal(0, CFProtocol.SetInputSignalMode_CF(r.io, ref p, 0, 1));
+                Assert.Equal(0, CFProtocol.GetInputSignalMode_CF(r.io, ref p, 0, ref s)); Assert.Equal(1, s);
+                Assert.Equal(0, CFProtocol.SetFreqTimeout_CF(r.io, ref p, 11));
+                Assert.Equal(0, CFProtocol.GetFreqTimeout_CF(r.io, ref p, ref s)); Assert.Equal(11, s);
+                Assert.Equal(0, CFProtocol.SetLowPassFilter_CF(r.io, ref p, 3, 10000));
+                Assert.Equal(0, CFProtocol.GetLowPassFilter_CF(r.io, ref p, 3, ref i)); Assert.Equal(10000, i);
+                Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(r.io, ref p, 1, (byte)'L'));
+                Assert.Equal(new[] { "@01S2C0P00005678", "@01S2C0G", "@01S2PA00000200", "@01S2RP", "$01S2BB1", "$01S2BB",
+                    "@01S2FT0B", "@01S2FT", "$01S2C3010000", "$01S2C30", "@01S2EAL" }, r.Sent);
+            }
         }
 
         [Fact]
