@@ -3547,7 +3547,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -3694,7 +3693,6 @@ namespace LANNOTRA
             {
                 case -1:
                 case 0:
-                    if (io.module.moduleType == -1)
                     {
                         String cmd = String.Empty;
                         String resp = String.Empty;
@@ -3743,7 +3741,6 @@ namespace LANNOTRA
                 case -1:
                 case 0:
                     {
-                        if (io.module.moduleType == -1)
                         {
                             String cmd = String.Empty;
                             String resp = String.Empty;
@@ -4867,7 +4864,6 @@ namespace LANNOTRA
 			{
 				case -1:
 				case 0:
-					if (io.module.moduleType == -1)
 					{
 						String cmd = String.Empty;
 						String resp = String.Empty;                        
@@ -4925,7 +4921,6 @@ namespace LANNOTRA
             {
                 case -1:
 				case 0:
-					if (io.module.moduleType == -1)
 					{
 						String cmd = String.Empty;
 						String resp = String.Empty;                        
@@ -5072,7 +5067,6 @@ namespace LANNOTRA
 			{
 				case -1:
 				case 0:
-					if (io.module.moduleType == -1)
 					{
                         String cmd = String.Empty;
                         String resp = String.Empty;

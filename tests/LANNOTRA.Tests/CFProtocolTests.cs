@@ -459,6 +459,11 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.SetLowPassFilter_CF(r.io, ref p, 3, 10000));
                 Assert.Equal(0, CFProtocol.GetLowPassFilter_CF(r.io, ref p, 3, ref i)); Assert.Equal(10000, i);
                 Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(r.io, ref p, 1, (byte)'L'));
+                // the LED, encoder-mode and sync commands have no slot form: 13, nothing sent
+                short led = 0; byte[] b4 = new byte[4];
+                Assert.Equal(13, CFProtocol.SetLEDMode_CF(r.io, ref p, 1)); Assert.Equal(13, CFProtocol.SetLEDData_CF(r.io, ref p, "1"));
+                Assert.Equal(13, CFProtocol.GetLEDData_CF(r.io, ref p, ref led)); Assert.Equal(13, CFProtocol.SetEncoderMode_CF(r.io, ref p, 0, 1));
+                Assert.Equal(13, CFProtocol.SetSync(r.io, ref p)); Assert.Equal(13, CFProtocol.GetEncoderMode_CF(r.io, ref p, 0, b4, b4));
                 Assert.Equal(new[] { "@01S2C0P00005678", "@01S2C0G", "@01S2PA00000200", "@01S2RP", "$01S2BB1", "$01S2BB",
                     "@01S2FT0B", "@01S2FT", "$01S2C3010000", "$01S2C30", "@01S2EAL" }, r.Sent);
             }
