@@ -605,11 +605,11 @@ namespace LANNOTRA
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
-                        // 1 or 2 channels take one hex digit. From 3 to 8 channels, and above 16,
-                        // the last branch reads doByteLen bytes.
+                        // 1 or 2 channels take one hex digit, the one after "!AA0". From 3 to 8
+                        // channels, and above 16, the last branch reads doByteLen bytes.
                         if (io.module.doCh <= 2)
                         {
-                            poweron = Convert.ToUInt32(ret1.Substring(3, 1), 16);
+                            poweron = Convert.ToUInt32(ret1.Substring(4, 1), 16);
                         }
                         else if (io.module.doCh > 8 && io.module.doCh <= 16)
                         {
@@ -925,7 +925,7 @@ namespace LANNOTRA
                     {
                         if (io.module.doCh <= 2)
                         {
-                            safeValue = Convert.ToUInt32(ret1.Substring(3, 1), 16);
+                            safeValue = Convert.ToUInt32(ret1.Substring(4, 1), 16);
                         }
                         else if (io.module.doCh > 8 && io.module.doCh <= 16)
                         {

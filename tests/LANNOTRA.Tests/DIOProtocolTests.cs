@@ -402,6 +402,14 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, DIOProtocol.SetSafeValue(io, ref p, 0x5A));
             Assert.Equal(0, DIOProtocol.GetDOSafeValue(io, ref p, ref v, new byte[8]));
             Assert.Equal(0x5Au, v);
+            io.module.doCh = 2;    // one digit, stored as "0V00"
+            Assert.Equal(0, DIOProtocol.SetDOPowerON(io, ref p, 0x2));
+            Assert.Equal(0, DIOProtocol.GetDOPowerON(io, ref p, ref v, new byte[8]));
+            Assert.Equal(0x2u, v);
+            Assert.Equal(0, DIOProtocol.SetSafeValue(io, ref p, 0x1));
+            Assert.Equal(0, DIOProtocol.GetDOSafeValue(io, ref p, ref v, new byte[8]));
+            Assert.Equal(0x1u, v);
+            io.module.doCh = 8;
             Assert.Equal(0, DIOProtocol.SetWDTTimer(io, ref p, 30, 1));
             Assert.Equal(0, DIOProtocol.GetWDTTimer(io, ref p, ref a, ref b));
             Assert.Equal(((short)30, (short)1), (a, b));
