@@ -3575,10 +3575,10 @@ namespace LANNOTRA
                 case 1:
                 case 3:
                     // Modbus start-----------------------------------------
-                    short cmdtemp = 0x06;  // 單一寫入
+                    short cmdtemp = 0x05;  // 寫入單一Coil
 
-                    // Function 0x06 writes register 0x8E. 0 writes 0x0000 and any other value
-                    // 0xFF00.
+                    // Function 0x05 writes coil 0x8E, the coil GetLEDMode_CF reads. 0 writes off
+                    // and any other value on.
                     if (mode == 0)
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8E 00 00", io.netAddress, cmdtemp);
                     else
@@ -3649,8 +3649,7 @@ namespace LANNOTRA
                 // Modbus start-----------------------------------------
                 byte cmdtemp = 0x01;  // 讀取Coil Status
 
-                // Reads 0x8E as a coil with function 0x01, while SetLEDMode_CF writes it as a
-                // register with function 0x06.
+                // Reads coil 0x8E with function 0x01.
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8E 00 01", io.netAddress, cmdtemp);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];

@@ -298,8 +298,9 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0xAB, v);
                 Assert.Equal(new[] { "$0181", "$018", "$0191234", "$019" }, r.Sent);
             }
-            using (Rig r = new Rig(3, "01 06 00 8E FF 00 => 01 06 00 8E FF 00", "01 01 00 8E 00 01 => 01 01 01 01"))
+            using (Rig r = new Rig(3, "01 05 00 8E FF 00 => 01 05 00 8E FF 00", "01 01 00 8E 00 01 => 01 01 01 01"))
             {
+                // the mode is written (05) to the coil the Get reads (01)
                 Assert.Equal(0, CFProtocol.SetLEDMode_CF(r.io, ref p, 1));
                 v = 0;
                 Assert.Equal(0, CFProtocol.GetLEDMode_CF(r.io, ref p, ref v));
@@ -307,7 +308,7 @@ namespace LANNOTRA.Tests
                 // the LED data has no Modbus form
                 Assert.Equal(13, CFProtocol.SetLEDData_CF(r.io, ref p, "1234"));
                 Assert.Equal(13, CFProtocol.GetLEDData_CF(r.io, ref p, ref v));
-                Assert.Equal(new[] { "01 06 00 8E FF 00", "01 01 00 8E 00 01" }, r.Sent);
+                Assert.Equal(new[] { "01 05 00 8E FF 00", "01 01 00 8E 00 01" }, r.Sent);
             }
         }
 
