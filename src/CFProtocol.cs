@@ -3896,8 +3896,7 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            // The slotted read uses "H" while the direct form uses "FH".
-                            cmd = String.Format("@{0:X2}S{1:X1}H", io.netAddress, io.slotLocate);
+                            cmd = String.Format("@{0:X2}S{1:X1}FH", io.netAddress, io.slotLocate);
                         }
                         p.cmd = cmd;
                         if ((io.slotLocate >= 0 || io.isOffline) && !io.module.remote8K)

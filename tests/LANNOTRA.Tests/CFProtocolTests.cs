@@ -446,7 +446,7 @@ namespace LANNOTRA.Tests
             // online, the slot command is sent and the Get returns the module's value
             using (Rig r = new Rig(-1, "@01S2C0P00005678 => !01", "@01S2C0G => !0100005678", "@01S2PA00000200 => !01", "@01S2RP => !0100000200",
                 "$01S2BB1 => !01", "$01S2BB => !011", "@01S2FT0B => !01", "@01S2FT => !010B", "$01S2C3010000 => !01", "$01S2C30 => !0110000",
-                "@01S2EAL => !01"))
+                "@01S2EAL => !01", "@01S2FH01 => !01", "@01S2FH => !0101"))
             {
                 r.io.module.moduleType = 5; r.io.slotLocate = 2;
                 Assert.Equal(0, CFProtocol.SetPresetCounterValue_CF(r.io, ref p, 0, 0x5678));
@@ -460,13 +460,15 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.SetLowPassFilter_CF(r.io, ref p, 3, 10000));
                 Assert.Equal(0, CFProtocol.GetLowPassFilter_CF(r.io, ref p, 3, ref i)); Assert.Equal(10000, i);
                 Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(r.io, ref p, 1, (byte)'L'));
+                Assert.Equal(0, CFProtocol.SetFreqMode_CF(r.io, ref p, 1));
+                s = 0; Assert.Equal(0, CFProtocol.GetFreqMode_CF(r.io, ref p, ref s)); Assert.Equal(1, s);
                 // the LED, encoder-mode and sync commands have no slot form: 13, nothing sent
                 short led = 0; byte[] b4 = new byte[4];
                 Assert.Equal(13, CFProtocol.SetLEDMode_CF(r.io, ref p, 1)); Assert.Equal(13, CFProtocol.SetLEDData_CF(r.io, ref p, "1"));
                 Assert.Equal(13, CFProtocol.GetLEDData_CF(r.io, ref p, ref led)); Assert.Equal(13, CFProtocol.SetEncoderMode_CF(r.io, ref p, 0, 1));
                 Assert.Equal(13, CFProtocol.SetSync(r.io, ref p)); Assert.Equal(13, CFProtocol.GetEncoderMode_CF(r.io, ref p, 0, b4, b4));
                 Assert.Equal(new[] { "@01S2C0P00005678", "@01S2C0G", "@01S2PA00000200", "@01S2RP", "$01S2BB1", "$01S2BB",
-                    "@01S2FT0B", "@01S2FT", "$01S2C3010000", "$01S2C30", "@01S2EAL" }, r.Sent);
+                    "@01S2FT0B", "@01S2FT", "$01S2C3010000", "$01S2C30", "@01S2EAL", "@01S2FH01", "@01S2FH" }, r.Sent);
             }
         }
 
