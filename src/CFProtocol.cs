@@ -3376,7 +3376,7 @@ namespace LANNOTRA
                         if (io.module.cfCh == 8)
                             status = Convert.ToInt16(resp.Substring(3, 2), 16);
                         else
-                            status = Convert.ToInt16(resp.Substring(3, 1));
+                            status = Convert.ToInt16(resp.Substring(3, 1), 16);
                         if (io.slotLocate >= 0)
                         {
                             offLinekeep = -1;

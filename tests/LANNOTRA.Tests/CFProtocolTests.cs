@@ -407,8 +407,8 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, CFProtocol.GetMinSignalWidth_CF(io, ref p, 1, ref u)); Assert.Equal(500u, u);
             Assert.Equal(0, CFProtocol.SetGateMode_CF(io, ref p, 1));
             s = 0; Assert.Equal(0, CFProtocol.GetGateMode_CF(io, ref p, ref s)); Assert.Equal(1, s);
-            Assert.Equal(0, CFProtocol.SetFilterStatus_CF(io, ref p, 1));
-            s = 0; Assert.Equal(0, CFProtocol.GetFilterStatus_CF(io, ref p, ref s)); Assert.Equal(1, s);
+            Assert.Equal(0, CFProtocol.SetFilterStatus_CF(io, ref p, 0xA));   // one hex digit, read back as hex
+            s = 0; Assert.Equal(0, CFProtocol.GetFilterStatus_CF(io, ref p, ref s)); Assert.Equal(0xA, s);
             Assert.Equal(0, CFProtocol.SetFreqMode_CF(io, ref p, 1));
             s = 0; Assert.Equal(0, CFProtocol.GetFreqMode_CF(io, ref p, ref s)); Assert.Equal(1, s);
             Assert.Equal(0, CFProtocol.SetFreqTimeout_CF(io, ref p, 10));
