@@ -302,8 +302,8 @@ namespace LANNOTRA {
                     // truncating, so it is truncated separately.
                     p.cmd = string.Format("{0:X2} {1:X2} 00 20 {2:X2} {3:X2}", io.netAddress, len, (short)(fValue * 1000 / 256), (short)(fValue * 1000) % 256);
                 } else {
-                    if (fmt == 0) {
-                        // In EU mode the float is truncated to an unsigned 16-bit register value
+                    if (fmt != 2) {
+                        // In EU and %FSR mode the float is truncated to an unsigned 16-bit register value
                         // and split high/low. For example, 1000.7 gives 1000, which is 0x03 0xE8.
                         // The fractional part is lost.
                         p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);

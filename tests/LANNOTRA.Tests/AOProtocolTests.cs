@@ -72,6 +72,7 @@ namespace LANNOTRA.Tests
                 float f = 0;
                 int l = 0;
                 Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, 0, 1000f, 0));
+                Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, 1, 1000f, 0));      // %FSR sends fValue, as Read_AO fills it
                 Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, 2, 0, 0xC1C1));
                 Assert.Equal(0, AOProtocol.Read_AO(r.io, ref p, 2, 2, ref f, ref l));
                 Assert.Equal(0xC1C1, l);
@@ -80,7 +81,7 @@ namespace LANNOTRA.Tests
                 Assert.Equal("01 03 02 03 E8", p.rec);
                 r.io.module.ID = "7016";
                 Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 0, 0, 2.5f, 0));
-                Assert.Equal(new[] { "01 06 00 02 03 E8", "01 06 00 02 C1 C1", "01 03 00 42 00 01", "01 03 00 02 00 01", "01 06 00 20 09 C4" }, r.Sent);
+                Assert.Equal(new[] { "01 06 00 02 03 E8", "01 06 00 02 03 E8", "01 06 00 02 C1 C1", "01 03 00 42 00 01", "01 03 00 02 00 01", "01 06 00 20 09 C4" }, r.Sent);
             }
         }
 
