@@ -975,9 +975,9 @@ namespace LANNOTRA {
                             case 2:
 
                                 // Hex replies longer than 8 characters are rejected. The 7022
-                                // reads three hex digits, and other modules read four.
+                                // and 87028C read three hex digits, and other modules read four.
                                 if (msg.Length > 8) return 4;
-                                if(io.module.ID.IndexOf("7022") >= 0) lValue = Convert.ToInt16(msg.Substring(3, 3), 16);
+                                if(io.module.ID.IndexOf("7022") >= 0 || io.module.ID == "87028C") lValue = Convert.ToInt16(msg.Substring(3, 3), 16);
                                 else                    lValue = Convert.ToInt16(msg.Substring(3, 4), 16);
                                 break;
                         }

@@ -251,6 +251,10 @@ namespace LANNOTRA.Tests
             l = 0;
             Assert.Equal(0, AOProtocol.Read_LastAO(io, ref p, 3, 2, ref f, ref l));
             Assert.Equal(0x1234, l);
+            io.module.ID = "87028C";                           // power-on, 12-bit hex (three digits)
+            Assert.Equal(0, AOProtocol.SetPowerOn_AO(io, ref p, 2, 1, 0xABC, 0));
+            Assert.Equal(0, AOProtocol.GetPowerOn_AO(io, ref p, 2, 1, ref f, ref l));
+            Assert.Equal(0xABC, l);
             io.module.ID = "7024";                             // safe value, EU
             Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 0, 3, 0, 5.5f));
             Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 0, 3, ref f, ref l));
