@@ -739,9 +739,9 @@ namespace LANNOTRA {
                                             break;
                                         }
                                     case 1: {
-                                            // The %FSR offline value always gets a '+' prefix, so
-                                            // negative input is stored as "+-".
-                                            str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                            // The %FSR offline value gets a '+' prefix, and a
+                                            // negative one its own '-'.
+                                            str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                             break;
                                         }
                                     case 2: {
@@ -778,9 +778,9 @@ namespace LANNOTRA {
                                         }
                                         case 1: {
                                             if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1")                  /* I-7021.7024C */
-                                                str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                                str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                             else
-                                                str1 = string.Format("+{0:000.00}", fValue);
+                                                str1 = string.Format("{0:+000.00;-000.00}", fValue);
                                             break;
                                         }
                                         case 2: {
@@ -1134,7 +1134,7 @@ namespace LANNOTRA {
                                         break;
                                     }
                                 case 1: {
-                                        str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                        str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                         break;
                                     }
                                 case 2: {
@@ -1165,9 +1165,9 @@ namespace LANNOTRA {
                                     }
                                 case 1: {
                                         if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1")                  /* I-7021.7024C */
-                                            str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                            str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                         else
-                                            str1 = string.Format("+{0:000.00}", fValue);
+                                            str1 = string.Format("{0:+000.00;-000.00}", fValue);
                                         break;
                                     }
                                 case 2: {

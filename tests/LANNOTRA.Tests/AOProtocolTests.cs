@@ -259,6 +259,12 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 0, 3, 0, 5.5f));
             Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 0, 3, ref f, ref l));
             Assert.Equal(5.5f, f);
+            Assert.Equal(0, AOProtocol.SetPowerOn_AO(io, ref p, 1, 2, 0, -50f));   // negative %FSR: "-050.00", not "+-050.00"
+            Assert.Equal(0, AOProtocol.GetPowerOn_AO(io, ref p, 1, 2, ref f, ref l));
+            Assert.Equal(-50f, f);
+            Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 1, 2, 0, -25f));
+            Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 1, 2, ref f, ref l));
+            Assert.Equal(-25f, f);
             Assert.Equal(0, AOProtocol.SetAOTypeSlew(io, ref p, 3, 7, 3));
             Assert.Equal(0, AOProtocol.GetAOTypeSlew(io, ref p, 3, ref tt, ref slw));
             Assert.Equal(7, tt);
@@ -269,6 +275,11 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, AOProtocol.Read_AO(io, ref p, 0, 0, ref f, ref l));
             Assert.Equal(2.5f, f);
             Assert.Equal("!01+02.500", p.rec);
+            io.module.ID = "7021A";                            // single channel, negative %FSR
+            io.module.aoCh = 1;
+            Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 1, 0, 0, -10f));
+            Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 1, 0, ref f, ref l));
+            Assert.Equal(-10f, f);
         }
 
         // Errors: a reply with the wrong lead character gives 12 (the stand-in answers "?01")
