@@ -302,8 +302,8 @@ namespace LANNOTRA {
                     // truncating, so it is truncated separately.
                     p.cmd = string.Format("{0:X2} {1:X2} 00 20 {2:X2} {3:X2}", io.netAddress, len, (short)(fValue * 1000 / 256), (short)(fValue * 1000) % 256);
                 } else {
-                    if (fmt == 0) {
-                        // In EU mode the float is truncated to an unsigned 16-bit register value
+                    if (fmt != 2) {
+                        // In EU and %FSR mode the float is truncated to an unsigned 16-bit register value
                         // and split high/low. For example, 1000.7 gives 1000, which is 0x03 0xE8.
                         // The fractional part is lost.
                         p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);
@@ -739,9 +739,9 @@ namespace LANNOTRA {
                                             break;
                                         }
                                     case 1: {
-                                            // The %FSR offline value always gets a '+' prefix, so
-                                            // negative input is stored as "+-".
-                                            str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                            // The %FSR offline value gets a '+' prefix, and a
+                                            // negative one its own '-'.
+                                            str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                             break;
                                         }
                                     case 2: {
@@ -778,9 +778,9 @@ namespace LANNOTRA {
                                         }
                                         case 1: {
                                             if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1")                  /* I-7021.7024C */
-                                                str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                                str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                             else
-                                                str1 = string.Format("+{0:000.00}", fValue);
+                                                str1 = string.Format("{0:+000.00;-000.00}", fValue);
                                             break;
                                         }
                                         case 2: {
@@ -975,9 +975,9 @@ namespace LANNOTRA {
                             case 2:
 
                                 // Hex replies longer than 8 characters are rejected. The 7022
-                                // reads three hex digits, and other modules read four.
+                                // and 87028C read three hex digits, and other modules read four.
                                 if (msg.Length > 8) return 4;
-                                if(io.module.ID.IndexOf("7022") >= 0) lValue = Convert.ToInt16(msg.Substring(3, 3), 16);
+                                if(io.module.ID.IndexOf("7022") >= 0 || io.module.ID == "87028C") lValue = Convert.ToInt16(msg.Substring(3, 3), 16);
                                 else                    lValue = Convert.ToInt16(msg.Substring(3, 4), 16);
                                 break;
                         }
@@ -1134,7 +1134,7 @@ namespace LANNOTRA {
                                         break;
                                     }
                                 case 1: {
-                                        str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                        str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                         break;
                                     }
                                 case 2: {
@@ -1165,9 +1165,9 @@ namespace LANNOTRA {
                                     }
                                 case 1: {
                                         if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1")                  /* I-7021.7024C */
-                                            str1 = string.Format("{0:X1}+{1:000.00}", chIndex, fValue);
+                                            str1 = string.Format("{0:X1}{1:+000.00;-000.00}", chIndex, fValue);
                                         else
-                                            str1 = string.Format("+{0:000.00}", fValue);
+                                            str1 = string.Format("{0:+000.00;-000.00}", fValue);
                                         break;
                                     }
                                 case 2: {

@@ -72,6 +72,7 @@ namespace LANNOTRA.Tests
                 float f = 0;
                 int l = 0;
                 Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, 0, 1000f, 0));
+                Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, 1, 1000f, 0));      // %FSR sends fValue, as Read_AO fills it
                 Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 2, 2, 0, 0xC1C1));
                 Assert.Equal(0, AOProtocol.Read_AO(r.io, ref p, 2, 2, ref f, ref l));
                 Assert.Equal(0xC1C1, l);
@@ -80,7 +81,7 @@ namespace LANNOTRA.Tests
                 Assert.Equal("01 03 02 03 E8", p.rec);
                 r.io.module.ID = "7016";
                 Assert.Equal(0, AOProtocol.Write_AO(r.io, ref p, 0, 0, 2.5f, 0));
-                Assert.Equal(new[] { "01 06 00 02 03 E8", "01 06 00 02 C1 C1", "01 03 00 42 00 01", "01 03 00 02 00 01", "01 06 00 20 09 C4" }, r.Sent);
+                Assert.Equal(new[] { "01 06 00 02 03 E8", "01 06 00 02 03 E8", "01 06 00 02 C1 C1", "01 03 00 42 00 01", "01 03 00 02 00 01", "01 06 00 20 09 C4" }, r.Sent);
             }
         }
 
@@ -250,10 +251,20 @@ namespace LANNOTRA.Tests
             l = 0;
             Assert.Equal(0, AOProtocol.Read_LastAO(io, ref p, 3, 2, ref f, ref l));
             Assert.Equal(0x1234, l);
+            io.module.ID = "87028C";                           // power-on, 12-bit hex (three digits)
+            Assert.Equal(0, AOProtocol.SetPowerOn_AO(io, ref p, 2, 1, 0xABC, 0));
+            Assert.Equal(0, AOProtocol.GetPowerOn_AO(io, ref p, 2, 1, ref f, ref l));
+            Assert.Equal(0xABC, l);
             io.module.ID = "7024";                             // safe value, EU
             Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 0, 3, 0, 5.5f));
             Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 0, 3, ref f, ref l));
             Assert.Equal(5.5f, f);
+            Assert.Equal(0, AOProtocol.SetPowerOn_AO(io, ref p, 1, 2, 0, -50f));   // negative %FSR: "-050.00", not "+-050.00"
+            Assert.Equal(0, AOProtocol.GetPowerOn_AO(io, ref p, 1, 2, ref f, ref l));
+            Assert.Equal(-50f, f);
+            Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 1, 2, 0, -25f));
+            Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 1, 2, ref f, ref l));
+            Assert.Equal(-25f, f);
             Assert.Equal(0, AOProtocol.SetAOTypeSlew(io, ref p, 3, 7, 3));
             Assert.Equal(0, AOProtocol.GetAOTypeSlew(io, ref p, 3, ref tt, ref slw));
             Assert.Equal(7, tt);
@@ -264,6 +275,11 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, AOProtocol.Read_AO(io, ref p, 0, 0, ref f, ref l));
             Assert.Equal(2.5f, f);
             Assert.Equal("!01+02.500", p.rec);
+            io.module.ID = "7021A";                            // single channel, negative %FSR
+            io.module.aoCh = 1;
+            Assert.Equal(0, AOProtocol.SetSafeValue_AO(io, ref p, 1, 0, 0, -10f));
+            Assert.Equal(0, AOProtocol.GetSafeValue_AO(io, ref p, 1, 0, ref f, ref l));
+            Assert.Equal(-10f, f);
         }
 
         // Errors: a reply with the wrong lead character gives 12 (the stand-in answers "?01")
