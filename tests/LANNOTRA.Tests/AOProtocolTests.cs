@@ -128,13 +128,17 @@ namespace LANNOTRA.Tests
             }
         }
 
-        // 3. Power-on value over Modbus: the last output (the 7016 excitation, already in
-        // thousandths) is written to 0xC0 + channel, in %FSR and in hex, and read back
+        // 3 and 4. Power-on and safe value over Modbus: the last output (the 7016 excitation,
+        // already in thousandths, read whatever fmt is) is written to 0xC0 + channel (power-on)
+        // or 0x60 + channel (safe value), in %FSR and in hex, and read back
         [Theory]
-        [InlineData("7024", 1, 2, "01 03 00 02 00 01", "03 E8", "00 C2")]
-        [InlineData("7024", 2, 2, "01 03 00 02 00 01", "C1 C1", "00 C2")]
-        [InlineData("7016", 0, 0, "01 03 00 20 00 01", "09 C4", "00 C0")]
-        public void PowerOn_Modbus(string id, short fmt, short ch, string readLast, string value, string reg)
+        [InlineData(false, "7024", 1, 2, "01 03 00 02 00 01", "03 E8", "00 C2")]
+        [InlineData(false, "7024", 2, 2, "01 03 00 02 00 01", "C1 C1", "00 C2")]
+        [InlineData(false, "7016", 0, 0, "01 03 00 20 00 01", "09 C4", "00 C0")]
+        [InlineData(true, "7024", 1, 1, "01 03 00 01 00 01", "03 E8", "00 61")]
+        [InlineData(true, "7024", 2, 1, "01 03 00 01 00 01", "C1 C1", "00 61")]
+        [InlineData(true, "7016", 2, 0, "01 03 00 20 00 01", "09 C4", "00 60")]
+        public void PowerOnAndSafeValue_Modbus(bool safe, string id, short fmt, short ch, string readLast, string value, string reg)
         {
             string write = "01 06 " + reg + " " + value, read = "01 03 " + reg + " 00 01";
             using (Rig r = new Rig(3, readLast + " => 01 03 02 " + value, write + " => " + write, read + " => 01 03 02 " + value))
@@ -145,8 +149,8 @@ namespace LANNOTRA.Tests
                 CmdDebug p = new CmdDebug("AO");
                 float f = 0;
                 int l = 0;
-                Assert.Equal(0, AOProtocol.SetPowerOn_AO(r.io, ref p, fmt, ch, 0, 0));
-                Assert.Equal(0, AOProtocol.GetPowerOn_AO(r.io, ref p, fmt, ch, ref f, ref l));
+                Assert.Equal(0, safe ? AOProtocol.SetSafeValue_AO(r.io, ref p, fmt, ch, 0, 0) : AOProtocol.SetPowerOn_AO(r.io, ref p, fmt, ch, 0, 0));
+                Assert.Equal(0, safe ? AOProtocol.GetSafeValue_AO(r.io, ref p, fmt, ch, ref f, ref l) : AOProtocol.GetPowerOn_AO(r.io, ref p, fmt, ch, ref f, ref l));
                 Assert.Equal(new[] { readLast, write, read }, r.Sent);
                 Assert.Equal(Convert.ToInt32(value.Replace(" ", ""), 16), fmt == 2 ? l : (int)f);
             }
@@ -169,30 +173,6 @@ namespace LANNOTRA.Tests
                 Assert.Equal(5f, f);
                 Assert.Equal(0x1234, l);
                 Assert.Equal(new[] { "~0151", "~0141", "~0144" }, r.Sent);
-            }
-        }
-
-        // 4. Safe value over Modbus: the last output is written to 0x60 + channel (the 7016
-        // excitation read in thousandths whatever fmt is), in %FSR and in hex, and read back
-        [Theory]
-        [InlineData("7024", 1, 1, "01 03 00 01 00 01", "03 E8", "00 61")]
-        [InlineData("7024", 2, 1, "01 03 00 01 00 01", "C1 C1", "00 61")]
-        [InlineData("7016", 2, 0, "01 03 00 20 00 01", "09 C4", "00 60")]
-        public void SafeValue_Modbus(string id, short fmt, short ch, string readLast, string value, string reg)
-        {
-            string write = "01 06 " + reg + " " + value, read = "01 03 " + reg + " 00 01";
-            using (Rig r = new Rig(3, readLast + " => 01 03 02 " + value, write + " => " + write, read + " => 01 03 02 " + value))
-            {
-                r.io.module.ID = id;
-                r.io.module.aoCh = 4;
-                r.io.module.aiCh = (short)(id == "7016" ? 4 : 0);
-                CmdDebug p = new CmdDebug("AO");
-                float f = 0;
-                int l = 0;
-                Assert.Equal(0, AOProtocol.SetSafeValue_AO(r.io, ref p, fmt, ch, 0, 0));
-                Assert.Equal(0, AOProtocol.GetSafeValue_AO(r.io, ref p, fmt, ch, ref f, ref l));
-                Assert.Equal(new[] { readLast, write, read }, r.Sent);
-                Assert.Equal(Convert.ToInt32(value.Replace(" ", ""), 16), fmt == 2 ? l : (int)f);
             }
         }
 
