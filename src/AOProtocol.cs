@@ -573,8 +573,7 @@ namespace LANNOTRA {
         /// <returns></returns>
         public static Int16 GetChWiringStatus(CIO io, ref CmdDebug p, ref uint ChStatus, byte[] ChBitArr) {
             // Reads the wiring status over the text protocol and expands it into one byte per
-            // channel in ChBitArr. For protocols 1 and 3, nothing is sent and 0 is returned with
-            // ChStatus unchanged.
+            // channel in ChBitArr. Modbus is not supported and returns error 13.
             short retType = 0;
             short resTime = 0;
             short errCode = 0;
@@ -606,8 +605,8 @@ namespace LANNOTRA {
                     }
                     break;
                 case 1:
-                    break;
                 case 3:
+                    errCode = 13;
                     break;
 
             }

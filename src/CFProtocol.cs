@@ -1621,7 +1621,7 @@ namespace LANNOTRA
                                     // The stored prefix for the second command is taken from cmd,
                                     // not cmd2. Both start with '@', so the stored text is the
                                     // same.
-                                    resp = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), "CH1_CF_ALARM_STATUS", tempCmd);
+                                    resp2 = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, String.Format("{0:X2}", Convert.ToByte(cmd[0])), "CH1_CF_ALARM_STATUS", tempCmd);
                                     if (offLinekeep < 0)
                                         cmdErr = (short)15;
                                     else
@@ -4934,6 +4934,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
+                        p.cmdType = (int)DCONCmdType.Broadcast;
                         // No reply is parsed; only the transport result is returned.
                         cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
                         return cmdErr;
@@ -5179,9 +5180,9 @@ namespace LANNOTRA
                 // Modbus start-----------------------------------------
                 short slaveAddr = 0x01;  // 讀取bit狀態
                 
-                // The XOR bits are read as one coil at 0x20.
+                // The XOR bits are read as cfCh coils from 0x20.
                 ushort startAddr = 0x0020;
-                ushort countAddr = 0x0001;
+                ushort countAddr = (ushort)io.module.cfCh;
                 p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
@@ -5189,6 +5190,7 @@ namespace LANNOTRA
                 if (cmdErr == (short)0)
                 {
                     diXOR = rsp[3];
+                    Protocol.toBinary(diXOR, io.module.cfCh, diXORBit);
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                     cmdErr = (short)0;
@@ -5201,9 +5203,9 @@ namespace LANNOTRA
 
                 slaveAddr = 0x01;  // 讀取bit狀態
 
-                // The LPF bits are read as one coil at 0x28.
+                // The LPF bits are read as cfCh coils from 0x28.
                 startAddr = 0x0028;
-                countAddr = 0x0001;
+                countAddr = (ushort)io.module.cfCh;
                 p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
                 cmd = Protocol.ModbusStrToByte(p.cmd);
                 rsp = new byte[1024];
@@ -5211,6 +5213,7 @@ namespace LANNOTRA
                 if (cmdErr == (short)0)
                 {
                     diLPF = rsp[3];
+                    Protocol.toBinary(diLPF, io.module.cfCh, diLPFBit);
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                     cmdErr = (short)0;
@@ -5421,11 +5424,10 @@ namespace LANNOTRA
                         }
                         p.cmd = cmd;
 
-                        // Modules whose ID starts with "87" are not queried here. cmdErr stays 0,
-                        // resp stays empty, and resp[0] then throws.
                         if (io.module.ID.Substring(0,2) == "87")
                         {
                             // Module support firmware sync, but don't support get individual channel sync counter.
+                            return 13;
                         }
                         else
                         {
@@ -5463,8 +5465,8 @@ namespace LANNOTRA
             short keep = 0;
             short cmdErr = 0;
             short respTime = 0;
-            // cmdType 100 is passed to the transport for the sync broadcast.
-            p.cmdType = 100;
+            // Broadcast: the transport awaits no reply to the sync command.
+            p.cmdType = (int)DCONCmdType.Broadcast;
             switch (io.useProtocol)
             {
                 case -1:
@@ -5482,16 +5484,8 @@ namespace LANNOTRA
                         io.delayTime = 20;
                         p.cmd = cmd;
 
-                        // Modules whose ID starts with "87" send no reply to the sync command, so
-                        // it is not sent through the request/reply path.
-                        if (io.module.ID.Substring(0, 2) == "87")
-                        {
-                            // Module will not response after Sync command recieved.
-                        }
-                        else
-                        {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);                            
-                        }
+                        // Modules do not response after Sync command recieved: the broadcast awaits no reply.
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
 
                         // Success is always reported, because the sync broadcast may get no reply
                         // to check.

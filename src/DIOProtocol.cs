@@ -2078,11 +2078,11 @@ namespace LANNOTRA
                     {
                         if (io.module.aiCh > 0)
                         {
-                            p.cmd = string.Format("{0:X2} 46 2A {1}", io.netAddress, Flag);
+                            p.cmd = string.Format("{0:X2} 46 2A {1:X2}", io.netAddress, Flag);
                         }
                         else
                         {
-                            p.cmd = string.Format("{0:X2} 46 29 {1}", io.netAddress, Flag);
+                            p.cmd = string.Format("{0:X2} 46 29 {1:X2}", io.netAddress, Flag);
                         }
                     }
                     #region ModbusCmdExe
@@ -3292,9 +3292,9 @@ namespace LANNOTRA
             {
                 #region Set command string
                 Int16 slot = 1;
-                // Eight trigger coils are read from 0x80. The bit for chIndex is returned, so
-                // chIndex must be from 0 to 7, or arrB[chIndex] throws. This gives only 0 or 1,
-                // not the level chosen in step two.
+                // Eight trigger coils are read from 0x80, then for an enabled channel the level
+                // coils from 0xA0 (ON for config 1, OFF for config 2). chIndex must be from 0 to 7,
+                // or arrB[chIndex] throws.
                 p.cmd = string.Format("{0:X2} {1:X2} 03 80 00 08", io.netAddress, slot);
                 #endregion
                 #region ModbusCmdExe
@@ -3316,6 +3316,16 @@ namespace LANNOTRA
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
+                if (retVal == 0 && config == 1)
+                {
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 A0 00 08", io.netAddress, slot);
+                    cmdArr = Protocol.ModbusStrToByte(p.cmd);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    p.responseTime = rlen;
+                    p.rec = Protocol.ModbusByteToStr(respArr, retx);
+                    if (retVal == 0 && ((respArr[3] >> chIndex) & 1) == 0)
+                        config = 2;
+                }
             }
             return retVal;
         }

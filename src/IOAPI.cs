@@ -46,6 +46,8 @@ namespace LANNOTRA
                 reply = sb.ToString();
                 len = (short)reply.Length;
                 respTime = (short)sw.ElapsedMilliseconds;
+                p.rec = reply;
+                p.responseTime = respTime;
                 return 0;
             }
             catch (Exception e) when (e is IOException || e is SocketException || e is TimeoutException || e is UnauthorizedAccessException || e is InvalidOperationException)

@@ -1299,13 +1299,13 @@ namespace LANNOTRA
             {
                 if (inRecv[0] == '!')
                 {
-                    // The slot is at offset 4 and the channel at offset 6, one digit each. "*"
+                    // The slot is at offset 4 and the channel at offset 6, one hex digit each. "*"
                     // means no link and gives -1.
                     if (inRecv.Substring(4, 1) == "*") doslt = -1;
-                    else doslt = Convert.ToInt16(inRecv.Substring(4, 1));
+                    else doslt = Convert.ToInt16(inRecv.Substring(4, 1), 16);
 
                     if (inRecv.Substring(6, 1) == "*") doch = -1;
-                    else doch = Convert.ToInt16(inRecv.Substring(6, 1));
+                    else doch = Convert.ToInt16(inRecv.Substring(6, 1), 16);
 
                     d = 0;
                 }

@@ -292,7 +292,7 @@ namespace LANNOTRA.Tests
             }
         }
 
-        // Errors over Modbus: line status is not served (13), wiring status sends nothing, a
+        // Errors over Modbus: line and wiring status are not served (13, nothing sent), a
         // failed 0x46 slew read gives 13, an exception reply gives 12
         [Fact]
         public void ModbusErrors()
@@ -308,8 +308,7 @@ namespace LANNOTRA.Tests
                 int l = 0;
                 byte tt = 0, slw = 0;
                 Assert.Equal(13, AOProtocol.Read_AOLineStatus(r.io, ref p, ref status, new byte[4]));
-                Assert.Equal(0, AOProtocol.GetChWiringStatus(r.io, ref p, ref ch, new byte[4]));
-                Assert.Equal(7u, ch);
+                Assert.Equal(13, AOProtocol.GetChWiringStatus(r.io, ref p, ref ch, new byte[4]));
                 Assert.Empty(r.Sent);
                 Assert.Equal(13, AOProtocol.GetAOTypeSlew(r.io, ref p, 0, ref tt, ref slw));
                 Assert.Equal(12, AOProtocol.Read_AO(r.io, ref p, 0, 0, ref f, ref l));

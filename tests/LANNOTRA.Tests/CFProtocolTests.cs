@@ -213,7 +213,7 @@ namespace LANNOTRA.Tests
             using (Rig r = new Rig(3, "01 05 00 8A FF 00 => 01 05 00 8A FF 00", "01 01 00 8A 00 01 => 01 01 01 01",
                 "01 06 00 A3 9C 40 => 01 06 00 A3 9C 40", "01 03 00 A3 00 01 => 01 03 02 9C 40",
                 "01 0F 03 A0 00 02 01 03 => 01 0F 03 A0 00 02", "01 01 03 A0 00 02 => 01 01 01 03",
-                "01 01 00 20 00 01 => 01 01 01 01", "01 01 00 28 00 01 => 01 01 01 00"))
+                "01 01 00 20 00 02 => 01 01 01 03", "01 01 00 28 00 02 => 01 01 01 02"))
             {
                 r.io.module.cfCh = 2;
                 Assert.Equal(0, CFProtocol.SetFilterStatus_CF(r.io, ref p, 1));
@@ -226,8 +226,10 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.GetXOR_CF(r.io, ref p, ref v));
                 Assert.Equal(3, v);
                 Assert.Equal(0, CFProtocol.ReadDI_XOR_LPF(r.io, ref p, ref dx, ref dl, bx, bl));
-                Assert.Equal(1u, dx);
-                Assert.Equal(0u, dl);
+                Assert.Equal(3u, dx);
+                Assert.Equal(2u, dl);
+                Assert.Equal(new byte[] { 1, 1 }, bx);
+                Assert.Equal(new byte[] { 0, 1 }, bl);
                 Assert.Equal(8, r.Sent.Length);
             }
         }
@@ -329,9 +331,14 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.GetEncoderMode_CF(r.io, ref p, 0, mode, st));
                 Assert.Equal(new byte[] { 1, 0, 1, 0 }, mode);
                 Assert.Equal(new byte[] { 1, 1, 0, 0 }, st);
-                CmdDebug b = new CmdDebug("Sync") { cmdType = (int)DCONCmdType.Broadcast };
+                // the sync broadcasts await no reply, from every module; an 87 module reads no channel's sync counter
+                CmdDebug b = new CmdDebug("Sync");
+                System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
                 Assert.Equal(0, CFProtocol.SetSync(r.io, ref b));
-                Assert.Equal(0, CFProtocol.SetSyncData(r.io, ref p));
+                r.io.module.ID = "87088";
+                Assert.Equal(0, CFProtocol.SetSyncData(r.io, ref b));
+                Assert.True(sw.ElapsedMilliseconds < r.io.useTimeout);
+                Assert.Equal(13, CFProtocol.GetSync_Encode(r.io, ref p, 1, ref v));
                 // standalone modules have no write count, slot modules have
                 Assert.Equal(13, CFProtocol.GetWriteCnt(r.io, ref p, ref cnt));
                 r.io.module.moduleType = 5; r.io.slotLocate = 1; r.io.delayTime = 0;
@@ -441,6 +448,8 @@ namespace LANNOTRA.Tests
             Assert.Equal(0, CFProtocol.GetFreqTimeout_CF(off, ref p, ref s)); Assert.Equal(10, s);
             Assert.Equal(0, CFProtocol.SetLowPassFilter_CF(off, ref p, 3, 40000));
             Assert.Equal(0, CFProtocol.GetLowPassFilter_CF(off, ref p, 3, ref i)); Assert.Equal(40000, i);
+            Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(off, ref p, 0, 2));
+            Assert.Equal("40EA121F", OffLineIO.GetCmd(2, "CH1_CF_ALARM_STATUS", ref keep));
             Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(off, ref p, 1, (byte)'M'));
             Assert.Equal("40EAM21F", OffLineIO.GetCmd(2, "CH0_CF_ALARM_STATUS", ref keep));
             // online, the slot command is sent and the Get returns the module's value

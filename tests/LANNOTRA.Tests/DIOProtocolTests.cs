@@ -219,12 +219,12 @@ namespace LANNOTRA.Tests
                 Assert.Equal(4, flag);
                 Assert.Equal(new[] { "~01D04", "~01D" }, r.Sent);
             }
-            using (Rig r = new Rig(3, "01 46 29 01 => 01 46 29", "01 46 2A => 01 46 2A 01"))
+            using (Rig r = new Rig(3, "01 46 29 0C => 01 46 29", "01 46 2A => 01 46 2A 01"))
             {
-                Assert.Equal(0, DIOProtocol.SetDIReverseFlag(r.io, ref p, 1));
+                Assert.Equal(0, DIOProtocol.SetDIReverseFlag(r.io, ref p, 0x0C));
                 Assert.Equal(0, DIOProtocol.GetDIReverseFlag(r.io, ref p, ref flag));
                 Assert.Equal(1, flag);
-                Assert.Equal(new[] { "01 46 29 01", "01 46 2A" }, r.Sent);
+                Assert.Equal(new[] { "01 46 29 0C", "01 46 2A" }, r.Sent);
             }
         }
 
@@ -260,7 +260,7 @@ namespace LANNOTRA.Tests
                 "01 10 02 E2 00 02 04 86 A0 00 01 => 01 10 02 E2 00 02", "01 03 02 E2 00 02 => 01 03 04 86 A0 00 01",
                 "01 05 03 61 FF 00 => 01 05 03 61 FF 00", "01 01 03 61 00 01 => 01 01 01 01",
                 "01 06 03 21 01 2C => 01 06 03 21 01 2C", "01 03 03 21 00 01 => 01 03 02 01 2C",
-                "01 05 03 81 FF 00 => 01 05 03 81 FF 00", "01 05 03 A1 00 00 => 01 05 03 A1 00 00", "01 01 03 80 00 08 => 01 01 01 02",
+                "01 05 03 81 FF 00 => 01 05 03 81 FF 00", "01 05 03 A1 00 00 => 01 05 03 A1 00 00", "01 01 03 80 00 08 => 01 01 01 02", "01 01 03 A0 00 08 => 01 01 01 00",
                 "01 05 03 C1 FF 00 => 01 05 03 C1 FF 00", "01 01 03 C0 00 08 => 01 01 01 02", "01 05 01 20 FF 00 => 01 05 01 20 FF 00"))
             {
                 Assert.Equal(0, DIOProtocol.SetPWMDuty(r.io, ref p, 1, 45.5f));
@@ -276,9 +276,8 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, DIOProtocol.SetPWMSynChannel(r.io, ref p, 1, 1));
                 Assert.Equal(0, DIOProtocol.GetPWMSynChannel(r.io, ref p, 1, ref sync));
                 Assert.Equal(0, DIOProtocol.SavePWMConfig(r.io, ref p));
-                // Modbus reads only the trigger enable coil, so config 2 comes back as 1
-                Assert.Equal((45.5f, 100000u, (short)1, 300, (short)1, (short)1), (duty, freq, mode, cnt, trig, sync));
-                Assert.Equal(14, r.Sent.Length);
+                Assert.Equal((45.5f, 100000u, (short)1, 300, (short)2, (short)1), (duty, freq, mode, cnt, trig, sync));
+                Assert.Equal(15, r.Sent.Length);
                 Assert.Equal("01 06 02 C1 01 C7", r.Sent[0]);
             }
         }
@@ -366,6 +365,7 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, DIOProtocol.DisablePowerOnValue(r.io, ref p));
                 Assert.Equal(0, DIOProtocol.GetPowerONStatus(r.io, ref p, ref s));
                 Assert.Equal(1, s);
+                Assert.Equal("!011", p.rec);
                 Assert.Equal(new[] { "~01S25PC", "~01S24PS" }, r.Sent);
             }
         }

@@ -142,7 +142,7 @@ namespace LANNOTRA.Tests
         public void AlarmConfiguration_SetAndGet()
         {
             using (Rig r = Slot2("$01S2C1AHM => !01", "$01S2C1AL => !01L", "$01S2C1AHEE => !01", "$01S2C1ALE => !01D",
-                "$01S2C1AHCS3C2 => !01", "$01S2C1ALCS*C* => !01", "$01S2C1RHC => !01S3C2", "$01S2C1RLC => !01S*C*",
+                "$01S2C1AHCS3CC => !01", "$01S2C1ALCS*C* => !01", "$01S2C1RHC => !01S3CC", "$01S2C1RLC => !01S*C*",
                 "$01S2C1AHU+10.000 => !01", "$01S2C1ALU+04.000 => !01", "$01S2C1AHU-02.250 => !01",
                 "$01S2C1RHU => !01+10.000"))
             {
@@ -155,18 +155,19 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, i8KProtocol.Set_8K_AlarmEnStatus(r.io, ref p, 1, 1, 1));
                 Assert.Equal(0, i8KProtocol.Get_8K_AlarmEnStatus(r.io, ref p, 1, 0, ref en));
                 Assert.Equal(0, en);
-                Assert.Equal(0, i8KProtocol.Set_8K_AlarmConnection(r.io, ref p, 1, 1, 3, 2));
+                Assert.Equal(0, i8KProtocol.Set_8K_AlarmConnection(r.io, ref p, 1, 1, 3, 12));
                 Assert.Equal(0, i8KProtocol.Set_8K_AlarmConnection(r.io, ref p, 1, 0, -1, 0));
                 Assert.Equal(0, i8KProtocol.Get_8K_AlarmConnection(r.io, ref p, 1, 1, ref slot, ref ch));
                 Assert.Equal(0, i8KProtocol.Get_8K_AlarmConnection(r.io, ref p, 1, 0, ref lslot, ref lch));
-                Assert.Equal(new short[] { 3, 2, -1, -1 }, new[] { slot, ch, lslot, lch });
+                Assert.Equal(new short[] { 3, 12, -1, -1 }, new[] { slot, ch, lslot, lch });
                 // clamped to the range of the type code, written with its decimals
                 Assert.Equal(0, i8KProtocol.Set_8K_AlarmLimit(r.io, ref p, 1, 0x08, 1, 12.5f));
                 Assert.Equal(0, i8KProtocol.Set_8K_AlarmLimit(r.io, ref p, 1, 0x07, 0, 1.5f));
                 Assert.Equal(0, i8KProtocol.Set_8K_AlarmLimit(r.io, ref p, 1, 0x0D, 1, -2.25f));
                 Assert.Equal(0, i8KProtocol.Get_8K_AlarmLimit(r.io, ref p, 1, 1, ref limit));
                 Assert.Equal(10f, limit);
-                Assert.Equal(new[] { "$01S2C1AHM", "$01S2C1AL", "$01S2C1AHEE", "$01S2C1ALE", "$01S2C1AHCS3C2",
+                Assert.Equal("!01+10.000", p.rec);
+                Assert.Equal(new[] { "$01S2C1AHM", "$01S2C1AL", "$01S2C1AHEE", "$01S2C1ALE", "$01S2C1AHCS3CC",
                     "$01S2C1ALCS*C*", "$01S2C1RHC", "$01S2C1RLC", "$01S2C1AHU+10.000", "$01S2C1ALU+04.000",
                     "$01S2C1AHU-02.250", "$01S2C1RHU" }, r.Sent);
             }
