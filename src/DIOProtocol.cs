@@ -4426,10 +4426,15 @@ namespace LANNOTRA
 
             if (retx == 0)
             {
-                // The config digits are parsed as hex, as SetUIOConfig sends them. Their width is 2*doByteLen.
-                UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2), 16);
-                Protocol.toBinary(UConfig, io.module.doCh, UBitArr);
-                retx = 0;
+                if (ret1[0] == '!')
+                {
+                    // The config digits are parsed as hex, as SetUIOConfig sends them. Their width is 2*doByteLen.
+                    UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2), 16);
+                    Protocol.toBinary(UConfig, io.module.doCh, UBitArr);
+                    retx = 0;
+                }
+                else
+                    retx = (int)ErrorCode.CIO_NotSupport;
             }
 
             return retx;

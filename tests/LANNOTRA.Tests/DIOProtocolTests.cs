@@ -434,6 +434,7 @@ namespace LANNOTRA.Tests
                 CmdDebug p = new CmdDebug("Refused");
                 uint v = 0;
                 short s = 0;
+                ushort u = 0;
                 bool st = false;
                 Assert.Equal(12, DIOProtocol.WriteDO(r.io, ref p, 1));
                 Assert.Equal(12, DIOProtocol.WriteDOBit(r.io, ref p, 10, 1));
@@ -454,8 +455,9 @@ namespace LANNOTRA.Tests
                 r.io.slotLocate = 2;
                 r.io.module.doCh = 16;
                 Assert.Equal(12, DIOProtocol.SetUIOConfig(r.io, ref p, 0x00FF));
+                Assert.Equal(12, DIOProtocol.GetUIOConfig(r.io, ref p, ref u, new byte[16]));
                 Assert.Equal(new[] { "@0101", "#01B201", "@01", "~014P", "@01", "#010", "$01L0", "~010", "@01DO01", "$01Y1",
-                    "$01D", "$01LC01", "$01LC1", "$01LC20100", "$01LC3", "#01S2U00FF" }, r.Sent);
+                    "$01D", "$01LC01", "$01LC1", "$01LC20100", "$01LC3", "#01S2U00FF", "$01S2U2" }, r.Sent);
             }
         }
 
