@@ -493,7 +493,9 @@ namespace LANNOTRA
             {
                 // Polls the status without any pause until a final status arrives or io.useTimeout
                 // milliseconds pass. On timeout the last poll result is returned, or COMMUU_ERR
-                // when that poll succeeded but no final status was seen.
+                // when that poll succeeded but no final status was seen. A final status other than
+                // 3 (answer not available) or 5 (answer got data), such as no answer received or
+                // invalid data in answer, also gives COMMUU_ERR.
                 while (((hiresT.Value - t0) * 1000L / hiresT.Frequency) < io.useTimeout)
                 {
                     result = GetDaliRespAndStatus(io, ref p2, 0x00, ref daliResp, ref respStatus);
@@ -513,7 +515,7 @@ namespace LANNOTRA
                         }
                     }
                 }
-                if ((result == 0) && (respStatus < 3))
+                if ((result == 0) && (respStatus != 3) && (respStatus != 5))
                     result = (Int16)Constants.COMMUU_ERR;
             }
             // Packs both stages into one Int16: send result in the high byte, poll result in the
@@ -551,7 +553,7 @@ namespace LANNOTRA
                         }
                     }
                 }
-                if ((result == 0) && (respStatus < 3))
+                if ((result == 0) && (respStatus != 3) && (respStatus != 5))
                     result = (Int16)Constants.COMMUU_ERR;
             }
             return (Int16)((subR << 8) | result);
