@@ -441,12 +441,13 @@ namespace LANNOTRA
             Int16 highArray = 0;
 
             // The two queries return the low group byte (0xC0) and then the high one (0xC1),
-            // joined as high*256+low, so groupsArr needs at least 16 entries. The first query's
-            // result is overwritten and not checked.
+            // joined as high*256+low, so groupsArr needs at least 16 entries. The second query is
+            // sent only when the first succeeded.
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             lowArray = daliResp;
             cmd = 0xC1;
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            if (result == 0)
+                result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             highArray = daliResp;
             byte[] bitArray = new byte[16];
             bitArray = Utility.ToBitArray((UInt32)(highArray * 0x100 + lowArray), 16);
