@@ -47,8 +47,8 @@ namespace LANNOTRA
         //send reset command
         public static Int16 DALI_Reset(CIO io, ref CmdDebug p, Int16 address, Int16 seceneIndex)
         {
-            // Command 32 is sent for every call. The scene parameter only swaps it to 0x10 when it
-            // is out of range, and a passed index is otherwise unused.
+            // Command 32 is sent for any scene parameter in 0-16, which is otherwise unused. Any
+            // other value is rejected with 13 and nothing is sent.
             Int16 cmd = 32;
             Int16 daliAddr = address;
             Int16 result = -1;
@@ -58,7 +58,7 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             if ((seceneIndex > 16) || (seceneIndex < 0)) //illegal
-                cmd = 0x10;
+                return 13;//参数错误
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // Waits 100 ms after the reset command before returning.
             Delay100();//100 ms Delay To Make sure success
