@@ -47,8 +47,8 @@ namespace LANNOTRA
         //send reset command
         public static Int16 DALI_Reset(CIO io, ref CmdDebug p, Int16 address, Int16 seceneIndex)
         {
-            // Command 32 is sent for every call. The scene parameter only swaps it to 0x10 when it
-            // is out of range, and a passed index is otherwise unused.
+            // Command 32 is sent for any scene parameter in 0-16, which is otherwise unused. Any
+            // other value is rejected with 13 and nothing is sent.
             Int16 cmd = 32;
             Int16 daliAddr = address;
             Int16 result = -1;
@@ -58,7 +58,7 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             if ((seceneIndex > 16) || (seceneIndex < 0)) //illegal
-                cmd = 0x10;
+                return 13;//参数错误
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // Waits 100 ms after the reset command before returning.
             Delay100();//100 ms Delay To Make sure success
@@ -441,12 +441,13 @@ namespace LANNOTRA
             Int16 highArray = 0;
 
             // The two queries return the low group byte (0xC0) and then the high one (0xC1),
-            // joined as high*256+low, so groupsArr needs at least 16 entries. The first query's
-            // result is overwritten and not checked.
+            // joined as high*256+low, so groupsArr needs at least 16 entries. The second query is
+            // sent only when the first succeeded.
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             lowArray = daliResp;
             cmd = 0xC1;
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            if (result == 0)
+                result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             highArray = daliResp;
             byte[] bitArray = new byte[16];
             bitArray = Utility.ToBitArray((UInt32)(highArray * 0x100 + lowArray), 16);
@@ -493,7 +494,9 @@ namespace LANNOTRA
             {
                 // Polls the status without any pause until a final status arrives or io.useTimeout
                 // milliseconds pass. On timeout the last poll result is returned, or COMMUU_ERR
-                // when that poll succeeded but no final status was seen.
+                // when that poll succeeded but no final status was seen. A final status other than
+                // 3 (answer not available) or 5 (answer got data), such as no answer received or
+                // invalid data in answer, also gives COMMUU_ERR.
                 while (((hiresT.Value - t0) * 1000L / hiresT.Frequency) < io.useTimeout)
                 {
                     result = GetDaliRespAndStatus(io, ref p2, 0x00, ref daliResp, ref respStatus);
@@ -513,7 +516,7 @@ namespace LANNOTRA
                         }
                     }
                 }
-                if ((result == 0) && (respStatus < 3))
+                if ((result == 0) && (respStatus != 3) && (respStatus != 5))
                     result = (Int16)Constants.COMMUU_ERR;
             }
             // Packs both stages into one Int16: send result in the high byte, poll result in the
@@ -551,7 +554,7 @@ namespace LANNOTRA
                         }
                     }
                 }
-                if ((result == 0) && (respStatus < 3))
+                if ((result == 0) && (respStatus != 3) && (respStatus != 5))
                     result = (Int16)Constants.COMMUU_ERR;
             }
             return (Int16)((subR << 8) | result);
