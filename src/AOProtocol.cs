@@ -1471,12 +1471,12 @@ namespace LANNOTRA {
                   ) {
                     cmd = -1;                               /* temp output                */
                     str1 = string.Empty;
-                    // Substring(3) throws when buf is empty, which is the case for slot-located
-                    // modules.
-                    str1 = buf.Substring(3);
+                    // The body of the standalone command is stored, also for a slot module (whose
+                    // buf stays empty), as GetAOTypeSlew reads it back.
+                    str1 = string.Format(tt >= 48 ? "9{0}{1:X2}{2:X1}" : "9{0}{1:X1}{2:X1}", chIndex, tt & 0xFF, slw & 0xFF);
                     str2 = string.Empty;
                     str2 = string.Format("CH{0}_SET_RANGE_SLEW", chIndex);
-                    msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte(buf[0])), str2, str1);
+                    msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte('$')), str2, str1);
                     if(cmd < 0) errCode = 15;
                     else errCode = 0;
                 }

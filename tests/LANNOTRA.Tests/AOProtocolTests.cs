@@ -191,6 +191,14 @@ namespace LANNOTRA.Tests
                 Assert.Equal(7, tt);
                 Assert.Equal(3, slw);
                 Assert.Equal(new[] { "$019173", "$0191303", "$0191" }, r.Sent);
+                r.io.module.moduleType = 5;                     // a slot module: stored, read back from the store
+                r.io.slotLocate = 2;
+                r.io.isOffline = true;
+                tt = slw = 0;
+                Assert.Equal(0, AOProtocol.SetAOTypeSlew(r.io, ref p, 1, 6, 2));
+                Assert.Equal(0, AOProtocol.GetAOTypeSlew(r.io, ref p, 1, ref tt, ref slw));
+                Assert.Equal(6, tt);
+                Assert.Equal(2, slw);
             }
         }
 
