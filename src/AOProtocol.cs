@@ -1351,9 +1351,7 @@ namespace LANNOTRA {
                     p.rec = msg;
                     if(msg[0] == '!') {
                         if(fmt == 2) {
-                            // This length check is 3, while the other parsers require 5. A bare
-                            // "!AA" passes it, and parsing an empty hex string then throws.
-                            if(msg.Length < 3) return 4;
+                            if(msg.Length < 5) return 4;
                             lValue = Convert.ToInt16(msg.Substring(3), 16);
                         } else {
                             if(msg.Length < 7) return 4;
