@@ -142,9 +142,8 @@ namespace LANNOTRA {
                                 switch (fmt) {
                                     case 0: {
                                             if (io.module.ID.IndexOf("7028C") >= 0) {
-                                                // The 7028C branch always prefixes '+', so a
-                                                // negative fValue is sent as "+-1.500".
-                                                val = string.Format("+{0:00.000}", fValue);
+                                                if (fValue >= 0) val = string.Format("+{0:00.000}", fValue);
+                                                else val = string.Format("-{0:00.000}", Math.Abs(fValue));
                                                 buf = string.Format("#{0:X2}{1:X1}{2}", io.netAddress, chIndex, val);
                                             } else  if ((io.module.ID.IndexOf("22") >= 0 || io.module.ID == "87026")) {
                                                 // For these IDs the EU value is sent without a
