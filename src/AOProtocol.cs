@@ -1633,9 +1633,8 @@ namespace LANNOTRA {
 
                     len = 3;
                     addr = (UInt16)(0x1a0 + chIndex);
-                    // A failure reading the slew rate is overwritten by the result of this second
-                    // read.
-                    errCode = ModFun.modReadRegisters(io, ref p, 3, addr, 1, reg);
+                    // The type code is read only when the slew rate was, so a failure is returned.
+                    if(errCode == 0) errCode = ModFun.modReadRegisters(io, ref p, 3, addr, 1, reg);
 
                     if(errCode == 0) {
                         tt = (byte)reg[0];
