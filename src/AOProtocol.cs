@@ -972,9 +972,10 @@ namespace LANNOTRA {
                                 break;
                             case 2:
 
-                                // Hex replies longer than 8 characters are rejected. The 7022
-                                // and 87028C read three hex digits, and other modules read four.
-                                if (msg.Length > 8) return 4;
+                                // Hex replies longer than 8 characters or shorter than 5 are
+                                // rejected. The 7022 and 87028C read three hex digits, and other
+                                // modules read four.
+                                if (msg.Length > 8 || msg.Length < 5) return 4;
                                 if(io.module.ID.IndexOf("7022") >= 0 || io.module.ID == "87028C") lValue = Convert.ToInt16(msg.Substring(3, 3), 16);
                                 else                    lValue = Convert.ToInt16(msg.Substring(3, 4), 16);
                                 break;
