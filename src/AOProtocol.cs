@@ -142,9 +142,8 @@ namespace LANNOTRA {
                                 switch (fmt) {
                                     case 0: {
                                             if (io.module.ID.IndexOf("7028C") >= 0) {
-                                                // The 7028C branch always prefixes '+', so a
-                                                // negative fValue is sent as "+-1.500".
-                                                val = string.Format("+{0:00.000}", fValue);
+                                                if (fValue >= 0) val = string.Format("+{0:00.000}", fValue);
+                                                else val = string.Format("-{0:00.000}", Math.Abs(fValue));
                                                 buf = string.Format("#{0:X2}{1:X1}{2}", io.netAddress, chIndex, val);
                                             } else  if ((io.module.ID.IndexOf("22") >= 0 || io.module.ID == "87026")) {
                                                 // For these IDs the EU value is sent without a
@@ -973,9 +972,10 @@ namespace LANNOTRA {
                                 break;
                             case 2:
 
-                                // Hex replies longer than 8 characters are rejected. The 7022
-                                // and 87028C read three hex digits, and other modules read four.
-                                if (msg.Length > 8) return 4;
+                                // Hex replies longer than 8 characters or shorter than 5 are
+                                // rejected. The 7022 and 87028C read three hex digits, and other
+                                // modules read four.
+                                if (msg.Length > 8 || msg.Length < 5) return 4;
                                 if(io.module.ID.IndexOf("7022") >= 0 || io.module.ID == "87028C") lValue = Convert.ToInt16(msg.Substring(3, 3), 16);
                                 else                    lValue = Convert.ToInt16(msg.Substring(3, 4), 16);
                                 break;
@@ -1351,9 +1351,7 @@ namespace LANNOTRA {
                     p.rec = msg;
                     if(msg[0] == '!') {
                         if(fmt == 2) {
-                            // This length check is 3, while the other parsers require 5. A bare
-                            // "!AA" passes it, and parsing an empty hex string then throws.
-                            if(msg.Length < 3) return 4;
+                            if(msg.Length < 5) return 4;
                             lValue = Convert.ToInt16(msg.Substring(3), 16);
                         } else {
                             if(msg.Length < 7) return 4;
@@ -1471,12 +1469,12 @@ namespace LANNOTRA {
                   ) {
                     cmd = -1;                               /* temp output                */
                     str1 = string.Empty;
-                    // Substring(3) throws when buf is empty, which is the case for slot-located
-                    // modules.
-                    str1 = buf.Substring(3);
+                    // The body of the standalone command is stored, also for a slot module (whose
+                    // buf stays empty), as GetAOTypeSlew reads it back.
+                    str1 = string.Format(tt >= 48 ? "9{0}{1:X2}{2:X1}" : "9{0}{1:X1}{2:X1}", chIndex, tt & 0xFF, slw & 0xFF);
                     str2 = string.Empty;
                     str2 = string.Format("CH{0}_SET_RANGE_SLEW", chIndex);
-                    msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte(buf[0])), str2, str1);
+                    msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte('$')), str2, str1);
                     if(cmd < 0) errCode = 15;
                     else errCode = 0;
                 }
@@ -1636,9 +1634,8 @@ namespace LANNOTRA {
 
                     len = 3;
                     addr = (UInt16)(0x1a0 + chIndex);
-                    // A failure reading the slew rate is overwritten by the result of this second
-                    // read.
-                    errCode = ModFun.modReadRegisters(io, ref p, 3, addr, 1, reg);
+                    // The type code is read only when the slew rate was, so a failure is returned.
+                    if(errCode == 0) errCode = ModFun.modReadRegisters(io, ref p, 3, addr, 1, reg);
 
                     if(errCode == 0) {
                         tt = (byte)reg[0];
