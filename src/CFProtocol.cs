@@ -5137,13 +5137,10 @@ namespace LANNOTRA
                 p.cmd = cmd;
                 if (io.isOffline)
                 {
-                    // Offline returns a fixed all-zero reply only for slotted, non-remote modules.
-                    // In other cases resp stays empty and resp[0] throws below.
-                    if (io.slotLocate >= 0 && !io.module.remote8K)
-                    {
-                        cmdErr = (short)0;
-                        resp = "!010000";
-                    }
+                    // Offline returns a fixed all-zero reply for every module, as the counter
+                    // reads return a zero reading offline.
+                    cmdErr = (short)0;
+                    resp = "!010000";
                 }
                 else
                 {

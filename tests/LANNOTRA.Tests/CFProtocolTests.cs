@@ -232,6 +232,14 @@ namespace LANNOTRA.Tests
                 Assert.Equal(new byte[] { 0, 1 }, bl);
                 Assert.Equal(8, r.Sent.Length);
             }
+            // offline, a standalone module and a remote one read the fixed all-zero reply
+            CIO off = new CIO { isOffline = true };
+            off.module.cfCh = 2;
+            Assert.Equal(0, CFProtocol.ReadDI_XOR_LPF(off, ref p, ref dx, ref dl, bx, bl));
+            Assert.Equal(0u, dx);
+            off.slotLocate = 5; off.module.remote8K = true; dx = 3;
+            Assert.Equal(0, CFProtocol.ReadDI_XOR_LPF(off, ref p, ref dx, ref dl, bx, bl));
+            Assert.Equal(0u, dx);
         }
 
         [Fact]
