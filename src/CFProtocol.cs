@@ -1864,6 +1864,9 @@ namespace LANNOTRA
                             String temp = string.Empty;
                             offLinekeep = -1;
                             tempCmd = OffLineIO.GetCmd(io.slotLocate, "CF_ALARM_MODE", ref offLinekeep);
+                            // With no stored alarm mode the entry form is unknown: nothing is
+                            // refreshed and the live read stands.
+                            if (tempCmd == String.Empty) return (short)0;
                             // A "0" in the stored alarm-mode entry selects software-mode storage,
                             // which keeps one entry per channel with a channel digit. Other values
                             // use hardware-mode entries without one.

@@ -96,6 +96,13 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.SetDOOutput_CF(r.io, ref p, 5));
                 Assert.Equal(new[] { "@01PA00001000", "@01RA", "@01DA0", "@01EA1", "@01DI", "@01CA", "@01DO05" }, r.Sent);
             }
+            // a slot module with no stored alarm mode keeps its live read
+            using (Rig r = new Rig(-1, "@01S5DI => !01205"))
+            {
+                r.io.module.moduleType = 5; r.io.slotLocate = 5; r.io.module.doCh = 4; st = 0;
+                Assert.Equal(0, CFProtocol.GetOutputAlarmState_CF(r.io, ref p, 0, ref st, bits));
+                Assert.Equal(2, st);
+            }
             using (Rig r = new Rig(3, "01 0F 00 88 00 02 01 03 => 01 0F 00 88 00 02", "01 0F 00 88 00 02 01 01 => 01 0F 00 88 00 02",
                 "01 01 00 00 00 02 => 01 01 01 02", "01 01 00 88 00 02 => 01 01 01 03",
                 "01 10 00 82 00 02 04 00 02 00 01 => 01 10 00 82 00 02", "01 03 00 82 00 02 => 01 03 04 00 02 00 01",
