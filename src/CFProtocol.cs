@@ -235,9 +235,9 @@ namespace LANNOTRA
                         if (resp[0] != '>') { cmdErr = (short)12; }
                         else
                         {
-                            // Convert.ToSingle uses the current culture. A module reply with '.'
-                            // as the decimal point fails to parse where ',' is the separator.
-                            CFVal = Convert.ToSingle(resp.Substring(1, 8));
+                            // The module writes '.' as the decimal point, whatever the host's
+                            // culture, so the reply is parsed with the invariant culture.
+                            CFVal = Convert.ToSingle(resp.Substring(1, 8), System.Globalization.CultureInfo.InvariantCulture);
 
                             cmdErr = 0;
                         }

@@ -25,10 +25,16 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0x1ABCD, v);
                 Assert.Equal(0, CFProtocol.FloatFreq_CF(r.io, ref p, 0, ref f));
                 Assert.Equal(1.5f, f);
+                // the same reply on a host whose decimal separator is ','
+                System.Globalization.CultureInfo host = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { f = 0; Assert.Equal(0, CFProtocol.FloatFreq_CF(r.io, ref p, 0, ref f)); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = host; }
+                Assert.Equal(1.5f, f);
                 Assert.Equal(0, CFProtocol.Get_CF_Overflow(r.io, ref p, 1, 1, ref o));
                 Assert.Equal(3, o);
                 Assert.Equal(0, CFProtocol.ClearCounter_CF(r.io, ref p, 2));
-                Assert.Equal(new[] { "#013", "#012", "#010", "$0171", "$0162" }, r.Sent);
+                Assert.Equal(new[] { "#013", "#012", "#010", "#010", "$0171", "$0162" }, r.Sent);
             }
             using (Rig r = new Rig(3, "01 03 00 06 00 02 => 01 03 04 12 34 00 01", "01 03 00 00 00 02 => 01 03 04 00 00 3F 80",
                 "01 01 00 42 00 01 => 01 01 01 01", "01 05 00 41 FF 00 => 01 05 00 41 FF 00"))
