@@ -1609,6 +1609,7 @@ namespace LANNOTRA
                                     p.rec = resp;
                                     if (resp[0] != '!') { cmdErr = (short)12; }
                                 }
+                                short cmdErr0 = cmdErr;
                                 // The 10 ms pause spaces the two commands so the second is not
                                 // sent straight after the first reply.
                                 System.Threading.Thread.Sleep(10);
@@ -1629,8 +1630,6 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    // cmdErr from the first command is overwritten here. Only the
-                                    // second command's result is returned.
                                     cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
@@ -1639,6 +1638,8 @@ namespace LANNOTRA
                                     p.rec = resp2;
                                     if (resp2[0] != '!') { cmdErr = (short)12; }
                                 }
+                                // A failure of the first command is kept: the second's result does not hide it.
+                                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
                             }
                             else
                             {
@@ -1710,6 +1711,7 @@ namespace LANNOTRA
                                     p.rec = resp;
                                     if (resp[0] != '!') { cmdErr = (short)12; }
                                 }
+                                short cmdErr0 = cmdErr;
                                 System.Threading.Thread.Sleep(10);
                                 p.cmd = cmd2;
                                 cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
@@ -1719,6 +1721,7 @@ namespace LANNOTRA
                                     p.rec = resp2;
                                     if (resp2[0] != '!') { cmdErr = (short)12; }
                                 }
+                                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
                             }
                             else
                             {
