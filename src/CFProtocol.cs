@@ -1994,12 +1994,13 @@ namespace LANNOTRA
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
 
+                short cmdErr0 = cmdErr;
                 // A short pause between the two Modbus requests to the same module.
                 System.Threading.Thread.Sleep(10);
 
                 cmdtemp = 0x01;  // 讀取Coil Status
-                // The second read gets the two alarm coils at 0x88. cmdErr from the first read is
-                // overwritten.
+                // The second read gets the two alarm coils at 0x88. A failure of the first read is
+                // kept below.
                 p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02", io.netAddress, cmdtemp);
                 byte[] cmd2 = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp2 = new byte[1024];
@@ -2036,6 +2037,7 @@ namespace LANNOTRA
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp2, keep);
                 }
+                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
             return cmdErr;
         }
@@ -5204,9 +5206,11 @@ namespace LANNOTRA
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
 
+                short cmdErr0 = cmdErr;
                 slaveAddr = 0x01;  // 讀取bit狀態
 
-                // The LPF bits are read as cfCh coils from 0x28.
+                // The LPF bits are read as cfCh coils from 0x28. A failure of the XOR read is kept
+                // below.
                 startAddr = 0x0028;
                 countAddr = (ushort)io.module.cfCh;
                 p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
@@ -5226,6 +5230,7 @@ namespace LANNOTRA
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
+                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
             return cmdErr;
         }

@@ -109,6 +109,9 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.GetOutputAlarmState_CF(r.io, ref p, 0, ref st, bits));
                 Assert.Equal(2, st);
             }
+            // over Modbus a failed DO read is returned though the alarm read succeeds
+            using (Rig r = new Rig(3, "01 01 00 88 00 02 => 01 01 01 03"))
+                Assert.Equal(12, CFProtocol.GetOutputAlarmState_CF(r.io, ref p, 1, ref st, bits));
             using (Rig r = new Rig(3, "01 0F 00 88 00 02 01 03 => 01 0F 00 88 00 02", "01 0F 00 88 00 02 01 01 => 01 0F 00 88 00 02",
                 "01 01 00 00 00 02 => 01 01 01 02", "01 01 00 88 00 02 => 01 01 01 03",
                 "01 10 00 82 00 02 04 00 02 00 01 => 01 10 00 82 00 02", "01 03 00 82 00 02 => 01 03 04 00 02 00 01",
@@ -244,6 +247,12 @@ namespace LANNOTRA.Tests
                 Assert.Equal(new byte[] { 1, 1 }, bx);
                 Assert.Equal(new byte[] { 0, 1 }, bl);
                 Assert.Equal(8, r.Sent.Length);
+            }
+            // over Modbus a failed XOR read is returned though the LPF read succeeds
+            using (Rig r = new Rig(3, "01 01 00 28 00 02 => 01 01 01 02"))
+            {
+                r.io.module.cfCh = 2;
+                Assert.Equal(12, CFProtocol.ReadDI_XOR_LPF(r.io, ref p, ref dx, ref dl, bx, bl));
             }
             // offline, a standalone module and a remote one read the fixed all-zero reply
             CIO off = new CIO { isOffline = true };
