@@ -134,9 +134,13 @@ namespace LANNOTRA
                 String resp = String.Empty;                
                 if (io.module.moduleType == -1)
                 {
-                    // The command is built only for moduleType -1. Any other type leaves cmd empty
-                    // and sends the empty string.
                     cmd = "$" + String.Format("{0:X2}Z", io.netAddress) + String.Format("{0:X1}", chIndex);
+                }
+                else
+                {
+                    // Slotted modules are not supported; the method returns 13 before
+                    // anything is sent.
+                    return 13;
                 }
                 p.cmd = cmd;
                 if (io.isOffline)
@@ -216,6 +220,10 @@ namespace LANNOTRA
                     // Same command text as the integer counter read. The module's reply decides
                     // whether the 8 characters parse as a float.
                     cmd = "#" + String.Format("{0:X2}", io.netAddress) + String.Format("{0:X1}", chIndex);
+                }
+                else
+                {
+                    cmd = "#" + String.Format("{0:X2}S{1:X1}C{2:X1}", io.netAddress, io.slotLocate, chIndex);
                 }
                 p.cmd = cmd;
                 if (io.isOffline)
