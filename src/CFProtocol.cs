@@ -5293,7 +5293,7 @@ namespace LANNOTRA
                         }
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     short cmdtemp = 0x0F;  // 立即命令
@@ -5389,7 +5389,7 @@ namespace LANNOTRA
                         }
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     short cmdtemp = 0x01;  // 暫存器讀取
@@ -5462,7 +5462,7 @@ namespace LANNOTRA
                         }
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     return 13;
@@ -5509,7 +5509,7 @@ namespace LANNOTRA
 
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     return 13;

@@ -501,8 +501,10 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(r.io, ref p, 1, (byte)'L'));
                 Assert.Equal(0, CFProtocol.SetFreqMode_CF(r.io, ref p, 1));
                 s = 0; Assert.Equal(0, CFProtocol.GetFreqMode_CF(r.io, ref p, ref s)); Assert.Equal(1, s);
-                // the LED, encoder-mode and sync commands have no slot form: 13, nothing sent
+                // the LED, encoder-mode, sync and battery methods build no slot command: 13, nothing sent
                 short led = 0; byte[] b4 = new byte[4];
+                Assert.Equal(13, CFProtocol.GetSync_Encode(r.io, ref p, 0, ref i)); Assert.Equal(13, CFProtocol.SetSyncData(r.io, ref p));
+                Assert.Equal(13, CFProtocol.EnableBatteryBackup_CF(r.io, ref p, 1)); Assert.Equal(13, CFProtocol.GetBatteryBackup_CF(r.io, ref p, ref i));
                 Assert.Equal(13, CFProtocol.SetLEDMode_CF(r.io, ref p, 1)); Assert.Equal(13, CFProtocol.SetLEDData_CF(r.io, ref p, "1"));
                 Assert.Equal(13, CFProtocol.GetLEDData_CF(r.io, ref p, ref led)); Assert.Equal(13, CFProtocol.SetEncoderMode_CF(r.io, ref p, 0, 1));
                 Assert.Equal(13, CFProtocol.SetSync(r.io, ref p)); Assert.Equal(13, CFProtocol.GetEncoderMode_CF(r.io, ref p, 0, b4, b4));
