@@ -134,9 +134,13 @@ namespace LANNOTRA
                 String resp = String.Empty;                
                 if (io.module.moduleType == -1)
                 {
-                    // The command is built only for moduleType -1. Any other type leaves cmd empty
-                    // and sends the empty string.
                     cmd = "$" + String.Format("{0:X2}Z", io.netAddress) + String.Format("{0:X1}", chIndex);
+                }
+                else
+                {
+                    // Slotted modules are not supported; the method returns 13 before
+                    // anything is sent.
+                    return 13;
                 }
                 p.cmd = cmd;
                 if (io.isOffline)
@@ -217,6 +221,10 @@ namespace LANNOTRA
                     // whether the 8 characters parse as a float.
                     cmd = "#" + String.Format("{0:X2}", io.netAddress) + String.Format("{0:X1}", chIndex);
                 }
+                else
+                {
+                    cmd = "#" + String.Format("{0:X2}S{1:X1}C{2:X1}", io.netAddress, io.slotLocate, chIndex);
+                }
                 p.cmd = cmd;
                 if (io.isOffline)
                 {
@@ -235,9 +243,9 @@ namespace LANNOTRA
                         if (resp[0] != '>') { cmdErr = (short)12; }
                         else
                         {
-                            // Convert.ToSingle uses the current culture. A module reply with '.'
-                            // as the decimal point fails to parse where ',' is the separator.
-                            CFVal = Convert.ToSingle(resp.Substring(1, 8));
+                            // The module writes '.' as the decimal point, whatever the host's
+                            // culture, so the reply is parsed with the invariant culture.
+                            CFVal = Convert.ToSingle(resp.Substring(1, 8), System.Globalization.CultureInfo.InvariantCulture);
 
                             cmdErr = 0;
                         }
@@ -1609,6 +1617,7 @@ namespace LANNOTRA
                                     p.rec = resp;
                                     if (resp[0] != '!') { cmdErr = (short)12; }
                                 }
+                                short cmdErr0 = cmdErr;
                                 // The 10 ms pause spaces the two commands so the second is not
                                 // sent straight after the first reply.
                                 System.Threading.Thread.Sleep(10);
@@ -1629,8 +1638,6 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    // cmdErr from the first command is overwritten here. Only the
-                                    // second command's result is returned.
                                     cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
@@ -1639,6 +1646,8 @@ namespace LANNOTRA
                                     p.rec = resp2;
                                     if (resp2[0] != '!') { cmdErr = (short)12; }
                                 }
+                                // A failure of the first command is kept: the second's result does not hide it.
+                                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
                             }
                             else
                             {
@@ -1710,6 +1719,7 @@ namespace LANNOTRA
                                     p.rec = resp;
                                     if (resp[0] != '!') { cmdErr = (short)12; }
                                 }
+                                short cmdErr0 = cmdErr;
                                 System.Threading.Thread.Sleep(10);
                                 p.cmd = cmd2;
                                 cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
@@ -1719,6 +1729,7 @@ namespace LANNOTRA
                                     p.rec = resp2;
                                     if (resp2[0] != '!') { cmdErr = (short)12; }
                                 }
+                                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
                             }
                             else
                             {
@@ -1864,6 +1875,9 @@ namespace LANNOTRA
                             String temp = string.Empty;
                             offLinekeep = -1;
                             tempCmd = OffLineIO.GetCmd(io.slotLocate, "CF_ALARM_MODE", ref offLinekeep);
+                            // With no stored alarm mode the entry form is unknown: nothing is
+                            // refreshed and the live read stands.
+                            if (tempCmd == String.Empty) return (short)0;
                             // A "0" in the stored alarm-mode entry selects software-mode storage,
                             // which keeps one entry per channel with a channel digit. Other values
                             // use hardware-mode entries without one.
@@ -1988,12 +2002,13 @@ namespace LANNOTRA
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
 
+                short cmdErr0 = cmdErr;
                 // A short pause between the two Modbus requests to the same module.
                 System.Threading.Thread.Sleep(10);
 
                 cmdtemp = 0x01;  // 讀取Coil Status
-                // The second read gets the two alarm coils at 0x88. cmdErr from the first read is
-                // overwritten.
+                // The second read gets the two alarm coils at 0x88. A failure of the first read is
+                // kept below.
                 p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02", io.netAddress, cmdtemp);
                 byte[] cmd2 = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp2 = new byte[1024];
@@ -2030,6 +2045,7 @@ namespace LANNOTRA
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp2, keep);
                 }
+                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
             return cmdErr;
         }
@@ -5137,13 +5153,10 @@ namespace LANNOTRA
                 p.cmd = cmd;
                 if (io.isOffline)
                 {
-                    // Offline returns a fixed all-zero reply only for slotted, non-remote modules.
-                    // In other cases resp stays empty and resp[0] throws below.
-                    if (io.slotLocate >= 0 && !io.module.remote8K)
-                    {
-                        cmdErr = (short)0;
-                        resp = "!010000";
-                    }
+                    // Offline returns a fixed all-zero reply for every module, as the counter
+                    // reads return a zero reading offline.
+                    cmdErr = (short)0;
+                    resp = "!010000";
                 }
                 else
                 {
@@ -5201,9 +5214,11 @@ namespace LANNOTRA
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
 
+                short cmdErr0 = cmdErr;
                 slaveAddr = 0x01;  // 讀取bit狀態
 
-                // The LPF bits are read as cfCh coils from 0x28.
+                // The LPF bits are read as cfCh coils from 0x28. A failure of the XOR read is kept
+                // below.
                 startAddr = 0x0028;
                 countAddr = (ushort)io.module.cfCh;
                 p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
@@ -5223,6 +5238,7 @@ namespace LANNOTRA
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp, keep);
                 }
+                if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
             return cmdErr;
         }
@@ -5277,7 +5293,7 @@ namespace LANNOTRA
                         }
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     short cmdtemp = 0x0F;  // 立即命令
@@ -5373,7 +5389,7 @@ namespace LANNOTRA
                         }
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     short cmdtemp = 0x01;  // 暫存器讀取
@@ -5446,7 +5462,7 @@ namespace LANNOTRA
                         }
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     return 13;
@@ -5493,7 +5509,7 @@ namespace LANNOTRA
 
                         return cmdErr;
                     }
-                    break;
+                    return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
                     return 13;

@@ -25,10 +25,16 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0x1ABCD, v);
                 Assert.Equal(0, CFProtocol.FloatFreq_CF(r.io, ref p, 0, ref f));
                 Assert.Equal(1.5f, f);
+                // the same reply on a host whose decimal separator is ','
+                System.Globalization.CultureInfo host = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { f = 0; Assert.Equal(0, CFProtocol.FloatFreq_CF(r.io, ref p, 0, ref f)); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = host; }
+                Assert.Equal(1.5f, f);
                 Assert.Equal(0, CFProtocol.Get_CF_Overflow(r.io, ref p, 1, 1, ref o));
                 Assert.Equal(3, o);
                 Assert.Equal(0, CFProtocol.ClearCounter_CF(r.io, ref p, 2));
-                Assert.Equal(new[] { "#013", "#012", "#010", "$0171", "$0162" }, r.Sent);
+                Assert.Equal(new[] { "#013", "#012", "#010", "#010", "$0171", "$0162" }, r.Sent);
             }
             using (Rig r = new Rig(3, "01 03 00 06 00 02 => 01 03 04 12 34 00 01", "01 03 00 00 00 02 => 01 03 04 00 00 3F 80",
                 "01 01 00 42 00 01 => 01 01 01 01", "01 05 00 41 FF 00 => 01 05 00 41 FF 00"))
@@ -96,6 +102,16 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.SetDOOutput_CF(r.io, ref p, 5));
                 Assert.Equal(new[] { "@01PA00001000", "@01RA", "@01DA0", "@01EA1", "@01DI", "@01CA", "@01DO05" }, r.Sent);
             }
+            // a slot module with no stored alarm mode keeps its live read
+            using (Rig r = new Rig(-1, "@01S5DI => !01205"))
+            {
+                r.io.module.moduleType = 5; r.io.slotLocate = 5; r.io.module.doCh = 4; st = 0;
+                Assert.Equal(0, CFProtocol.GetOutputAlarmState_CF(r.io, ref p, 0, ref st, bits));
+                Assert.Equal(2, st);
+            }
+            // over Modbus a failed DO read is returned though the alarm read succeeds
+            using (Rig r = new Rig(3, "01 01 00 88 00 02 => 01 01 01 03"))
+                Assert.Equal(12, CFProtocol.GetOutputAlarmState_CF(r.io, ref p, 1, ref st, bits));
             using (Rig r = new Rig(3, "01 0F 00 88 00 02 01 03 => 01 0F 00 88 00 02", "01 0F 00 88 00 02 01 01 => 01 0F 00 88 00 02",
                 "01 01 00 00 00 02 => 01 01 01 02", "01 01 00 88 00 02 => 01 01 01 03",
                 "01 10 00 82 00 02 04 00 02 00 01 => 01 10 00 82 00 02", "01 03 00 82 00 02 => 01 03 04 00 02 00 01",
@@ -232,6 +248,20 @@ namespace LANNOTRA.Tests
                 Assert.Equal(new byte[] { 0, 1 }, bl);
                 Assert.Equal(8, r.Sent.Length);
             }
+            // over Modbus a failed XOR read is returned though the LPF read succeeds
+            using (Rig r = new Rig(3, "01 01 00 28 00 02 => 01 01 01 02"))
+            {
+                r.io.module.cfCh = 2;
+                Assert.Equal(12, CFProtocol.ReadDI_XOR_LPF(r.io, ref p, ref dx, ref dl, bx, bl));
+            }
+            // offline, a standalone module and a remote one read the fixed all-zero reply
+            CIO off = new CIO { isOffline = true };
+            off.module.cfCh = 2;
+            Assert.Equal(0, CFProtocol.ReadDI_XOR_LPF(off, ref p, ref dx, ref dl, bx, bl));
+            Assert.Equal(0u, dx);
+            off.slotLocate = 5; off.module.remote8K = true; dx = 3;
+            Assert.Equal(0, CFProtocol.ReadDI_XOR_LPF(off, ref p, ref dx, ref dl, bx, bl));
+            Assert.Equal(0u, dx);
         }
 
         [Fact]
@@ -471,8 +501,10 @@ namespace LANNOTRA.Tests
                 Assert.Equal(0, CFProtocol.SetAlarmStatus_CF(r.io, ref p, 1, (byte)'L'));
                 Assert.Equal(0, CFProtocol.SetFreqMode_CF(r.io, ref p, 1));
                 s = 0; Assert.Equal(0, CFProtocol.GetFreqMode_CF(r.io, ref p, ref s)); Assert.Equal(1, s);
-                // the LED, encoder-mode and sync commands have no slot form: 13, nothing sent
+                // the LED, encoder-mode, sync and battery methods build no slot command: 13, nothing sent
                 short led = 0; byte[] b4 = new byte[4];
+                Assert.Equal(13, CFProtocol.GetSync_Encode(r.io, ref p, 0, ref i)); Assert.Equal(13, CFProtocol.SetSyncData(r.io, ref p));
+                Assert.Equal(13, CFProtocol.EnableBatteryBackup_CF(r.io, ref p, 1)); Assert.Equal(13, CFProtocol.GetBatteryBackup_CF(r.io, ref p, ref i));
                 Assert.Equal(13, CFProtocol.SetLEDMode_CF(r.io, ref p, 1)); Assert.Equal(13, CFProtocol.SetLEDData_CF(r.io, ref p, "1"));
                 Assert.Equal(13, CFProtocol.GetLEDData_CF(r.io, ref p, ref led)); Assert.Equal(13, CFProtocol.SetEncoderMode_CF(r.io, ref p, 0, 1));
                 Assert.Equal(13, CFProtocol.SetSync(r.io, ref p)); Assert.Equal(13, CFProtocol.GetEncoderMode_CF(r.io, ref p, 0, b4, b4));
