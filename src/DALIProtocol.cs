@@ -591,8 +591,8 @@ namespace LANNOTRA
         public static Int16 SendDaliCmd(CIO io, ref CmdDebug p, Int16 daliAddr, Int16 daliCmd, Int16 cmdIndex)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
 
             p.cmdType = 0;
 
@@ -611,13 +611,13 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DC{1}{2:X2}{3:X2}", io.netAddress, cmdIndex, daliAddr, daliCmd);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     // Only a reply starting with '!' counts as accepted. Any other first
                     // character, or a failed transfer, gives COMMUU_ERR.
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -651,8 +651,8 @@ namespace LANNOTRA
         public static Int16 GetDaliExecuteStatus(CIO io, ref CmdDebug p, ref Int16 status, Byte[] bitArry)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
             p.cmdType = 0;
 
             switch (io.useProtocol)
@@ -669,7 +669,7 @@ namespace LANNOTRA
 
 
                     resultMain =
-                    IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
@@ -677,7 +677,7 @@ namespace LANNOTRA
                         // The status byte is the two hex characters after the reply prefix.
                         status = System.Convert.ToInt16(rec.Substring(3, 2), 16);
                         Utility.ToBitArray((uint)status, 8).CopyTo(bitArry, 0);
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -713,8 +713,8 @@ namespace LANNOTRA
         public static Int16 GetDaliRespAndStatus(CIO io, ref CmdDebug p, Int16 cmdIndex, ref Int16 resp, ref Int16 status)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
             byte[] bitArry = new byte[8];
             p.cmdType = 0;
             switch (io.useProtocol)
@@ -728,7 +728,7 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DS{1}", io.netAddress, cmdIndex);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
                         // Each slot takes four hex characters in the reply: two for the response
@@ -737,7 +737,7 @@ namespace LANNOTRA
                         resp = System.Convert.ToInt16(rec.Substring(3 + cmdIndex * 4, 2), 16);
                         status = System.Convert.ToInt16(rec.Substring(5 + cmdIndex * 4, 2), 16);
 
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -774,8 +774,8 @@ namespace LANNOTRA
         public static Int16 GetDaliSearchingStatus(CIO io, ref CmdDebug p, ref Int16 status)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
 
             p.cmdType = 0;
 
@@ -791,14 +791,14 @@ namespace LANNOTRA
                     }
                     p.cmd = cmd1;
                     resultMain =
-                    IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
 
                         // The search state is a single hex digit after the reply prefix.
                         status = System.Convert.ToInt16(rec.Substring(3, 1), 16);
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -836,8 +836,8 @@ namespace LANNOTRA
         public static Int16 StartDaliSearching(CIO io, ref CmdDebug p)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
 
             p.cmdType = 0;
 
@@ -854,11 +854,11 @@ namespace LANNOTRA
                     }
                     p.cmd = cmd1;
                     resultMain =
-                    IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -895,8 +895,8 @@ namespace LANNOTRA
         public static Int16 GetAllocateAddrStatus(CIO io, ref CmdDebug p, ref Int16 allocateNum, ref Int16 status)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
             p.cmdType = 0;
 
             switch (io.useProtocol)
@@ -910,7 +910,7 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DN", io.netAddress);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
@@ -919,7 +919,7 @@ namespace LANNOTRA
                         allocateNum = System.Convert.ToInt16(rec.Substring(3, 2), 16);
                         status = System.Convert.ToInt16(rec.Substring(5, 2), 16);
 
-                        p.responseTime = Product1; p.rec = rec;
+                        p.responseTime = respTime; p.rec = rec;
                     }
                     else
                         resultMain = (Int16)Constants.COMMUU_ERR;
@@ -955,8 +955,8 @@ namespace LANNOTRA
         public static Int16 AllocateDaliAddr(CIO io, ref CmdDebug p, Byte daliAddr)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
 
             p.cmdType = 0;
 
@@ -972,11 +972,11 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DN{1:X2}01", io.netAddress, daliAddr);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -1011,8 +1011,8 @@ namespace LANNOTRA
         {
 
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
             UInt32 value1 = 0;
             UInt32 value2 = 0;
             Byte[] value3 = new Byte[32];
@@ -1029,7 +1029,7 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DP", io.netAddress);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
@@ -1046,7 +1046,7 @@ namespace LANNOTRA
                         for (index1 = 0; index1 < 32; index1++)
                             bitArray[index1 + 32] = value3[index1];
 
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -1091,8 +1091,8 @@ namespace LANNOTRA
         public static Int16 GetChangedDaliStatus(CIO io, ref CmdDebug p, ref Int16 status)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
             p.cmdType = 0;
             switch (io.useProtocol)
             {
@@ -1105,14 +1105,14 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DR", io.netAddress);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
                         // The changed-status is one hex digit after the prefix. On the register
                         // path only the low byte of register 0x140 is used.
                         status = System.Convert.ToInt16(rec.Substring(3, 1), 16);
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
@@ -1145,8 +1145,8 @@ namespace LANNOTRA
         public static Int16 ChangedDaliAddr(CIO io, ref CmdDebug p, Int16 oldAA, Int16 newAA)
         {
             Int16 resultMain = 0;
-            Int16 Stage = 0;
-            Int16 Product1 = 0;
+            Int16 rlen = 0;
+            Int16 respTime = 0;
             p.cmdType = 0;
             switch (io.useProtocol)
             {
@@ -1161,11 +1161,11 @@ namespace LANNOTRA
                         cmd1 = string.Format("@{0:X2}DR{1:X2}{2:X2}", io.netAddress, oldAA, newAA);
                     }
                     p.cmd = cmd1;
-                    resultMain = IOAPI.doDCONCmd(io, p, ref Stage, cmd1, ref rec, ref Product1);
+                    resultMain = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref rec, ref respTime);
 
                     if ((resultMain == 0) && (rec[0] == '!'))
                     {
-                        p.responseTime = Product1;
+                        p.responseTime = respTime;
                         p.rec = rec;
                     }
                     else
