@@ -927,10 +927,10 @@ namespace LANNOTRA
                 case (Int16)Input.TCP:
                 case (Int16)Input.MODRTU:
 
-                    UInt16 cmdIndex = 0x141;
+                    UInt16 addrMB = 0x141;
                     UInt16[] regValue = new UInt16[1];
 
-                    resultMain = ModFun.modReadRegisters(io, ref p, 3, cmdIndex, 1, regValue);
+                    resultMain = ModFun.modReadRegisters(io, ref p, 3, addrMB, 1, regValue);
 
                     if (resultMain == 0)
                     {
@@ -1055,10 +1055,10 @@ namespace LANNOTRA
                 case (Int16)Input.TCP:
                 case (Int16)Input.MODRTU:
 
-                    UInt16 cmdIndex = 0x120;
+                    UInt16 addrMB = 0x120;
                     UInt16[] regValue = new UInt16[4];
 
-                    resultMain = ModFun.modReadRegisters(io, ref p, 03, cmdIndex, 4, regValue);
+                    resultMain = ModFun.modReadRegisters(io, ref p, 03, addrMB, 4, regValue);
 
                     if (resultMain == 0)
                     {
@@ -1121,11 +1121,11 @@ namespace LANNOTRA
                 case (Int16)Input.TCP:
                 case (Int16)Input.MODRTU:
 
-                    UInt16 cmdIndex = 0x140;
+                    UInt16 addrMB = 0x140;
 
                     UInt16[] regValue = new UInt16[1];
 
-                    resultMain = ModFun.modReadRegisters(io, ref p, 3, cmdIndex, 1, regValue);
+                    resultMain = ModFun.modReadRegisters(io, ref p, 3, addrMB, 1, regValue);
 
                     if (resultMain == 0)
                     {
@@ -1174,13 +1174,13 @@ namespace LANNOTRA
                 case (Int16)Input.TCP:
                 case (Int16)Input.MODRTU:
 
-                    UInt16 cmdIndex = 0x140;
+                    UInt16 addrMB = 0x140;
                     // Packs the new address in the high byte and the old address in the low byte
                     // of register 0x140, the register that GetChangedDaliStatus reads. Old 0x03
                     // and new 0x07 give 0x0703.
                     Int16 value1 = (Int16)((newAA << 8) + oldAA);
 
-                    resultMain = ModFun.modWriteInt(io, ref p, cmdIndex, value1);
+                    resultMain = ModFun.modWriteInt(io, ref p, addrMB, value1);
 
                     if (resultMain == 0)
                     {
