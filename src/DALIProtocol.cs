@@ -437,20 +437,20 @@ namespace LANNOTRA
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
-            Int16 lowArray = 0;
-            Int16 highArray = 0;
+            Int16 lowGroups = 0;
+            Int16 highGroups = 0;
 
             // The two queries return the low group byte (0xC0) and then the high one (0xC1),
             // joined as high*256+low, so groupsArr needs at least 16 entries. The second query is
             // sent only when the first succeeded.
             result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
-            lowArray = daliResp;
+            lowGroups = daliResp;
             cmd = 0xC1;
             if (result == 0)
                 result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
-            highArray = daliResp;
+            highGroups = daliResp;
             byte[] bitArray = new byte[16];
-            bitArray = Utility.ToBitArray((UInt32)(highArray * 0x100 + lowArray), 16);
+            bitArray = Utility.ToBitArray((UInt32)(highGroups * 0x100 + lowGroups), 16);
             for (int i = 0; i < 16; i++)
                 groupsArr[i] = bitArray[i];
 
