@@ -411,7 +411,6 @@ namespace LANNOTRA
             {
                 //do nothing
             }
-            long t1 = (hiresT.Value - t0) * 1000L / hiresT.Frequency;
         }
         //remove from group
         public static Int16 DALI_RemoveFromGroup(CIO io, ref CmdDebug p, Int16 removeOutAddr, Int16 removeOutGroupIndex)
@@ -577,7 +576,6 @@ namespace LANNOTRA
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
-            Int16 daliCmdIndex = 0x00;
             result = DALI_SendRec(io, ref p, daliAddr, daliCmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // Busy-waits 100 ms so the DTR write finishes on the bus before the next command that
             // reads it is sent.
@@ -630,7 +628,6 @@ namespace LANNOTRA
                     // register value packs the bus address in the high byte and the command in the
                     // low byte, so address 0xFE and command 0x05 give 0xFE05.
                     UInt16 addrMB = (UInt16)(0x20 + cmdIndex);
-                    ushort[] regValue = new ushort[1];
 
                     resultMain = ModFun.modWriteInt(io, ref p, addrMB, (Int16)((daliAddr << 8) + daliCmd));
                     if (resultMain == 0)
@@ -715,7 +712,6 @@ namespace LANNOTRA
             Int16 resultMain = 0;
             Int16 rlen = 0;
             Int16 respTime = 0;
-            byte[] bitArry = new byte[8];
             p.cmdType = 0;
             switch (io.useProtocol)
             {
@@ -868,7 +864,6 @@ namespace LANNOTRA
                 case (Int16)Input.TCP:
                 case (Int16)Input.MODRTU:
 
-                    Int16 coilIndex = 1;
                     UInt16 cmdIndex = 257;//DALI 控制器的搜索
                     UInt16 addrMB = (UInt16)(cmdIndex + 0x01);
 
@@ -986,7 +981,6 @@ namespace LANNOTRA
                 case (Int16)Input.MODRTU:
 
                     UInt16 addrMB = 0x141;
-                    UInt16[] regValue = new UInt16[1];
 
                     // Writes 0x100 plus the address to register 0x141, so the high byte is 1 and
                     // the low byte is the address. Address 0x05 is written as 0x0105.
