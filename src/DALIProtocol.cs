@@ -810,11 +810,11 @@ namespace LANNOTRA
 
                     // The coil read returns a byte, so status is the raw coil byte rather than a
                     // single bit.
-                    resultMain = ModFun.modReadCoils(io, ref p, (Int16)0x01, addrMB, 1, 1, regValue);
+                    resultMain = ModFun.modReadCoils(io, ref p, 0x01, addrMB, 1, 1, regValue);
 
                     if (resultMain == 0)
                     {
-                        status = (Int16)regValue[0];
+                        status = regValue[0];
                         resultMain = 0;
                     }
                     break;
