@@ -12,7 +12,6 @@ namespace LANNOTRA
         public static Int16 DALI_PowerControl(CIO io, ref CmdDebug p, Int16 address, Int16 controlType)
         {
             Int16 cmd = controlType;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -23,7 +22,7 @@ namespace LANNOTRA
             // sent directly as the command byte.
             if ((cmd > 8) || (cmd < 0)) //非法值（针对校准时，范围（1~8））
                 cmd = 0;
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //send go to scene command
@@ -32,7 +31,6 @@ namespace LANNOTRA
             // Scene commands are 0x10 plus the index. Out-of-range indexes fall back to 0x10,
             // which is scene 0.
             Int16 cmd = (Int16)(0x10 + seceneIndex);
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -41,7 +39,7 @@ namespace LANNOTRA
 
             if ((seceneIndex > 15) || (seceneIndex < 0)) //illegal
                 cmd = 0x10;
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //send reset command
@@ -50,7 +48,6 @@ namespace LANNOTRA
             // Command 32 is sent for any scene parameter in 0-16, which is otherwise unused. Any
             // other value is rejected with 13 and nothing is sent.
             Int16 cmd = 32;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -59,7 +56,7 @@ namespace LANNOTRA
 
             if ((seceneIndex > 16) || (seceneIndex < 0)) //illegal
                 return 13;//参数错误
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // Waits 100 ms after the reset command before returning.
             Delay100();//100 ms Delay To Make sure success
             return result;
@@ -68,7 +65,6 @@ namespace LANNOTRA
         public static Int16 DALI_SetLampLevel(CIO io, ref CmdDebug p, Int16 address, Int16 level)
         {
             Int16 cmd = 33;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -76,21 +72,20 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, level);
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //get lamp level
         public static Int16 DALI_GetLampLevel(CIO io, ref CmdDebug p, Int16 address, ref Int16 level)
         {
             Int16 cmd = 0xA0;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // level is changed only on success and otherwise keeps the caller's value. The other
             // getters follow the same rule.
             if (result == 0)
@@ -101,14 +96,13 @@ namespace LANNOTRA
         public static Int16 DALI_GetMaxLevel(CIO io, ref CmdDebug p, Int16 address, ref Int16 level)
         {
             Int16 cmd = 0xA1;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
                 level = daliResp;
             return result;
@@ -117,14 +111,13 @@ namespace LANNOTRA
         public static Int16 DALI_GetMinLevel(CIO io, ref CmdDebug p, Int16 address, ref Int16 level)
         {
             Int16 cmd = 0xA2;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
                 level = daliResp;
             return result;
@@ -133,14 +126,13 @@ namespace LANNOTRA
         public static Int16 DALI_GetPowerONLevel(CIO io, ref CmdDebug p, Int16 address, ref Int16 level)
         {
             Int16 cmd = 0xA3;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
                 level = daliResp;
             return result;
@@ -149,14 +141,13 @@ namespace LANNOTRA
         public static Int16 DALI_GetSystemFailureLevel(CIO io, ref CmdDebug p, Int16 address, ref Int16 level)
         {
             Int16 cmd = 0xA4;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
                 level = daliResp;
             return result;
@@ -165,7 +156,6 @@ namespace LANNOTRA
         public static Int16 DALI_SetMaxLevel(CIO io, ref CmdDebug p, Int16 address, Int16 maxLevel)
         {
             Int16 cmd = 0x2A;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -173,14 +163,13 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, maxLevel);
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //set min level
         public static Int16 DALI_SetMinLevel(CIO io, ref CmdDebug p, Int16 address, Int16 minLevel)
         {
             Int16 cmd = 0x2B;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -188,14 +177,13 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, minLevel);
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //set system failure
         public static Int16 DALI_SetSystemFailureLevel(CIO io, ref CmdDebug p, Int16 address, Int16 level)
         {
             Int16 cmd = 0x2C;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -203,14 +191,13 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, level);
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //set power on level
         public static Int16 DALI_SetPowerONLevel(CIO io, ref CmdDebug p, Int16 address, Int16 level)
         {
             Int16 cmd = 0x2D;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -218,14 +205,13 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, level);
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //set fade time
         public static Int16 DALI_SetFadeTime(CIO io, ref CmdDebug p, Int16 address, Int16 time)
         {
             Int16 cmd = 0x2E;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -234,14 +220,13 @@ namespace LANNOTRA
 
             // Only the low four bits are kept, so 0x1F is sent as 0x0F.
             DALI_ToDTR(io, ref p, (Int16)(time & 0x0F));
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //set fade rate
         public static Int16 DALI_SetFadeRate(CIO io, ref CmdDebug p, Int16 address, Int16 rate)
         {
             Int16 cmd = 0x2F;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -249,21 +234,20 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, (Int16)(rate & 0x0F));
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //get fade rate time
         public static Int16 DALI_GetFadeParameter(CIO io, ref CmdDebug p, Int16 address, ref Int16 time, ref Int16 rate)
         {
             Int16 cmd = 0xA5;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
             {
                 // One reply byte holds both values: fade time in the high nibble and fade rate in
@@ -279,7 +263,6 @@ namespace LANNOTRA
             // The store-scene command is 0x40 plus the index. The index is not range-checked, so
             // large values spill into other command codes.
             Int16 cmd = (Int16)(0x40 + seceneIndex);
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -287,7 +270,7 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             DALI_ToDTR(io, ref p, level);
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //get scener level
@@ -295,14 +278,13 @@ namespace LANNOTRA
         {
             // The query command is 0xB0 plus the scene index, with no range check.
             Int16 cmd = (Int16)(0xB0 + sceneIndex);
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
             {
                 level = daliResp;
@@ -314,14 +296,13 @@ namespace LANNOTRA
         {
             // The clear-scene command is 0x50 plus the index, with no range check.
             Int16 cmd = (Int16)(0x50 + seceneIndex);
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //get control gera status
@@ -330,7 +311,6 @@ namespace LANNOTRA
             ref bool isResetState, ref bool isMissingShortAddress, ref bool isPowerFailure)
         {
             Int16 cmd = 0x90;
-            Int16 daliAddr = address;
             Int16 result = -1;
 
             Boolean[] DALIStatusArray = { false, true };
@@ -339,7 +319,7 @@ namespace LANNOTRA
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
             byte[] bitArray = new byte[8];
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
 
 
             if (result == 0)
@@ -369,14 +349,13 @@ namespace LANNOTRA
         public static Int16 DALI_GetDTRValue(CIO io, ref CmdDebug p, Int16 address, ref Int16 dtr)
         {
             Int16 cmd = 0x98;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             if (result == 0)
                 dtr = daliResp;
             return result;
@@ -387,14 +366,13 @@ namespace LANNOTRA
             // The group commands are 0x60 plus the group index for add and 0x70 plus the index for
             // remove. Neither checks the index.
             Int16 cmd = (Int16)(0x60 + addedGroupIndex);
-            Int16 daliAddr = addInAddr;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, addInAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
 
             return result;
         }
@@ -416,21 +394,19 @@ namespace LANNOTRA
         public static Int16 DALI_RemoveFromGroup(CIO io, ref CmdDebug p, Int16 removeOutAddr, Int16 removeOutGroupIndex)
         {
             Int16 cmd = (Int16)(0x70 + removeOutGroupIndex);
-            Int16 daliAddr = removeOutAddr;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, removeOutAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
         //Show Address
         public static Int16 DALI_ShowAddressInGroups(CIO io, ref CmdDebug p, Int16 querryAddress, byte[] groupsArr)
         {
             Int16 cmd = 0xC0;
-            Int16 daliAddr = querryAddress;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
@@ -442,11 +418,11 @@ namespace LANNOTRA
             // The two queries return the low group byte (0xC0) and then the high one (0xC1),
             // joined as high*256+low, so groupsArr needs at least 16 entries. The second query is
             // sent only when the first succeeded.
-            result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, querryAddress, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             lowGroups = daliResp;
             cmd = 0xC1;
             if (result == 0)
-                result = DALI_SendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+                result = DALI_SendRec(io, ref p, querryAddress, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             highGroups = daliResp;
             byte[] bitArray = new byte[16];
             bitArray = Utility.ToBitArray((UInt32)(highGroups * 0x100 + lowGroups), 16);
@@ -458,15 +434,13 @@ namespace LANNOTRA
         //direct lamp output
         public static Int16 DALI_DirectLampOutput(CIO io, ref CmdDebug p, Int16 address, Int16 powerLevel)
         {
-            Int16 cmd = powerLevel;
-            Int16 daliAddr = address;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
 
-            result = DALI_LampSendRec(io, ref p, daliAddr, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_LampSendRec(io, ref p, address, powerLevel, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             return result;
         }
 
@@ -569,14 +543,13 @@ namespace LANNOTRA
         /// </summary>
         public static Int16 DALI_ToDTR(CIO io, ref CmdDebug p, Int16 dtrVal)
         {
-            Int16 daliCmd = dtrVal;
             Int16 daliAddr = 0xA3;
             Int16 result = -1;
             Int16 daliResp = 0;
             long wT = 0;
             Int16 respStatus = -1;
             string respStatusDesc = string.Empty;
-            result = DALI_SendRec(io, ref p, daliAddr, daliCmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
+            result = DALI_SendRec(io, ref p, daliAddr, dtrVal, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // Busy-waits 100 ms so the DTR write finishes on the bus before the next command that
             // reads it is sent.
             Delay100();
