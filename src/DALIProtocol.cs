@@ -55,7 +55,7 @@ namespace LANNOTRA
             string respStatusDesc = string.Empty;
 
             if ((seceneIndex > 16) || (seceneIndex < 0)) //illegal
-                return 13;//参数错误
+                return (Int16)ErrorCode.NotSupprot;//参数错误
             result = DALI_SendRec(io, ref p, address, cmd, ref daliResp, ref respStatus, ref wT, ref respStatusDesc);
             // Waits 100 ms after the reset command before returning.
             Delay100();//100 ms Delay To Make sure success
@@ -610,7 +610,7 @@ namespace LANNOTRA
                     break;
                 default:
                     // 13 is returned for any protocol the switch does not handle.
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
             return resultMain;
@@ -671,7 +671,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
 
@@ -728,7 +728,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
 
@@ -792,7 +792,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
 
@@ -850,7 +850,7 @@ namespace LANNOTRA
                     break;
 
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
 
@@ -910,7 +910,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
 
@@ -965,7 +965,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
             return resultMain;
@@ -1045,7 +1045,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
             return resultMain;
@@ -1101,7 +1101,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
             return resultMain;
@@ -1155,7 +1155,7 @@ namespace LANNOTRA
                     }
                     break;
                 default:
-                    resultMain = 13;//参数错误
+                    resultMain = (Int16)ErrorCode.NotSupprot;//参数错误
                     break;
             }
             return resultMain;
