@@ -989,11 +989,6 @@ namespace LANNOTRA {
                             string outBuf = string.Empty;
                             string str2 = string.Empty;
                             if(io.module.aoCh == 1) {           /* I-7021 I-7024 */
-                                cmd = -1;                   /* temp output                */
-                                str1 = string.Empty;
-                                valueBuf = msg.Substring(3);
-                                outBuf = string.Empty;
-                                str2 = string.Empty;
                                 str1 = string.Format("CH0_AO_FOR_POWER");
                                 outBuf = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);            /* old cmd          0x230020C21F     */
                                 // The reply value is rebuilt in the stored hex-coded form: "23"
@@ -1005,15 +1000,10 @@ namespace LANNOTRA {
 
                             /* For Common AO */
 
-                                cmd = -1;                           /* temp output                */
-                                string str1_27 = string.Empty;
-                                valueBuf = msg.Substring(3);
-                                outBuf = string.Empty;
-                                str2 = string.Empty;
-                                str1_27 = string.Format("CH{0}_COMPARE_AO_POWER_VALUE", chIndex);            /* old cmd          0x230020C21F     */
-                                outBuf = OffLineIO.GetCmd(io.slotLocate, str1_27, ref cmd);
+                                str1 = string.Format("CH{0}_COMPARE_AO_POWER_VALUE", chIndex);            /* old cmd          0x230020C21F     */
+                                outBuf = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
                                 outBuf = "23" + valueBuf + "3EF";
-                                str2 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref cmd, str1_27, outBuf);
+                                str2 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref cmd, str1, outBuf);
 
                                 cmd = -1;                           /* temp output                */
                                 if(io.module.ID != "7022" && io.module.ID != "87022" && io.module.ID != "87026" && io.module.ID != "7024" && io.module.ID != "7024R" && io.module.ID != "87024" && io.module.ID != "87024R" && io.module.ID != "FR2024") {
