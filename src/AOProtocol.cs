@@ -23,7 +23,7 @@ namespace LANNOTRA {
             // Sets one output channel and returns 0 or an error code. In the text path, fmt
             // selects how the value is written: 0 writes fValue as EU, 1 writes it as %FSR, and 2
             // writes lValue as hex. Some module branches ignore fmt and always write fValue as EU.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string val = string.Empty;
@@ -271,7 +271,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if(!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if(!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -314,19 +314,19 @@ namespace LANNOTRA {
 
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                // ucRec is a 1024-byte buffer that the Modbus call fills. retType is passed into
+                // ucRec is a 1024-byte buffer that the Modbus call fills. rlen is passed into
                 // ModbusByteToStr when the reply is turned into text.
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     // Unlike the text path, no reply byte is checked here, so the watchdog notice
                     // is raised whenever the flag is set.
                     if (io.wdtTimeout) EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -345,7 +345,7 @@ namespace LANNOTRA {
         public static Int16 Read_AO(CIO io, ref CmdDebug p, short chIndex, short fmt, ref float fValue, ref int lValue) {
             // Reads the current output of one channel. For the text path, the returned value comes
             // after the first three reply characters.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -417,7 +417,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 if (!io.isOffline) {
                     // When online, the module reply replaces the offline-built message.
-                    errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                    errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 }
                 if(errCode == 0) {
                     p.responseTime = resTime;
@@ -446,7 +446,7 @@ namespace LANNOTRA {
                 if (io.module.aiCh > 0) p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 01", io.netAddress, len); else p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 64 + chIndex);
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) {
                         // Bytes 3 and 4 of the reply hold the register, high byte first. For
@@ -457,11 +457,11 @@ namespace LANNOTRA {
                         fValue = (ucRec[3] * 256) + (ucRec[4]);
                     }
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -480,7 +480,7 @@ namespace LANNOTRA {
         public static Int16 Read_LastAO(CIO io, ref CmdDebug p, short chIndex, short fmt, ref float fValue, ref int lValue) {
             // Reads the last output value sent to a channel. The text command sent here uses "6"
             // where Read_AO uses "8".
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -523,7 +523,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -544,7 +544,7 @@ namespace LANNOTRA {
                 p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, chIndex);
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) {
                         lValue = (ucRec[3] * 256) + (ucRec[4]);
@@ -552,11 +552,11 @@ namespace LANNOTRA {
                         fValue = (ucRec[3] * 256) + (ucRec[4]);
                     }
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -573,7 +573,7 @@ namespace LANNOTRA {
         public static Int16 GetChWiringStatus(CIO io, ref CmdDebug p, ref uint ChStatus, byte[] ChBitArr) {
             // Reads the wiring status over the text protocol and expands it into one byte per
             // channel in ChBitArr. Modbus is not supported and returns error 13.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -587,7 +587,7 @@ namespace LANNOTRA {
                             buf = string.Format("${0:X2}S{1:X1}B", io.netAddress, io.slotLocate);
                         }
                         p.cmd = buf;
-                        errCode = IOAPI.doDCONCmd(io, p, ref retType, buf, ref msg, ref resTime);
+                        errCode = IOAPI.doDCONCmd(io, p, ref rlen, buf, ref msg, ref resTime);
                         if(errCode == 0) {
                             p.responseTime = resTime;
                             p.rec = msg;
@@ -623,7 +623,7 @@ namespace LANNOTRA {
         public static Int16 Read_AOLineStatus(CIO io, ref CmdDebug p, ref Int16 status, byte[] bitArr) {
             // Reads the wiring status for a non-slot module. Modbus is not supported and returns
             // error 13.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -635,7 +635,7 @@ namespace LANNOTRA {
                     buf = string.Format("${0:X2}B", io.netAddress);
                 }
                 p.cmd = buf;
-                errCode = IOAPI.doDCONCmd(io, p, ref retType, buf, ref msg, ref resTime);
+                errCode = IOAPI.doDCONCmd(io, p, ref rlen, buf, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -668,7 +668,7 @@ namespace LANNOTRA {
             // as the power-on value; hValue and fValue are used only to build the offline copy.
             // Modbus writes the last output, read back from the module, into the power-on
             // register.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -832,7 +832,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -873,14 +873,14 @@ namespace LANNOTRA {
                 ucRec = new byte[1024];
                 // cmdType 0 is set just before the write is sent.
                 p.cmdType = 0;
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -899,7 +899,7 @@ namespace LANNOTRA {
         public static Int16 GetPowerOn_AO(CIO io, ref CmdDebug p, Int16 fmt, Int16 chIndex, ref Single fValue, ref Int32 lValue) {
             // Reads a channel's power-on value. A successful text read is also copied back into
             // the offline store.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -956,7 +956,7 @@ namespace LANNOTRA {
                 // Send Cmd
                 //------------------------------------------------------
                 if (!io.isOffline) {
-                    errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                    errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 }
                 if(errCode == 0) {
                     p.responseTime = resTime;
@@ -1036,15 +1036,15 @@ namespace LANNOTRA {
                 p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 192 + chIndex);
                 byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 byte[] ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) lValue = (ucRec[3] * 256) + (ucRec[4]); else fValue = (ucRec[3] * 256) + (ucRec[4]);
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -1064,7 +1064,7 @@ namespace LANNOTRA {
             // Sets a channel's safe value. The text command sent has no value, so hValue and
             // fValue reach only the offline copy. Modbus writes the last output into the
             // safe-value register.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -1201,7 +1201,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -1234,14 +1234,14 @@ namespace LANNOTRA {
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
                 p.cmdType = 0;
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -1260,7 +1260,7 @@ namespace LANNOTRA {
         public static Int16 GetSafeValue_AO(CIO io, ref CmdDebug p, Int16 fmt, Int16 chIndex, ref Single fValue, ref Int32 lValue) {
             // Reads a channel's safe value. A successful text read is written back into the
             // offline store.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -1335,7 +1335,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -1398,15 +1398,15 @@ namespace LANNOTRA {
                 p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 96 + chIndex);
                 byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 byte[] ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) lValue = (ucRec[3] * 256) + (ucRec[4]); else fValue = (ucRec[3] * 256) + (ucRec[4]);
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -1424,7 +1424,7 @@ namespace LANNOTRA {
         public static Int16 SetAOTypeSlew(CIO io, ref CmdDebug p, Int16 chIndex, Byte tt, Byte slw) {
             // Sets a channel's type code and slew rate in one command. Over Modbus, the type code
             // is set first by a separate call and its result is ignored.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -1471,7 +1471,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -1505,14 +1505,14 @@ namespace LANNOTRA {
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -1530,7 +1530,7 @@ namespace LANNOTRA {
         public static Int16 GetAOTypeSlew(CIO io, ref CmdDebug p, Int16 chIndex, ref Byte tt, ref Byte slw) {
             // Reads a channel's type code and slew rate. The text path parses them out of the
             // reply after the address; Modbus reads the registers or function 0x46.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -1579,7 +1579,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -1641,17 +1641,17 @@ namespace LANNOTRA {
                     if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 33 {2:X2}", io.netAddress, cmdLen, chIndex); else p.cmd = string.Format("{0:X2} {1:X2} 33", io.netAddress, cmdLen);
                     byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                     byte[] ucRec = new byte[1024];
-                    errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                    errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                     if(errCode == 0) {
                         // The slew rate is taken from reply byte 3. The type code comes from
                         // GetChTypeCode above, whose result is ignored.
                         slw = ucRec[3];
                         p.responseTime = resTime;
-                        p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                        p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                         errCode = 0;
                     } else {
                         p.responseTime = resTime;
-                        p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                        p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                         // Any failure of the 0x46 request is reported as error 13, and the code
                         // from doModbusCmd is dropped.
                         errCode = 13;
