@@ -31,7 +31,7 @@ namespace LANNOTRA {
             int cmd;
             string str1, str2;
             byte[] ucBuf, ucRec;
-            short len;
+            short func;
             // A useProtocol of 0 or -1 selects the text protocol. Any higher value falls through
             // to the Modbus branch below.
             if(io.useProtocol < 1) {
@@ -292,23 +292,23 @@ namespace LANNOTRA {
                     return errCode;
                 }
             } else {
-                // The length byte in this frame string is 6, which is written into the command as
-                // its second byte.
-                len = 6;
+                // The Modbus function code is 6, which is written into the command as its
+                // second byte.
+                func = 6;
                 if(io.module.ID.IndexOf("7016") >= 0) {               							/* I-7016M       */
                     // The 7016 excitation value is sent in thousandths: 2.5 V becomes 2500, which
                     // is 0x09 and 0xC4. The first byte is computed from the float before
                     // truncating, so it is truncated separately.
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 20 {2:X2} {3:X2}", io.netAddress, len, (short)(fValue * 1000 / 256), (short)(fValue * 1000) % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 20 {2:X2} {3:X2}", io.netAddress, func, (short)(fValue * 1000 / 256), (short)(fValue * 1000) % 256);
                 } else {
                     if (fmt != 2) {
                         // In EU and %FSR mode the float is truncated to an unsigned 16-bit register value
                         // and split high/low. For example, 1000.7 gives 1000, which is 0x03 0xE8.
                         // The fractional part is lost.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);
                     } else {
                         // The 16-bit value is sent as its high and low byte.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
 
@@ -352,7 +352,7 @@ namespace LANNOTRA {
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             String str, unit;
-            short len;
+            short func;
             byte[] ucBuf, ucRec;
 
             if(io.useProtocol < 1) {
@@ -440,10 +440,10 @@ namespace LANNOTRA {
                     } else errCode = 12;
                 }
             } else {
-                len = 3;
+                func = 3;
                 // Modules that have inputs read register 0x20, where the 7016 excitation is
                 // written. Others read register 64 + chIndex.
-                if (io.module.aiCh > 0) p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 01", io.netAddress, len); else p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 64 + chIndex);
+                if (io.module.aiCh > 0) p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 01", io.netAddress, func); else p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, 64 + chIndex);
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
                 errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
@@ -487,7 +487,7 @@ namespace LANNOTRA {
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             String str, unit;
-            short len;
+            short func;
             byte[] ucBuf, ucRec;
 
             if(io.useProtocol < 1) {
@@ -539,9 +539,9 @@ namespace LANNOTRA {
                     } else errCode = 12;
                 }
             } else {
-                len = 3;
+                func = 3;
                 // The register address here is the channel index itself, with no offset.
-                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, chIndex);
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
                 errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
@@ -674,7 +674,7 @@ namespace LANNOTRA {
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             string str1, str2;
-            Int16 len;
+            Int16 func;
             Int16 retLast;
             byte[] ucBuf, ucRec;
 
@@ -847,7 +847,7 @@ namespace LANNOTRA {
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                len = 6;
+                func = 6;
                 int lValue = 0;
                 float fValue2 = 0;
                 retLast = 0;
@@ -857,16 +857,16 @@ namespace LANNOTRA {
                     retLast = AOProtocol.Read_AO(io, ref p, -1, 0, ref fValue2, ref lValue);
                     // Register 0xC0 holds the 7016 power-on excitation, in thousandths like the
                     // output register.
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, len, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, func, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
                 } else {
                     retLast = AOProtocol.Read_LastAO(io, ref p, chIndex, fmt, ref fValue2, ref lValue);
 
                     if(fmt != 2) {
                         // Power-on registers start at 192 (0xC0) plus the channel. For example,
                         // channel 2 uses 0xC2.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 192 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
                     } else {
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 192 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
@@ -1029,11 +1029,11 @@ namespace LANNOTRA {
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                const short len = 3;
+                const short func = 3;
                 // Single-channel modules have only register 192 for this value, so chIndex is
                 // forced to 0.
                 if(io.module.ID == "7021A" || io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") chIndex = 0;
-                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 192 + chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, 192 + chIndex);
                 byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 byte[] ucRec = new byte[1024];
                 errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
@@ -1070,7 +1070,7 @@ namespace LANNOTRA {
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             string str1, str2;
-            Int16 len;
+            Int16 func;
             Int16 retLast;
             byte[] ucBuf, ucRec;
 
@@ -1215,20 +1215,20 @@ namespace LANNOTRA {
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                len = 6;
+                func = 6;
                 int lValue = 0;
                 float fValue2 = 0;
                 retLast = 0;
                 if(io.module.ID.IndexOf("7016") >= 0) {               							/* I-7016M       */
                     retLast = AOProtocol.Read_AO(io, ref p, -1, 0, ref fValue2, ref lValue);
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 60 {2:X2} {3:X2}", io.netAddress, len, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 60 {2:X2} {3:X2}", io.netAddress, func, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
                 } else {
                     retLast = AOProtocol.Read_LastAO(io, ref p, chIndex, fmt, ref fValue2, ref lValue);
                     if(fmt != 2) {
                         // Safe-value registers start at 96 (0x60) plus the channel.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 96 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
                     } else {
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 96 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
@@ -1392,10 +1392,10 @@ namespace LANNOTRA {
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                const short len = 3;
+                const short func = 3;
                 // Single-channel modules have only register 96, so the channel is forced to 0.
                 if(io.module.ID == "7021A" || io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") chIndex = 0;
-                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 96 + chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, 96 + chIndex);
                 byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 byte[] ucRec = new byte[1024];
                 errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
@@ -1430,7 +1430,7 @@ namespace LANNOTRA {
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             string str1, str2;
-            Int16 len;
+            Int16 func;
             byte[] ucBuf, ucRec;
 
             if(io.useProtocol < 1) {
@@ -1484,24 +1484,24 @@ namespace LANNOTRA {
                     return errCode;
                 }
             } else {
-                len = 70;
+                func = 70;
                 Int16 retLast = 0;
                 retLast = Protocol.SetChTypeCode(io, ref p, chIndex, tt);
                 
                 if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") {
-                    len = 6;
+                    func = 6;
                     if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") chIndex = 0;
                     // LC221 and tDA1P1R1 take the slew rate in register 0x20 plus the channel,
                     // with the channel forced to 0.
-                    p.cmd = string.Format("{0:X2} {1:X2} 01 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 32 + chIndex, (ushort)(slw / 256), slw % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 01 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 32 + chIndex, (ushort)(slw / 256), slw % 256);
                 } else if (io.module.ID == "Z2026") {
-                    len = 70;
+                    func = 70;
                     // Two-channel modules include the channel byte in the frame, and others send
                     // only the slew byte.
-                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, len, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, len, slw & 0xFF);
+                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, func, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, func, slw & 0xFF);
                 } else {
-                    len = 70;
-                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, len, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, len, slw & 0xFF);
+                    func = 70;
+                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, func, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, func, slw & 0xFF);
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
@@ -1609,8 +1609,7 @@ namespace LANNOTRA {
                 }
             } else {
                 if(io.module.ID == "LC221" || io.module.ID == "tDA1P1R1" || io.module.ID.IndexOf("026") >= 0 || io.module.ID == "ZT-2024") {
-                    UInt16 addr = 0, len = 0;
-                    len = 3;
+                    UInt16 addr = 0;
                     // Slew rates are read from 0x120 plus the channel, and type codes from 0x1A0
                     // plus the channel.
                     addr = (UInt16)(0x120 + chIndex);
@@ -1622,7 +1621,6 @@ namespace LANNOTRA {
                         errCode = 0;
                     }
 
-                    len = 3;
                     addr = (UInt16)(0x1a0 + chIndex);
                     // The type code is read only when the slew rate was, so a failure is returned.
                     if(errCode == 0) errCode = ModFun.modReadRegisters(io, ref p, 3, addr, 1, reg);
@@ -1637,8 +1635,8 @@ namespace LANNOTRA {
                     
                     // A negative chIndex, meaning all channels, is sent as channel 0.
                     if (chIndex < 0) chIndex = 0;
-                    short cmdLen = 70;
-                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 33 {2:X2}", io.netAddress, cmdLen, chIndex); else p.cmd = string.Format("{0:X2} {1:X2} 33", io.netAddress, cmdLen);
+                    short func = 70;
+                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 33 {2:X2}", io.netAddress, func, chIndex); else p.cmd = string.Format("{0:X2} {1:X2} 33", io.netAddress, func);
                     byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                     byte[] ucRec = new byte[1024];
                     errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
