@@ -351,7 +351,7 @@ namespace LANNOTRA {
             p.cmdType = -1;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
-            String str, unit;
+            String str, body;
             short func;
             byte[] ucBuf, ucRec;
 
@@ -403,12 +403,12 @@ namespace LANNOTRA {
                         // before the last character of the stored string, and is then followed by
                         // the address.
                         str = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
-                        unit = string.Empty;
+                        body = string.Empty;
                         if(io.module.ID.IndexOf("7016") >= 0) 							    		/* I-7016M Excitation */
-                            unit = msg.Substring(3, 7);
+                            body = msg.Substring(3, 7);
                         else
-                            unit = msg.Substring(5, msg.Length - 8);
-                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, unit);
+                            body = msg.Substring(5, msg.Length - 8);
+                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, body);
                         errCode = 0;
                     }
                 }
@@ -486,7 +486,7 @@ namespace LANNOTRA {
             p.cmdType = -1;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
-            String str, unit;
+            String str, body;
             short func;
             byte[] ucBuf, ucRec;
 
@@ -515,8 +515,8 @@ namespace LANNOTRA {
                     if(msg == string.Empty || cmd < 0) errCode = 15;
                     else {
                         str = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
-                        unit = msg.Substring(5, msg.Length - 8);
-                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, unit);
+                        body = msg.Substring(5, msg.Length - 8);
+                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, body);
                         errCode = 0;
                     }
                 }
