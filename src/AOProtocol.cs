@@ -282,7 +282,7 @@ namespace LANNOTRA {
                         // its safe value and ignoring the write. The event tells the user to clear
                         // the watchdog status first.
                         if((msg[0] == '!') && io.wdtTimeout == true) {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                         return 0;
                     } else {
@@ -322,7 +322,7 @@ namespace LANNOTRA {
                     p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     // Unlike the text path, no reply byte is checked here, so the watchdog notice
                     // is raised whenever the flag is set.
-                    if (io.wdtTimeout) EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                    if (io.wdtTimeout) EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
