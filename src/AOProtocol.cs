@@ -260,7 +260,7 @@ namespace LANNOTRA {
                         msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte(buf[0])), str2, str1);
                         // On success, msg holds whatever SetCmd returned. While offline that is
                         // the reply checked below.
-                        if(cmd < 0) errCode = 15; else errCode = 0;
+                        if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError; else errCode = 0;
                     } else {
                         // Modules other than 7016 get a synthetic '>' acknowledgement, so the
                         // offline case reports success without storing anything.
@@ -286,7 +286,7 @@ namespace LANNOTRA {
                         }
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
@@ -397,7 +397,7 @@ namespace LANNOTRA {
                     }
                     // An empty entry, or a negative cmd from GetCmd, means nothing is stored for
                     // this key, and error 15 is returned.
-                    if(msg == string.Empty || cmd < 0) errCode = 15;
+                    if(msg == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else {
                         // The reply's lead character is rebuilt from the two hex digits just
                         // before the last character of the stored string, and is then followed by
@@ -437,7 +437,7 @@ namespace LANNOTRA {
                             fValue = Convert.ToSingle(msg.Substring(3));
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 func = 3;
@@ -512,7 +512,7 @@ namespace LANNOTRA {
                     cmd = -1;                               /* temp output                */
                     // Offline, this method also uses the stored power-on value.
                     msg = OffLineIO.GetCmd(io.slotLocate, "CH" + chIndex.ToString() + "_AO_POWER_ON_VALUE_EEP", ref cmd);
-                    if(msg == string.Empty || cmd < 0) errCode = 15;
+                    if(msg == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else {
                         str = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
                         body = msg.Substring(5, msg.Length - 8);
@@ -536,7 +536,7 @@ namespace LANNOTRA {
                             fValue = Convert.ToSingle(msg.Substring(3));
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 func = 3;
@@ -599,13 +599,13 @@ namespace LANNOTRA {
                                 // from ChStatus.
                                 Protocol.toBinary(ChStatus, io.module.aoCh, ChBitArr);
                                 errCode = 0;
-                            } else errCode = 12;
+                            } else errCode = (short)ErrorCode.CIO_NotSupport;
                         }
                     }
                     break;
                 case 1:
                 case 3:
-                    errCode = 13;
+                    errCode = (short)ErrorCode.NotSupprot;
                     break;
 
             }
@@ -645,10 +645,10 @@ namespace LANNOTRA {
                         status = Convert.ToInt16(msg.Substring(3), 16);
                         Protocol.toBinary((uint)status, io.module.aoCh, bitArr);
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
-                errCode = 13;
+                errCode = (short)ErrorCode.NotSupprot;
             }
             return errCode;
         }
@@ -825,7 +825,7 @@ namespace LANNOTRA {
                     // Offline, the result is a fixed "!01" acknowledgement. Only cmd from the last
                     // SetCmd decides the error code.
                     msg = "!01";
-                    if(cmd < 0) errCode = 15;
+                    if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else errCode = 0;
                 }
 
@@ -840,7 +840,7 @@ namespace LANNOTRA {
                     if(msg.Substring(0, 1) == "!") {
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
@@ -930,7 +930,7 @@ namespace LANNOTRA {
                     if(io.module.aoCh == 1) {               /* I-7021 I-7024 */
                         str1 = string.Format("CH0_AO_FOR_POWER");
                         str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                        if(str2 == string.Empty || cmd < 0) errCode = 15;
+                        if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                         else {
                             msg2 = "!";
                             // The value is cut out of the stored "#"-command text. Single-channel
@@ -943,7 +943,7 @@ namespace LANNOTRA {
                     } else {
                         str1 = string.Format("CH{0}_AO_FOR_POWER", chIndex);
                         str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                        if(str2 == string.Empty || cmd < 0) errCode = 15;
+                        if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                         else {
                             msg2 = "!";
                             msg1 = str2.Substring(3, str2.Length - 6);
@@ -1025,7 +1025,7 @@ namespace LANNOTRA {
                             }
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
@@ -1195,7 +1195,7 @@ namespace LANNOTRA {
                     }
                     // Offline, a fixed "!01" is used as the reply.
                     msg = "!01";
-                    if(cmd < 0) errCode = 15;
+                    if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else errCode = 0;
                 }
                 //------------------------------------------------------
@@ -1208,7 +1208,7 @@ namespace LANNOTRA {
                     if(msg.Substring(0, 1) == "!") {
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
@@ -1298,7 +1298,7 @@ namespace LANNOTRA {
                     if(io.module.aoCh == 1) {               /* I-7021 I-7024 */
                         str1 = string.Format("CH0_AO_FOR_SAFE");
                         str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                        if(str2 == string.Empty || cmd < 0) errCode = 15;
+                        if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                         else {
                             msg2 = "!";
                             msg1 = str2.Substring(2, str2.Length - 5);
@@ -1309,7 +1309,7 @@ namespace LANNOTRA {
                         if (io.module.ID != "87028C" && io.module.ID != "87028U" && io.module.ID != "87026P" && io.module.ID != "87024C" && io.module.ID != "87024U" && io.module.ID != "7026") {
                             str1 = string.Format("CH{0}_AO_FOR_SAFE", chIndex);
                             str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                            if(str2 == string.Empty || cmd < 0) errCode = 15;
+                            if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                             else {
                                 msg2 = "!";
                                 msg1 = str2.Substring(3, str2.Length - 6);
@@ -1322,7 +1322,7 @@ namespace LANNOTRA {
                         if (io.module.ID != "7022" && io.module.ID != "87022" && io.module.ID != "87026" && io.module.ID != "7024" && io.module.ID != "7024R" && io.module.ID != "87024" && io.module.ID != "87024R" && io.module.ID != "FR2024") {
                             str1 = string.Format("CH{0}_AO_SAFE_VALUE_EEP", chIndex);
                             str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                            if(str2 == string.Empty || cmd < 0) errCode = 15;
+                            if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                             else {
                                 msg2 = Convert.ToChar(Convert.ToByte(str2.Substring(str2.Length - 3, 2), 16)).ToString();
                                 msg1 = str2.Substring(5, str2.Length - 8);
@@ -1388,7 +1388,7 @@ namespace LANNOTRA {
                             }
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
@@ -1465,7 +1465,7 @@ namespace LANNOTRA {
                     str2 = string.Empty;
                     str2 = string.Format("CH{0}_SET_RANGE_SLEW", chIndex);
                     msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte('$')), str2, str1);
-                    if(cmd < 0) errCode = 15;
+                    if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else errCode = 0;
                 }
                 //------------------------------------------------------
@@ -1478,7 +1478,7 @@ namespace LANNOTRA {
                     if(msg.Substring(0, 1) == "!") {
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
@@ -1563,7 +1563,7 @@ namespace LANNOTRA {
                     str2 = string.Empty;
                     str1 = string.Format("CH{0}_SET_RANGE_SLEW", chIndex);
                     msg = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                    if(msg == string.Empty || cmd < 0) errCode = 15;
+                    if(msg == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else {
                         msg2 = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
                         // 87026P stores a two-digit type code with the slew rate, so its stored
@@ -1605,7 +1605,7 @@ namespace LANNOTRA {
                             msg1 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref cmd, str1, str2);
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 if(io.module.ID == "LC221" || io.module.ID == "tDA1P1R1" || io.module.ID.IndexOf("026") >= 0 || io.module.ID == "ZT-2024") {
@@ -1652,7 +1652,7 @@ namespace LANNOTRA {
                         p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                         // Any failure of the 0x46 request is reported as error 13, and the code
                         // from doModbusCmd is dropped.
-                        errCode = 13;
+                        errCode = (short)ErrorCode.NotSupprot;
                     }
                 }
             }
