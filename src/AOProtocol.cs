@@ -23,7 +23,7 @@ namespace LANNOTRA {
             // Sets one output channel and returns 0 or an error code. In the text path, fmt
             // selects how the value is written: 0 writes fValue as EU, 1 writes it as %FSR, and 2
             // writes lValue as hex. Some module branches ignore fmt and always write fValue as EU.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string val = string.Empty;
@@ -31,7 +31,7 @@ namespace LANNOTRA {
             int cmd;
             string str1, str2;
             byte[] ucBuf, ucRec;
-            short len;
+            short func;
             // A useProtocol of 0 or -1 selects the text protocol. Any higher value falls through
             // to the Modbus branch below.
             if(io.useProtocol < 1) {
@@ -260,7 +260,7 @@ namespace LANNOTRA {
                         msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte(buf[0])), str2, str1);
                         // On success, msg holds whatever SetCmd returned. While offline that is
                         // the reply checked below.
-                        if(cmd < 0) errCode = 15; else errCode = 0;
+                        if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError; else errCode = 0;
                     } else {
                         // Modules other than 7016 get a synthetic '>' acknowledgement, so the
                         // offline case reports success without storing anything.
@@ -271,7 +271,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if(!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if(!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -282,51 +282,51 @@ namespace LANNOTRA {
                         // its safe value and ignoring the write. The event tells the user to clear
                         // the watchdog status first.
                         if((msg[0] == '!') && io.wdtTimeout == true) {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
                 }
             } else {
-                // The length byte in this frame string is 6, which is written into the command as
-                // its second byte.
-                len = 6;
+                // The Modbus function code is 6, which is written into the command as its
+                // second byte.
+                func = 6;
                 if(io.module.ID.IndexOf("7016") >= 0) {               							/* I-7016M       */
                     // The 7016 excitation value is sent in thousandths: 2.5 V becomes 2500, which
                     // is 0x09 and 0xC4. The first byte is computed from the float before
                     // truncating, so it is truncated separately.
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 20 {2:X2} {3:X2}", io.netAddress, len, (short)(fValue * 1000 / 256), (short)(fValue * 1000) % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 20 {2:X2} {3:X2}", io.netAddress, func, (short)(fValue * 1000 / 256), (short)(fValue * 1000) % 256);
                 } else {
                     if (fmt != 2) {
                         // In EU and %FSR mode the float is truncated to an unsigned 16-bit register value
                         // and split high/low. For example, 1000.7 gives 1000, which is 0x03 0xE8.
                         // The fractional part is lost.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, chIndex, (ushort)(fValue / 256), (ushort)(fValue) % 256);
                     } else {
                         // The 16-bit value is sent as its high and low byte.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
 
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                // ucRec is a 1024-byte buffer that the Modbus call fills. retType is passed into
+                // ucRec is a 1024-byte buffer that the Modbus call fills. rlen is passed into
                 // ModbusByteToStr when the reply is turned into text.
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     // Unlike the text path, no reply byte is checked here, so the watchdog notice
                     // is raised whenever the flag is set.
-                    if (io.wdtTimeout) EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                    if (io.wdtTimeout) EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -345,14 +345,14 @@ namespace LANNOTRA {
         public static Int16 Read_AO(CIO io, ref CmdDebug p, short chIndex, short fmt, ref float fValue, ref int lValue) {
             // Reads the current output of one channel. For the text path, the returned value comes
             // after the first three reply characters.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
-            String str, unit;
-            short len;
+            String str, body;
+            short func;
             byte[] ucBuf, ucRec;
 
             if(io.useProtocol < 1) {
@@ -397,18 +397,18 @@ namespace LANNOTRA {
                     }
                     // An empty entry, or a negative cmd from GetCmd, means nothing is stored for
                     // this key, and error 15 is returned.
-                    if(msg == string.Empty || cmd < 0) errCode = 15;
+                    if(msg == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else {
                         // The reply's lead character is rebuilt from the two hex digits just
                         // before the last character of the stored string, and is then followed by
                         // the address.
                         str = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
-                        unit = string.Empty;
+                        body = string.Empty;
                         if(io.module.ID.IndexOf("7016") >= 0) 							    		/* I-7016M Excitation */
-                            unit = msg.Substring(3, 7);
+                            body = msg.Substring(3, 7);
                         else
-                            unit = msg.Substring(5, msg.Length - 8);
-                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, unit);
+                            body = msg.Substring(5, msg.Length - 8);
+                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, body);
                         errCode = 0;
                     }
                 }
@@ -417,7 +417,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 if (!io.isOffline) {
                     // When online, the module reply replaces the offline-built message.
-                    errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                    errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 }
                 if(errCode == 0) {
                     p.responseTime = resTime;
@@ -437,16 +437,16 @@ namespace LANNOTRA {
                             fValue = Convert.ToSingle(msg.Substring(3));
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
-                len = 3;
+                func = 3;
                 // Modules that have inputs read register 0x20, where the 7016 excitation is
                 // written. Others read register 64 + chIndex.
-                if (io.module.aiCh > 0) p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 01", io.netAddress, len); else p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 64 + chIndex);
+                if (io.module.aiCh > 0) p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 01", io.netAddress, func); else p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, 64 + chIndex);
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) {
                         // Bytes 3 and 4 of the reply hold the register, high byte first. For
@@ -457,11 +457,11 @@ namespace LANNOTRA {
                         fValue = (ucRec[3] * 256) + (ucRec[4]);
                     }
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -480,14 +480,14 @@ namespace LANNOTRA {
         public static Int16 Read_LastAO(CIO io, ref CmdDebug p, short chIndex, short fmt, ref float fValue, ref int lValue) {
             // Reads the last output value sent to a channel. The text command sent here uses "6"
             // where Read_AO uses "8".
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
-            String str, unit;
-            short len;
+            String str, body;
+            short func;
             byte[] ucBuf, ucRec;
 
             if(io.useProtocol < 1) {
@@ -512,18 +512,18 @@ namespace LANNOTRA {
                     cmd = -1;                               /* temp output                */
                     // Offline, this method also uses the stored power-on value.
                     msg = OffLineIO.GetCmd(io.slotLocate, "CH" + chIndex.ToString() + "_AO_POWER_ON_VALUE_EEP", ref cmd);
-                    if(msg == string.Empty || cmd < 0) errCode = 15;
+                    if(msg == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else {
                         str = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
-                        unit = msg.Substring(5, msg.Length - 8);
-                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, unit);
+                        body = msg.Substring(5, msg.Length - 8);
+                        msg = string.Format("{0}{1:X2}{2}", str, io.netAddress, body);
                         errCode = 0;
                     }
                 }
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -536,15 +536,15 @@ namespace LANNOTRA {
                             fValue = Convert.ToSingle(msg.Substring(3));
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
-                len = 3;
+                func = 3;
                 // The register address here is the channel index itself, with no offset.
-                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, chIndex);
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) {
                         lValue = (ucRec[3] * 256) + (ucRec[4]);
@@ -552,11 +552,11 @@ namespace LANNOTRA {
                         fValue = (ucRec[3] * 256) + (ucRec[4]);
                     }
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -573,7 +573,7 @@ namespace LANNOTRA {
         public static Int16 GetChWiringStatus(CIO io, ref CmdDebug p, ref uint ChStatus, byte[] ChBitArr) {
             // Reads the wiring status over the text protocol and expands it into one byte per
             // channel in ChBitArr. Modbus is not supported and returns error 13.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -587,7 +587,7 @@ namespace LANNOTRA {
                             buf = string.Format("${0:X2}S{1:X1}B", io.netAddress, io.slotLocate);
                         }
                         p.cmd = buf;
-                        errCode = IOAPI.doDCONCmd(io, p, ref retType, buf, ref msg, ref resTime);
+                        errCode = IOAPI.doDCONCmd(io, p, ref rlen, buf, ref msg, ref resTime);
                         if(errCode == 0) {
                             p.responseTime = resTime;
                             p.rec = msg;
@@ -599,13 +599,13 @@ namespace LANNOTRA {
                                 // from ChStatus.
                                 Protocol.toBinary(ChStatus, io.module.aoCh, ChBitArr);
                                 errCode = 0;
-                            } else errCode = 12;
+                            } else errCode = (short)ErrorCode.CIO_NotSupport;
                         }
                     }
                     break;
                 case 1:
                 case 3:
-                    errCode = 13;
+                    errCode = (short)ErrorCode.NotSupprot;
                     break;
 
             }
@@ -623,7 +623,7 @@ namespace LANNOTRA {
         public static Int16 Read_AOLineStatus(CIO io, ref CmdDebug p, ref Int16 status, byte[] bitArr) {
             // Reads the wiring status for a non-slot module. Modbus is not supported and returns
             // error 13.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -635,7 +635,7 @@ namespace LANNOTRA {
                     buf = string.Format("${0:X2}B", io.netAddress);
                 }
                 p.cmd = buf;
-                errCode = IOAPI.doDCONCmd(io, p, ref retType, buf, ref msg, ref resTime);
+                errCode = IOAPI.doDCONCmd(io, p, ref rlen, buf, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -645,10 +645,10 @@ namespace LANNOTRA {
                         status = Convert.ToInt16(msg.Substring(3), 16);
                         Protocol.toBinary((uint)status, io.module.aoCh, bitArr);
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
-                errCode = 13;
+                errCode = (short)ErrorCode.NotSupprot;
             }
             return errCode;
         }
@@ -668,13 +668,13 @@ namespace LANNOTRA {
             // as the power-on value; hValue and fValue are used only to build the offline copy.
             // Modbus writes the last output, read back from the module, into the power-on
             // register.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             string str1, str2;
-            Int16 len;
+            Int16 func;
             Int16 retLast;
             byte[] ucBuf, ucRec;
 
@@ -825,14 +825,14 @@ namespace LANNOTRA {
                     // Offline, the result is a fixed "!01" acknowledgement. Only cmd from the last
                     // SetCmd decides the error code.
                     msg = "!01";
-                    if(cmd < 0) errCode = 15;
+                    if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else errCode = 0;
                 }
 
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -840,14 +840,14 @@ namespace LANNOTRA {
                     if(msg.Substring(0, 1) == "!") {
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                len = 6;
+                func = 6;
                 int lValue = 0;
                 float fValue2 = 0;
                 retLast = 0;
@@ -857,30 +857,30 @@ namespace LANNOTRA {
                     retLast = AOProtocol.Read_AO(io, ref p, -1, 0, ref fValue2, ref lValue);
                     // Register 0xC0 holds the 7016 power-on excitation, in thousandths like the
                     // output register.
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, len, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 C0 {2:X2} {3:X2}", io.netAddress, func, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
                 } else {
                     retLast = AOProtocol.Read_LastAO(io, ref p, chIndex, fmt, ref fValue2, ref lValue);
 
                     if(fmt != 2) {
                         // Power-on registers start at 192 (0xC0) plus the channel. For example,
                         // channel 2 uses 0xC2.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 192 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
                     } else {
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 192 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 192 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
                 // cmdType 0 is set just before the write is sent.
                 p.cmdType = 0;
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -899,7 +899,7 @@ namespace LANNOTRA {
         public static Int16 GetPowerOn_AO(CIO io, ref CmdDebug p, Int16 fmt, Int16 chIndex, ref Single fValue, ref Int32 lValue) {
             // Reads a channel's power-on value. A successful text read is also copied back into
             // the offline store.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             p.cmdType = -1;
@@ -930,7 +930,7 @@ namespace LANNOTRA {
                     if(io.module.aoCh == 1) {               /* I-7021 I-7024 */
                         str1 = string.Format("CH0_AO_FOR_POWER");
                         str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                        if(str2 == string.Empty || cmd < 0) errCode = 15;
+                        if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                         else {
                             msg2 = "!";
                             // The value is cut out of the stored "#"-command text. Single-channel
@@ -943,7 +943,7 @@ namespace LANNOTRA {
                     } else {
                         str1 = string.Format("CH{0}_AO_FOR_POWER", chIndex);
                         str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                        if(str2 == string.Empty || cmd < 0) errCode = 15;
+                        if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                         else {
                             msg2 = "!";
                             msg1 = str2.Substring(3, str2.Length - 6);
@@ -956,7 +956,7 @@ namespace LANNOTRA {
                 // Send Cmd
                 //------------------------------------------------------
                 if (!io.isOffline) {
-                    errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                    errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 }
                 if(errCode == 0) {
                     p.responseTime = resTime;
@@ -989,11 +989,6 @@ namespace LANNOTRA {
                             string outBuf = string.Empty;
                             string str2 = string.Empty;
                             if(io.module.aoCh == 1) {           /* I-7021 I-7024 */
-                                cmd = -1;                   /* temp output                */
-                                str1 = string.Empty;
-                                valueBuf = msg.Substring(3);
-                                outBuf = string.Empty;
-                                str2 = string.Empty;
                                 str1 = string.Format("CH0_AO_FOR_POWER");
                                 outBuf = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);            /* old cmd          0x230020C21F     */
                                 // The reply value is rebuilt in the stored hex-coded form: "23"
@@ -1005,15 +1000,10 @@ namespace LANNOTRA {
 
                             /* For Common AO */
 
-                                cmd = -1;                           /* temp output                */
-                                string str1_27 = string.Empty;
-                                valueBuf = msg.Substring(3);
-                                outBuf = string.Empty;
-                                str2 = string.Empty;
-                                str1_27 = string.Format("CH{0}_COMPARE_AO_POWER_VALUE", chIndex);            /* old cmd          0x230020C21F     */
-                                outBuf = OffLineIO.GetCmd(io.slotLocate, str1_27, ref cmd);
+                                str1 = string.Format("CH{0}_COMPARE_AO_POWER_VALUE", chIndex);            /* old cmd          0x230020C21F     */
+                                outBuf = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
                                 outBuf = "23" + valueBuf + "3EF";
-                                str2 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref cmd, str1_27, outBuf);
+                                str2 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref cmd, str1, outBuf);
 
                                 cmd = -1;                           /* temp output                */
                                 if(io.module.ID != "7022" && io.module.ID != "87022" && io.module.ID != "87026" && io.module.ID != "7024" && io.module.ID != "7024R" && io.module.ID != "87024" && io.module.ID != "87024R" && io.module.ID != "FR2024") {
@@ -1035,26 +1025,26 @@ namespace LANNOTRA {
                             }
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                const short len = 3;
+                const short func = 3;
                 // Single-channel modules have only register 192 for this value, so chIndex is
                 // forced to 0.
                 if(io.module.ID == "7021A" || io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") chIndex = 0;
-                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 192 + chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, 192 + chIndex);
                 byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 byte[] ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) lValue = (ucRec[3] * 256) + (ucRec[4]); else fValue = (ucRec[3] * 256) + (ucRec[4]);
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -1074,13 +1064,13 @@ namespace LANNOTRA {
             // Sets a channel's safe value. The text command sent has no value, so hValue and
             // fValue reach only the offline copy. Modbus writes the last output into the
             // safe-value register.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             string str1, str2;
-            Int16 len;
+            Int16 func;
             Int16 retLast;
             byte[] ucBuf, ucRec;
 
@@ -1205,53 +1195,53 @@ namespace LANNOTRA {
                     }
                     // Offline, a fixed "!01" is used as the reply.
                     msg = "!01";
-                    if(cmd < 0) errCode = 15;
+                    if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else errCode = 0;
                 }
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
                     if(msg.Substring(0, 1) == "!") {
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                len = 6;
+                func = 6;
                 int lValue = 0;
                 float fValue2 = 0;
                 retLast = 0;
                 if(io.module.ID.IndexOf("7016") >= 0) {               							/* I-7016M       */
                     retLast = AOProtocol.Read_AO(io, ref p, -1, 0, ref fValue2, ref lValue);
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 60 {2:X2} {3:X2}", io.netAddress, len, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 60 {2:X2} {3:X2}", io.netAddress, func, (ushort)fValue2 / 256, (ushort)fValue2 % 256);
                 } else {
                     retLast = AOProtocol.Read_LastAO(io, ref p, chIndex, fmt, ref fValue2, ref lValue);
                     if(fmt != 2) {
                         // Safe-value registers start at 96 (0x60) plus the channel.
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 96 + chIndex, (ushort)(fValue2) / 256, (ushort)fValue2 % 256);
                     } else {
-                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 96 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
+                        p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 96 + chIndex, (lValue >> 8) & 0xFF, lValue & 0xFF);
                     }
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
                 p.cmdType = 0;
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -1270,7 +1260,7 @@ namespace LANNOTRA {
         public static Int16 GetSafeValue_AO(CIO io, ref CmdDebug p, Int16 fmt, Int16 chIndex, ref Single fValue, ref Int32 lValue) {
             // Reads a channel's safe value. A successful text read is written back into the
             // offline store.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -1308,7 +1298,7 @@ namespace LANNOTRA {
                     if(io.module.aoCh == 1) {               /* I-7021 I-7024 */
                         str1 = string.Format("CH0_AO_FOR_SAFE");
                         str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                        if(str2 == string.Empty || cmd < 0) errCode = 15;
+                        if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                         else {
                             msg2 = "!";
                             msg1 = str2.Substring(2, str2.Length - 5);
@@ -1319,7 +1309,7 @@ namespace LANNOTRA {
                         if (io.module.ID != "87028C" && io.module.ID != "87028U" && io.module.ID != "87026P" && io.module.ID != "87024C" && io.module.ID != "87024U" && io.module.ID != "7026") {
                             str1 = string.Format("CH{0}_AO_FOR_SAFE", chIndex);
                             str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                            if(str2 == string.Empty || cmd < 0) errCode = 15;
+                            if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                             else {
                                 msg2 = "!";
                                 msg1 = str2.Substring(3, str2.Length - 6);
@@ -1332,7 +1322,7 @@ namespace LANNOTRA {
                         if (io.module.ID != "7022" && io.module.ID != "87022" && io.module.ID != "87026" && io.module.ID != "7024" && io.module.ID != "7024R" && io.module.ID != "87024" && io.module.ID != "87024R" && io.module.ID != "FR2024") {
                             str1 = string.Format("CH{0}_AO_SAFE_VALUE_EEP", chIndex);
                             str2 = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                            if(str2 == string.Empty || cmd < 0) errCode = 15;
+                            if(str2 == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                             else {
                                 msg2 = Convert.ToChar(Convert.ToByte(str2.Substring(str2.Length - 3, 2), 16)).ToString();
                                 msg1 = str2.Substring(5, str2.Length - 8);
@@ -1345,7 +1335,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -1398,25 +1388,25 @@ namespace LANNOTRA {
                             }
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 // Only 7016M/LC221/tDA1P1R1/7021A/87026/ZT-2026/Z2026/7024-87024 Module is suitable to read and set power on value via modbus protocol!
-                const short len = 3;
+                const short func = 3;
                 // Single-channel modules have only register 96, so the channel is forced to 0.
                 if(io.module.ID == "7021A" || io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") chIndex = 0;
-                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, len, 96 + chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, 96 + chIndex);
                 byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 byte[] ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     if(fmt == 2) lValue = (ucRec[3] * 256) + (ucRec[4]); else fValue = (ucRec[3] * 256) + (ucRec[4]);
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
             }
             return errCode;
@@ -1434,13 +1424,13 @@ namespace LANNOTRA {
         public static Int16 SetAOTypeSlew(CIO io, ref CmdDebug p, Int16 chIndex, Byte tt, Byte slw) {
             // Sets a channel's type code and slew rate in one command. Over Modbus, the type code
             // is set first by a separate call and its result is ignored.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
             int cmd;
             string str1, str2;
-            Int16 len;
+            Int16 func;
             byte[] ucBuf, ucRec;
 
             if(io.useProtocol < 1) {
@@ -1475,54 +1465,54 @@ namespace LANNOTRA {
                     str2 = string.Empty;
                     str2 = string.Format("CH{0}_SET_RANGE_SLEW", chIndex);
                     msg = OffLineIO.SetCmd(io, io.netAddress, io.slotLocate, ref cmd, string.Format("{0:X2}", Convert.ToByte('$')), str2, str1);
-                    if(cmd < 0) errCode = 15;
+                    if(cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else errCode = 0;
                 }
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
                     if(msg.Substring(0, 1) == "!") {
                         return 0;
                     } else {
-                        return 12;
+                        return (short)ErrorCode.CIO_NotSupport;
                     }
                 } else {
                     return errCode;
                 }
             } else {
-                len = 70;
+                func = 70;
                 Int16 retLast = 0;
                 retLast = Protocol.SetChTypeCode(io, ref p, chIndex, tt);
                 
                 if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") {
-                    len = 6;
+                    func = 6;
                     if (io.module.ID == "LC221" || io.module.ID == "tDA1P1R1") chIndex = 0;
                     // LC221 and tDA1P1R1 take the slew rate in register 0x20 plus the channel,
                     // with the channel forced to 0.
-                    p.cmd = string.Format("{0:X2} {1:X2} 01 {2:X2} {3:X2} {4:X2}", io.netAddress, len, 32 + chIndex, (ushort)(slw / 256), slw % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 01 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 32 + chIndex, (ushort)(slw / 256), slw % 256);
                 } else if (io.module.ID == "Z2026") {
-                    len = 70;
+                    func = 70;
                     // Two-channel modules include the channel byte in the frame, and others send
                     // only the slew byte.
-                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, len, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, len, slw & 0xFF);
+                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, func, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, func, slw & 0xFF);
                 } else {
-                    len = 70;
-                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, len, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, len, slw & 0xFF);
+                    func = 70;
+                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2} {3:X2}", io.netAddress, func, chIndex, slw & 0xFF); else p.cmd = string.Format("{0:X2} {1:X2} 34 {2:X2}", io.netAddress, func, slw & 0xFF);
                 }
                 ucBuf = Protocol.ModbusStrToByte(p.cmd);
                 ucRec = new byte[1024];
-                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                     errCode = 0;
                 } else {
                     p.responseTime = resTime;
-                    p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                    p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                 }
                 return errCode;
             }
@@ -1540,7 +1530,7 @@ namespace LANNOTRA {
         public static Int16 GetAOTypeSlew(CIO io, ref CmdDebug p, Int16 chIndex, ref Byte tt, ref Byte slw) {
             // Reads a channel's type code and slew rate. The text path parses them out of the
             // reply after the address; Modbus reads the registers or function 0x46.
-            short retType = 0;
+            short rlen = 0;
             short resTime = 0;
             short errCode = 0;
             string buf = string.Empty, msg = string.Empty;
@@ -1573,7 +1563,7 @@ namespace LANNOTRA {
                     str2 = string.Empty;
                     str1 = string.Format("CH{0}_SET_RANGE_SLEW", chIndex);
                     msg = OffLineIO.GetCmd(io.slotLocate, str1, ref cmd);
-                    if(msg == string.Empty || cmd < 0) errCode = 15;
+                    if(msg == string.Empty || cmd < 0) errCode = (short)ErrorCode.ConfigFile_GetError;
                     else {
                         msg2 = Convert.ToChar(Convert.ToByte(msg.Substring(msg.Length - 3, 2), 16)).ToString();
                         // 87026P stores a two-digit type code with the slew rate, so its stored
@@ -1589,7 +1579,7 @@ namespace LANNOTRA {
                 //------------------------------------------------------
                 // Send Cmd
                 //------------------------------------------------------
-                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref retType, p.cmd, ref msg, ref resTime);
+                if (!io.isOffline) errCode = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref msg, ref resTime);
                 if(errCode == 0) {
                     p.responseTime = resTime;
                     p.rec = msg;
@@ -1615,12 +1605,11 @@ namespace LANNOTRA {
                             msg1 = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref cmd, str1, str2);
                         }
                         errCode = 0;
-                    } else errCode = 12;
+                    } else errCode = (short)ErrorCode.CIO_NotSupport;
                 }
             } else {
                 if(io.module.ID == "LC221" || io.module.ID == "tDA1P1R1" || io.module.ID.IndexOf("026") >= 0 || io.module.ID == "ZT-2024") {
-                    UInt16 addr = 0, len = 0;
-                    len = 3;
+                    UInt16 addr = 0;
                     // Slew rates are read from 0x120 plus the channel, and type codes from 0x1A0
                     // plus the channel.
                     addr = (UInt16)(0x120 + chIndex);
@@ -1632,7 +1621,6 @@ namespace LANNOTRA {
                         errCode = 0;
                     }
 
-                    len = 3;
                     addr = (UInt16)(0x1a0 + chIndex);
                     // The type code is read only when the slew rate was, so a failure is returned.
                     if(errCode == 0) errCode = ModFun.modReadRegisters(io, ref p, 3, addr, 1, reg);
@@ -1647,24 +1635,24 @@ namespace LANNOTRA {
                     
                     // A negative chIndex, meaning all channels, is sent as channel 0.
                     if (chIndex < 0) chIndex = 0;
-                    short cmdLen = 70;
-                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 33 {2:X2}", io.netAddress, cmdLen, chIndex); else p.cmd = string.Format("{0:X2} {1:X2} 33", io.netAddress, cmdLen);
+                    short func = 70;
+                    if (io.module.aoCh == 2) p.cmd = string.Format("{0:X2} {1:X2} 33 {2:X2}", io.netAddress, func, chIndex); else p.cmd = string.Format("{0:X2} {1:X2} 33", io.netAddress, func);
                     byte[] ucBuf = Protocol.ModbusStrToByte(p.cmd);
                     byte[] ucRec = new byte[1024];
-                    errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref retType, ucRec, ref resTime);
+                    errCode = IOAPI.doModbusCmd(io, p, (Int16)(ucBuf.Length), ucBuf, ref rlen, ucRec, ref resTime);
                     if(errCode == 0) {
                         // The slew rate is taken from reply byte 3. The type code comes from
                         // GetChTypeCode above, whose result is ignored.
                         slw = ucRec[3];
                         p.responseTime = resTime;
-                        p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                        p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                         errCode = 0;
                     } else {
                         p.responseTime = resTime;
-                        p.rec = Protocol.ModbusByteToStr(ucRec, retType);
+                        p.rec = Protocol.ModbusByteToStr(ucRec, rlen);
                         // Any failure of the 0x46 request is reported as error 13, and the code
                         // from doModbusCmd is dropped.
-                        errCode = 13;
+                        errCode = (short)ErrorCode.NotSupprot;
                     }
                 }
             }
