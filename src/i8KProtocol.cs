@@ -26,8 +26,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -46,7 +46,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 // Only the first reply character is checked. '!' means the device accepted the
@@ -77,8 +77,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -94,7 +94,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] != '!') d = 12;
@@ -127,8 +127,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -147,7 +147,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] != '!') d = 12;
@@ -176,8 +176,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -188,7 +188,7 @@ namespace LANNOTRA
                         (add & 0xff), (data & 0xff));
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -215,8 +215,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -225,7 +225,7 @@ namespace LANNOTRA
                 (add & 0xff));
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -256,8 +256,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -274,7 +274,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -297,8 +297,8 @@ namespace LANNOTRA
         public static short TerminateWinPac(CIO io, ref CmdDebug p)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -306,7 +306,7 @@ namespace LANNOTRA
             cmd = "$01EX1";
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             // The 200 ms pause happens even when the command failed, before the status is checked.
             System.Threading.Thread.Sleep(200);
             if (d != 0)
@@ -332,8 +332,8 @@ namespace LANNOTRA
         public static short Enable30Count(CIO io, ref CmdDebug p, int status)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -348,7 +348,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             System.Threading.Thread.Sleep(200);
             if (d != 0)
                 return d;
@@ -372,8 +372,8 @@ namespace LANNOTRA
         public static short WINChangeToSlot(CIO io, ref CmdDebug p)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -381,7 +381,7 @@ namespace LANNOTRA
                 io.netAddress, io.slotLocate);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d != 0)
                 return d;
 
@@ -405,8 +405,8 @@ namespace LANNOTRA
         public static short Get8KSystemKey(CIO io, ref CmdDebug p, short[] skey)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -414,7 +414,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -444,8 +444,8 @@ namespace LANNOTRA
         public static short Set8KSystemKey(CIO io, ref CmdDebug p, short skey)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -453,7 +453,7 @@ namespace LANNOTRA
                 io.netAddress, skey);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -477,8 +477,8 @@ namespace LANNOTRA
         public static short Get8KLED(CIO io, ref CmdDebug p, short[] led)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -486,7 +486,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -516,8 +516,8 @@ namespace LANNOTRA
         public static short Set8KLED(CIO io, ref CmdDebug p, short index, short onoff)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -525,7 +525,7 @@ namespace LANNOTRA
                 io.netAddress, index, onoff);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -558,8 +558,8 @@ namespace LANNOTRA
         public static short Get8K5LED(CIO io, ref CmdDebug p, string[] led5)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -567,7 +567,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -601,8 +601,8 @@ namespace LANNOTRA
         public static short Set8K5LED(CIO io, ref CmdDebug p, string led5)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -612,7 +612,7 @@ namespace LANNOTRA
                 io.netAddress, led5);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -640,8 +640,8 @@ namespace LANNOTRA
             ref string dateStr)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -649,7 +649,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -678,8 +678,8 @@ namespace LANNOTRA
             ref string dateStr)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -687,7 +687,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -716,8 +716,8 @@ namespace LANNOTRA
             short mode)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -733,7 +733,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -759,8 +759,8 @@ namespace LANNOTRA
         {
             short d = -1;
             short index;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -771,7 +771,7 @@ namespace LANNOTRA
                 (byte)io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d != 0)
                 return d;
 
@@ -811,8 +811,8 @@ namespace LANNOTRA
         {
             short d = -1;
             short index;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string sub = string.Empty;
@@ -825,7 +825,7 @@ namespace LANNOTRA
                         (byte)io.netAddress);
                     p.cmd = cmd;
                     d = IOAPI.doDCONCmd(io, p,
-                        ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                        ref rlen, cmd, ref inRecv, ref respTime);
                     if (d != 0)
                         return d;
 
@@ -866,7 +866,7 @@ namespace LANNOTRA
                         (byte)io.netAddress);
                     p.cmd = cmd;
                     d = IOAPI.doDCONCmd(io, p,
-                        ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                        ref rlen, cmd, ref inRecv, ref respTime);
                     if (d == 0)
                     {
                         if (inRecv[0] != '!') d = 12;
@@ -902,7 +902,7 @@ namespace LANNOTRA
                         (byte)io.netAddress);
                     p.cmd = cmd;
                     d = IOAPI.doDCONCmd(io, p,
-                        ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                        ref rlen, cmd, ref inRecv, ref respTime);
                     if (d == 0)
                     {
                         if (inRecv[0] != '!') d = 12;
@@ -946,8 +946,8 @@ namespace LANNOTRA
             ref string slotid)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -957,7 +957,7 @@ namespace LANNOTRA
             p.cmd = cmd;
             p.cmdType = 100;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] != '!') d = 12;
@@ -986,8 +986,8 @@ namespace LANNOTRA
             short chIndex, short hilo, short mode)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             // mode indexes this array directly, so a value outside 0-2 throws
@@ -1010,7 +1010,7 @@ namespace LANNOTRA
                 hilostr, AorM[mode]);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
@@ -1033,8 +1033,8 @@ namespace LANNOTRA
             short chIndex, short hilo, ref short mode)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -1049,7 +1049,7 @@ namespace LANNOTRA
                 hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1089,8 +1089,8 @@ namespace LANNOTRA
             short chIndex, short hilo, short enStatus)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1114,7 +1114,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
@@ -1138,8 +1138,8 @@ namespace LANNOTRA
             short chIndex, short hilo, ref short enstatus)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1153,7 +1153,7 @@ namespace LANNOTRA
 
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1183,8 +1183,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1196,7 +1196,7 @@ namespace LANNOTRA
                 (byte)io.netAddress, io.slotLocate, chIndex, hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
@@ -1229,8 +1229,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1254,7 +1254,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
@@ -1279,8 +1279,8 @@ namespace LANNOTRA
             short chIndex, short hilo, ref short doslt, ref short doch)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1294,7 +1294,7 @@ namespace LANNOTRA
                 hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1330,8 +1330,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1344,7 +1344,7 @@ namespace LANNOTRA
                 hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1374,8 +1374,8 @@ namespace LANNOTRA
                 short chIndex, ref short hialarm, ref short loalarm)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -1386,7 +1386,7 @@ namespace LANNOTRA
                 io.netAddress, io.slotLocate, chIndex);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1414,8 +1414,8 @@ namespace LANNOTRA
             ref short jmp)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -1423,7 +1423,7 @@ namespace LANNOTRA
                 io.netAddress, io.slotLocate);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1456,8 +1456,8 @@ namespace LANNOTRA
             short chIndex, short rangeCode, short hilo, float limit)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1518,7 +1518,7 @@ namespace LANNOTRA
                 hilostr, limitstr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
