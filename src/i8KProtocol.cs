@@ -53,7 +53,7 @@ namespace LANNOTRA
                 // command, and anything else maps to status 12. Both checks assume a non-empty
                 // reply whenever doDCONCmd returns 0.
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -97,7 +97,7 @@ namespace LANNOTRA
                 ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
-                if (inRecv[0] != '!') d = 12;
+                if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                 else
                 {
                     // TT and FF are two hex digits each, as Set8KConfig writes them.
@@ -150,7 +150,7 @@ namespace LANNOTRA
                 ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
-                if (inRecv[0] != '!') d = 12;
+                if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                 else
                 {
                     // Everything after the three-character "!AA" header is returned as the
@@ -196,7 +196,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -236,7 +236,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
 
@@ -282,7 +282,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -317,7 +317,7 @@ namespace LANNOTRA
                 d = 0;
             }
             else
-                d = 12;
+                d = (short)ErrorCode.CIO_NotSupport;
 
             return d;
         }
@@ -358,7 +358,7 @@ namespace LANNOTRA
                 d = 0;
             }
             else
-                d = 12;
+                d = (short)ErrorCode.CIO_NotSupport;
 
             return d;
         }
@@ -390,7 +390,7 @@ namespace LANNOTRA
                 d = 0;
             }
             else
-                d = 12;
+                d = (short)ErrorCode.CIO_NotSupport;
 
             return d;
         }
@@ -428,7 +428,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -461,7 +461,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -499,7 +499,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -533,7 +533,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -582,7 +582,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -620,7 +620,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -659,7 +659,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -696,7 +696,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -741,7 +741,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -777,7 +777,7 @@ namespace LANNOTRA
 
             // This reply starts with '>' rather than '!' like the other commands here. It holds
             // one hex digit per slot from offset 1, for example ">0F3" giving types 0, 15 and 3.
-            if (inRecv[0] != '>') d = 12;
+            if (inRecv[0] != '>') d = (short)ErrorCode.CIO_NotSupport;
             else
             {
                 // The slot count comes from io.module, so s.type must have at least that many
@@ -829,7 +829,7 @@ namespace LANNOTRA
                     if (d != 0)
                         return d;
 
-                    if (inRecv[0] != '!') d = 12;
+                    if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                     else
                     {
 
@@ -869,7 +869,7 @@ namespace LANNOTRA
                         ref rlen, cmd, ref inRecv, ref respTime);
                     if (d == 0)
                     {
-                        if (inRecv[0] != '!') d = 12;
+                        if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                         else
                         {
                             // $AAT1 covers slots 4-7, and its fields again start at offset 3, so
@@ -905,7 +905,7 @@ namespace LANNOTRA
                         ref rlen, cmd, ref inRecv, ref respTime);
                     if (d == 0)
                     {
-                        if (inRecv[0] != '!') d = 12;
+                        if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                         else
                         {
                             // $AAT3 packs three characters per slot starting at offset 3, so slot
@@ -960,7 +960,7 @@ namespace LANNOTRA
                 ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
-                if (inRecv[0] != '!') d = 12;
+                if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                 else
                 {
                     slotid = inRecv.Substring(3);
@@ -1014,7 +1014,7 @@ namespace LANNOTRA
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1060,7 +1060,7 @@ namespace LANNOTRA
                     else if (inRecv.Substring(3, 1) == "L") mode = 2;
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1118,7 +1118,7 @@ namespace LANNOTRA
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1163,7 +1163,7 @@ namespace LANNOTRA
                     else if (inRecv.Substring(3, 1) == "E") enstatus = 1;
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1200,7 +1200,7 @@ namespace LANNOTRA
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1258,7 +1258,7 @@ namespace LANNOTRA
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1309,7 +1309,7 @@ namespace LANNOTRA
 
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1354,7 +1354,7 @@ namespace LANNOTRA
                     limit = Convert.ToSingle(inRecv.Substring(3, 7));
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1396,7 +1396,7 @@ namespace LANNOTRA
                     loalarm = Convert.ToInt16(inRecv.Substring(4, 1));
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1432,7 +1432,7 @@ namespace LANNOTRA
                     jmp = Convert.ToInt16(inRecv.Substring(3, 1));
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1522,7 +1522,7 @@ namespace LANNOTRA
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
