@@ -992,7 +992,7 @@ namespace LANNOTRA
             string inRecv = string.Empty;
             // mode indexes this array directly, so a value outside 0-2 throws
             // IndexOutOfRangeException.
-            string[] AorM = { "D", "M", "L" };
+            string[] modeLetters = { "D", "M", "L" };
 
 
             string hilostr = string.Empty;
@@ -1007,7 +1007,7 @@ namespace LANNOTRA
             // commands.
             cmd = string.Format("${0:X2}S{1}C{2:X1}A{3}{4}",
                 (byte)io.netAddress, io.slotLocate, chIndex,
-                hilostr, AorM[mode]);
+                hilostr, modeLetters[mode]);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
                 ref rlen, cmd, ref inRecv, ref respTime);
