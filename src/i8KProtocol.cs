@@ -1462,7 +1462,6 @@ namespace LANNOTRA
             string inRecv = string.Empty;
             string hilostr = string.Empty;
             string limitstr = string.Empty;
-            string HDis = string.Empty;
             int dmax = 0, dmin = 0;
             bool isbipolar = false;
             short isdp = 0;
