@@ -26,8 +26,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -46,14 +46,14 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 // Only the first reply character is checked. '!' means the device accepted the
                 // command, and anything else maps to status 12. Both checks assume a non-empty
                 // reply whenever doDCONCmd returns 0.
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -77,8 +77,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -94,10 +94,10 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
-                if (inRecv[0] != '!') d = 12;
+                if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                 else
                 {
                     // TT and FF are two hex digits each, as Set8KConfig writes them.
@@ -127,8 +127,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -147,10 +147,10 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
-                if (inRecv[0] != '!') d = 12;
+                if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                 else
                 {
                     // Everything after the three-character "!AA" header is returned as the
@@ -176,8 +176,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -188,7 +188,7 @@ namespace LANNOTRA
                         (add & 0xff), (data & 0xff));
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -196,7 +196,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -215,8 +215,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -225,7 +225,7 @@ namespace LANNOTRA
                 (add & 0xff));
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -236,7 +236,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
 
@@ -256,8 +256,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -274,7 +274,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -282,7 +282,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -297,8 +297,8 @@ namespace LANNOTRA
         public static short TerminateWinPac(CIO io, ref CmdDebug p)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -306,7 +306,7 @@ namespace LANNOTRA
             cmd = "$01EX1";
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             // The 200 ms pause happens even when the command failed, before the status is checked.
             System.Threading.Thread.Sleep(200);
             if (d != 0)
@@ -317,7 +317,7 @@ namespace LANNOTRA
                 d = 0;
             }
             else
-                d = 12;
+                d = (short)ErrorCode.CIO_NotSupport;
 
             return d;
         }
@@ -332,8 +332,8 @@ namespace LANNOTRA
         public static short Enable30Count(CIO io, ref CmdDebug p, int status)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -348,7 +348,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             System.Threading.Thread.Sleep(200);
             if (d != 0)
                 return d;
@@ -358,7 +358,7 @@ namespace LANNOTRA
                 d = 0;
             }
             else
-                d = 12;
+                d = (short)ErrorCode.CIO_NotSupport;
 
             return d;
         }
@@ -372,8 +372,8 @@ namespace LANNOTRA
         public static short WINChangeToSlot(CIO io, ref CmdDebug p)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -381,7 +381,7 @@ namespace LANNOTRA
                 io.netAddress, io.slotLocate);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d != 0)
                 return d;
 
@@ -390,7 +390,7 @@ namespace LANNOTRA
                 d = 0;
             }
             else
-                d = 12;
+                d = (short)ErrorCode.CIO_NotSupport;
 
             return d;
         }
@@ -405,8 +405,8 @@ namespace LANNOTRA
         public static short Get8KSystemKey(CIO io, ref CmdDebug p, short[] skey)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -414,7 +414,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -428,7 +428,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -444,8 +444,8 @@ namespace LANNOTRA
         public static short Set8KSystemKey(CIO io, ref CmdDebug p, short skey)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -453,7 +453,7 @@ namespace LANNOTRA
                 io.netAddress, skey);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -461,7 +461,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -477,8 +477,8 @@ namespace LANNOTRA
         public static short Get8KLED(CIO io, ref CmdDebug p, short[] led)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -486,7 +486,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -499,7 +499,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -516,8 +516,8 @@ namespace LANNOTRA
         public static short Set8KLED(CIO io, ref CmdDebug p, short index, short onoff)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -525,7 +525,7 @@ namespace LANNOTRA
                 io.netAddress, index, onoff);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -533,7 +533,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -558,8 +558,8 @@ namespace LANNOTRA
         public static short Get8K5LED(CIO io, ref CmdDebug p, string[] led5)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -567,7 +567,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -582,7 +582,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -601,8 +601,8 @@ namespace LANNOTRA
         public static short Set8K5LED(CIO io, ref CmdDebug p, string led5)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -612,7 +612,7 @@ namespace LANNOTRA
                 io.netAddress, led5);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -620,7 +620,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -640,8 +640,8 @@ namespace LANNOTRA
             ref string dateStr)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -649,7 +649,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -659,7 +659,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -678,8 +678,8 @@ namespace LANNOTRA
             ref string dateStr)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -687,7 +687,7 @@ namespace LANNOTRA
                 io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -696,7 +696,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -716,8 +716,8 @@ namespace LANNOTRA
             short mode)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -733,7 +733,7 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -741,7 +741,7 @@ namespace LANNOTRA
                     d = 0;
                 }
                 else
-                    d = 12;
+                    d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -759,8 +759,8 @@ namespace LANNOTRA
         {
             short d = -1;
             short index;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -771,13 +771,13 @@ namespace LANNOTRA
                 (byte)io.netAddress);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d != 0)
                 return d;
 
             // This reply starts with '>' rather than '!' like the other commands here. It holds
             // one hex digit per slot from offset 1, for example ">0F3" giving types 0, 15 and 3.
-            if (inRecv[0] != '>') d = 12;
+            if (inRecv[0] != '>') d = (short)ErrorCode.CIO_NotSupport;
             else
             {
                 // The slot count comes from io.module, so s.type must have at least that many
@@ -811,8 +811,8 @@ namespace LANNOTRA
         {
             short d = -1;
             short index;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string sub = string.Empty;
@@ -825,11 +825,11 @@ namespace LANNOTRA
                         (byte)io.netAddress);
                     p.cmd = cmd;
                     d = IOAPI.doDCONCmd(io, p,
-                        ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                        ref rlen, cmd, ref inRecv, ref respTime);
                     if (d != 0)
                         return d;
 
-                    if (inRecv[0] != '!') d = 12;
+                    if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                     else
                     {
 
@@ -866,10 +866,10 @@ namespace LANNOTRA
                         (byte)io.netAddress);
                     p.cmd = cmd;
                     d = IOAPI.doDCONCmd(io, p,
-                        ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                        ref rlen, cmd, ref inRecv, ref respTime);
                     if (d == 0)
                     {
-                        if (inRecv[0] != '!') d = 12;
+                        if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                         else
                         {
                             // $AAT1 covers slots 4-7, and its fields again start at offset 3, so
@@ -902,10 +902,10 @@ namespace LANNOTRA
                         (byte)io.netAddress);
                     p.cmd = cmd;
                     d = IOAPI.doDCONCmd(io, p,
-                        ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                        ref rlen, cmd, ref inRecv, ref respTime);
                     if (d == 0)
                     {
-                        if (inRecv[0] != '!') d = 12;
+                        if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                         else
                         {
                             // $AAT3 packs three characters per slot starting at offset 3, so slot
@@ -946,8 +946,8 @@ namespace LANNOTRA
             ref string slotid)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -957,10 +957,10 @@ namespace LANNOTRA
             p.cmd = cmd;
             p.cmdType = 100;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
-                if (inRecv[0] != '!') d = 12;
+                if (inRecv[0] != '!') d = (short)ErrorCode.CIO_NotSupport;
                 else
                 {
                     slotid = inRecv.Substring(3);
@@ -986,13 +986,13 @@ namespace LANNOTRA
             short chIndex, short hilo, short mode)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             // mode indexes this array directly, so a value outside 0-2 throws
             // IndexOutOfRangeException.
-            string[] AorM = { "D", "M", "L" };
+            string[] modeLetters = { "D", "M", "L" };
 
 
             string hilostr = string.Empty;
@@ -1007,14 +1007,14 @@ namespace LANNOTRA
             // commands.
             cmd = string.Format("${0:X2}S{1}C{2:X1}A{3}{4}",
                 (byte)io.netAddress, io.slotLocate, chIndex,
-                hilostr, AorM[mode]);
+                hilostr, modeLetters[mode]);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1033,8 +1033,8 @@ namespace LANNOTRA
             short chIndex, short hilo, ref short mode)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -1049,7 +1049,7 @@ namespace LANNOTRA
                 hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1060,7 +1060,7 @@ namespace LANNOTRA
                     else if (inRecv.Substring(3, 1) == "L") mode = 2;
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1089,8 +1089,8 @@ namespace LANNOTRA
             short chIndex, short hilo, short enStatus)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1114,11 +1114,11 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1138,8 +1138,8 @@ namespace LANNOTRA
             short chIndex, short hilo, ref short enstatus)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1153,7 +1153,7 @@ namespace LANNOTRA
 
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1163,7 +1163,7 @@ namespace LANNOTRA
                     else if (inRecv.Substring(3, 1) == "E") enstatus = 1;
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1183,8 +1183,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1196,11 +1196,11 @@ namespace LANNOTRA
                 (byte)io.netAddress, io.slotLocate, chIndex, hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1229,8 +1229,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1254,11 +1254,11 @@ namespace LANNOTRA
             }
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1279,8 +1279,8 @@ namespace LANNOTRA
             short chIndex, short hilo, ref short doslt, ref short doch)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1294,7 +1294,7 @@ namespace LANNOTRA
                 hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1309,7 +1309,7 @@ namespace LANNOTRA
 
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1330,8 +1330,8 @@ namespace LANNOTRA
 
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
@@ -1344,7 +1344,7 @@ namespace LANNOTRA
                 hilostr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1354,7 +1354,7 @@ namespace LANNOTRA
                     limit = Convert.ToSingle(inRecv.Substring(3, 7));
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1374,8 +1374,8 @@ namespace LANNOTRA
                 short chIndex, ref short hialarm, ref short loalarm)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -1386,7 +1386,7 @@ namespace LANNOTRA
                 io.netAddress, io.slotLocate, chIndex);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1396,7 +1396,7 @@ namespace LANNOTRA
                     loalarm = Convert.ToInt16(inRecv.Substring(4, 1));
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1414,8 +1414,8 @@ namespace LANNOTRA
             ref short jmp)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
 
@@ -1423,7 +1423,7 @@ namespace LANNOTRA
                 io.netAddress, io.slotLocate);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!')
@@ -1432,7 +1432,7 @@ namespace LANNOTRA
                     jmp = Convert.ToInt16(inRecv.Substring(3, 1));
                     d = 0;
                 }
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
@@ -1456,13 +1456,12 @@ namespace LANNOTRA
             short chIndex, short rangeCode, short hilo, float limit)
         {
             short d = -1;
-            short cmdLen = 0;
-            short inRecvlen = 0;
+            short rlen = 0;
+            short respTime = 0;
             string cmd = string.Empty;
             string inRecv = string.Empty;
             string hilostr = string.Empty;
             string limitstr = string.Empty;
-            string HDis = string.Empty;
             int dmax = 0, dmin = 0;
             bool isbipolar = false;
             short isdp = 0;
@@ -1518,11 +1517,11 @@ namespace LANNOTRA
                 hilostr, limitstr);
             p.cmd = cmd;
             d = IOAPI.doDCONCmd(io, p,
-                ref cmdLen, cmd, ref inRecv, ref inRecvlen);
+                ref rlen, cmd, ref inRecv, ref respTime);
             if (d == 0)
             {
                 if (inRecv[0] == '!') d = 0;
-                else d = 12;
+                else d = (short)ErrorCode.CIO_NotSupport;
             }
 
             return d;
