@@ -26,7 +26,7 @@ namespace LANNOTRA
             // it through IOAPI, fill p with the command, reply and response time, and return 0 on
             // success or an ErrorCode value otherwise.
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
 
@@ -71,10 +71,10 @@ namespace LANNOTRA
                 // fails.
                 p.cmd = dcomCmd;
 
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = dcomRec;
                     // Only a '>' lead character counts as success for this command. Any other
                     // reply is reported as not supported.
@@ -108,10 +108,10 @@ namespace LANNOTRA
                 // FF ..." form.
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     // The watchdog event is raised on Modbus success as well, because the module
                     // can accept the write while still holding its safe value.
@@ -123,7 +123,7 @@ namespace LANNOTRA
                 {
                     if (io.wdtTimeout)
                         EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -141,7 +141,7 @@ namespace LANNOTRA
         public static short WriteDOBit(CIO io, ref CmdDebug p, int chIndex, int bitValue)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             // doByteLen is computed here but only the ASCII forms below use the channel index
@@ -183,10 +183,10 @@ namespace LANNOTRA
                 #endregion
                 p.cmd = dcomCmd;
 
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = dcomRec;
                     if (dcomRec[0] == '>')
                     {
@@ -213,13 +213,13 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
 
                 if (retVal == 0)
                 {
                     if (io.wdtTimeout)
                         EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
@@ -227,7 +227,7 @@ namespace LANNOTRA
                 {
                     if (io.wdtTimeout)
                         EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -245,7 +245,7 @@ namespace LANNOTRA
         public static short ReadDO(CIO io, ref CmdDebug p, ref uint doValue, byte[] doBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             doByteLen = toByte(io.module.doCh);
@@ -306,11 +306,11 @@ namespace LANNOTRA
                 // therefore only decides the result while offline.
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (io.module.moduleType == (int)ModuleType.IO_CUMM)
                     {
@@ -358,7 +358,7 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 00 00 " + string.Format("{0:X2}", io.module.doCh);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The response data starts at byte 3, after the address, function and byte
@@ -367,13 +367,13 @@ namespace LANNOTRA
                     for (short i = 0; i < doByteLen; i++)
                         doValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(doValue, io.module.doCh, doBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -390,7 +390,7 @@ namespace LANNOTRA
         public static short SetDOPowerON(CIO io, ref CmdDebug p, uint poweron)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             doByteLen = toByte(io.module.doCh);
@@ -482,11 +482,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     // Substring(0, 1) throws on an empty reply, so this relies on a successful
                     // send always returning at least one character.
@@ -521,17 +521,17 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 46 27 " + cmd1;
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
 
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -550,7 +550,7 @@ namespace LANNOTRA
         public static short GetDOPowerON(CIO io, ref CmdDebug p, ref uint poweron, byte[] bitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             string s8 = string.Empty; short b7 = 0;
@@ -597,11 +597,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
@@ -697,19 +697,19 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 46 28";
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < doByteLen; i++)
                         poweron += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(poweron, io.module.doCh, bitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -727,7 +727,7 @@ namespace LANNOTRA
         public static short SetSafeValue(CIO io, ref CmdDebug p, uint safe)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             doByteLen = toByte(io.module.doCh);
@@ -805,11 +805,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
@@ -844,17 +844,17 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6}", io.netAddress, slot, addr / 256, addr % 256, io.module.doCh, doByteLen, cmd1);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
 
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -872,7 +872,7 @@ namespace LANNOTRA
         public static short GetDOSafeValue(CIO io, ref CmdDebug p, ref uint safeValue, byte[] bitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             string s8 = string.Empty; short b7 = 0;
@@ -915,11 +915,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
@@ -1003,19 +1003,19 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 80 00 " + string.Format("{0:X2}", io.module.doCh);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < doByteLen; i++)
                         safeValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(safeValue, io.module.doCh, bitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1033,7 +1033,7 @@ namespace LANNOTRA
         public static short ReadDI(CIO io, ref CmdDebug p, ref uint diValue, byte[] diBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short diByteLen = 0;
             short doByteLen = 0;
             short retVal = 0;
@@ -1072,10 +1072,10 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (io.module.moduleType == (int)ModuleType.IO_CUMM)
                         {
@@ -1141,19 +1141,19 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < diByteLen; i++)
                         diValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(diValue, io.module.diCh, diBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1171,7 +1171,7 @@ namespace LANNOTRA
         public static short ReadDICnt(CIO io, ref CmdDebug p, int chIndex, ref uint diCnt)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
             diCnt = 0;
@@ -1226,10 +1226,10 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == (int)ErrorCode.Normal)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1294,20 +1294,20 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     if (io.module.ID.IndexOf("26") >= 0)
                         diCnt = (UInt32)(((respArr[3] * 256 + respArr[4]) + (respArr[5] * 256 * 256 * 256) + (respArr[6] * 256 * 256)));
                     else
                         diCnt = (UInt32)(((respArr[4]) + (respArr[3] << 8)));
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1325,7 +1325,7 @@ namespace LANNOTRA
         public static short ClearDICnt(CIO io, ref CmdDebug p, int chIndex)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1374,10 +1374,10 @@ namespace LANNOTRA
                     retVal = 0;
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1422,16 +1422,16 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1451,7 +1451,7 @@ namespace LANNOTRA
         public static short ReadDILatch(CIO io, ref CmdDebug p, int HiLo, ref uint latchValue, byte[] latchBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short diByteLen = 0;
             short doByteLen = 0;
             short retVal = 0;
@@ -1487,10 +1487,10 @@ namespace LANNOTRA
 
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1516,19 +1516,19 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < diByteLen; i++)
                         latchValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(latchValue, io.module.diCh, latchBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1544,7 +1544,7 @@ namespace LANNOTRA
         public static short ClearDILatch(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1569,10 +1569,10 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1596,16 +1596,16 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1623,7 +1623,7 @@ namespace LANNOTRA
         public static short SetWDTTimer(CIO io, ref CmdDebug p, short wdtTime, short wdtEnable)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1662,11 +1662,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1687,16 +1687,16 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 06 01 E8 00 " + string.Format("{0:X2}", wdtTime);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1711,16 +1711,16 @@ namespace LANNOTRA
                     p.cmd = string.Format("{0:X2}", io.netAddress) + " 0F 01 03 00 02 01 00";
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1738,7 +1738,7 @@ namespace LANNOTRA
         public static short GetWDTTimer(CIO io, ref CmdDebug p, ref short wdtTime, ref short wdtEnable)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1772,11 +1772,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1809,18 +1809,18 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 03 01 E8 00 01";
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The register value arrives high byte first in bytes 3 and 4.
                     wdtTime = (short)((respArr[3] << 8) + respArr[4]);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1830,17 +1830,17 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 01 04 00 01";
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     wdtEnable = respArr[3];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1857,7 +1857,7 @@ namespace LANNOTRA
         public static short GetWDTStatus(CIO io, ref CmdDebug p, ref bool wdtStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -1880,11 +1880,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1911,20 +1911,20 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     if (respArr[3] > 0)
                         wdtStatus = true;
                     else
                         wdtStatus = false;
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1940,7 +1940,7 @@ namespace LANNOTRA
         public static short ResetWDT(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1960,11 +1960,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1981,16 +1981,16 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 05 01 0D FF 00";
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -2006,7 +2006,7 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short SetDIReverseFlag(CIO io, ref CmdDebug p, short Flag)
         {
-            short retx = 0, rlen = 0;
+            short retx = 0, respTime = 0;
             short retVal = 0;
 
             // Default and DCON share the ASCII path. Only single modules (IO_CUMM) are handled
@@ -2044,11 +2044,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2088,16 +2088,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         return 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2119,7 +2119,7 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetDIReverseFlag(CIO io, ref CmdDebug p, ref short DIFlag)
         {
-            short retx = 0, rlen = 0;
+            short retx = 0, respTime = 0;
             short retVal = 0;
             if (io.useProtocol < 1)
             {
@@ -2149,11 +2149,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2200,17 +2200,17 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     DIFlag = respArr[3];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2228,7 +2228,7 @@ namespace LANNOTRA
         public static short HostOK(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             // Broadcast means no reply is awaited. The "~**" command is addressed to every module
             // at once.
@@ -2246,7 +2246,7 @@ namespace LANNOTRA
                 // This changes the delay on the shared CIO object, so later commands through io
                 // keep the 20.
                 io.delayTime = 20;
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
             }
             else//Modbus Protocol
             {
@@ -2291,7 +2291,7 @@ namespace LANNOTRA
         public static short SetPWMDuty(CIO io, ref CmdDebug p, short chIndex, float duty)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2329,11 +2329,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2358,16 +2358,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2389,7 +2389,7 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetPWMDuty(CIO io, ref CmdDebug p, short chIndex, ref float duty)
         {
-            short retx = 0, rlen = 0;
+            short retx = 0, respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -2426,11 +2426,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2465,18 +2465,18 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The register holds tenths. For example, 01 C7 is 455, which gives 45.5.
                     duty = (float)((respArr[3] * 256 + respArr[4]) / 10.0);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2495,7 +2495,7 @@ namespace LANNOTRA
         public static short SetPWMFrequency(CIO io, ref CmdDebug p, short chIndex, uint freq)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2533,11 +2533,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2565,16 +2565,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2597,7 +2597,7 @@ namespace LANNOTRA
         public static short GetPWMFrequency(CIO io, ref CmdDebug p, short chIndex, ref uint freq)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -2631,11 +2631,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2667,19 +2667,19 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The low word comes first in the reply, the same order SetPWMFrequency
                     // writes.
                     freq = (uint)(respArr[3] * 256 + respArr[4] + respArr[5] * 256 * 256 * 256 + respArr[6] * 256 * 256);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2698,7 +2698,7 @@ namespace LANNOTRA
         public static short SetPWMContinueMode(CIO io, ref CmdDebug p, short chIndex, short mode)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2734,11 +2734,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2766,16 +2766,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2798,7 +2798,7 @@ namespace LANNOTRA
         public static short GetPWMContinueMode(CIO io, ref CmdDebug p, short chIndex, ref short mode)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -2832,11 +2832,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2867,18 +2867,18 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     //respArr[3]即Mode值
                     mode = respArr[3];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2897,7 +2897,7 @@ namespace LANNOTRA
         public static short SetPWMPulseCount(CIO io, ref CmdDebug p, short chIndex, int cnt)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2934,11 +2934,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2965,16 +2965,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2997,7 +2997,7 @@ namespace LANNOTRA
         public static short GetPWMPulseCount(CIO io, ref CmdDebug p, short chIndex, ref int cnt)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -3031,11 +3031,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3067,17 +3067,17 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     cnt = respArr[3] * 256 + respArr[4];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3097,7 +3097,7 @@ namespace LANNOTRA
         public static short SetPWMDITriggerConfig(CIO io, ref CmdDebug p, short chIndex, short config)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3133,11 +3133,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3166,16 +3166,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3192,16 +3192,16 @@ namespace LANNOTRA
                             #region ModbusCmdExe
                             cmdArr = Protocol.ModbusStrToByte(p.cmd);
                             respArr = new byte[1024];
-                            retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                            retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                             if (retVal == 0)
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = Protocol.ModbusByteToStr(respArr, retx);
                                 retVal = 0;
                             }
                             else
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = Protocol.ModbusByteToStr(respArr, retx);
                             }
                             #endregion
@@ -3228,7 +3228,7 @@ namespace LANNOTRA
         public static short GetPWMDITriggerConfig(CIO io, ref CmdDebug p, short chIndex, ref short config)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -3262,11 +3262,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3300,19 +3300,19 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     byte[] arrB = new byte[8];
                     Protocol.toBinary(respArr[3], 8, arrB);
                     config = arrB[chIndex];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3320,8 +3320,8 @@ namespace LANNOTRA
                 {
                     p.cmd = string.Format("{0:X2} {1:X2} 03 A0 00 08", io.netAddress, slot);
                     cmdArr = Protocol.ModbusStrToByte(p.cmd);
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
-                    p.responseTime = rlen;
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     if (retVal == 0 && ((respArr[3] >> chIndex) & 1) == 0)
                         config = 2;
@@ -3340,7 +3340,7 @@ namespace LANNOTRA
         public static short SetPWMStart(CIO io, ref CmdDebug p, short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3364,10 +3364,10 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                             if (retVal == 0)
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = ret1;
                                 if (ret1[0] == '?')
                                 {
@@ -3396,14 +3396,14 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
                         if (io.wdtTimeout)
                         {
                             EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
@@ -3413,7 +3413,7 @@ namespace LANNOTRA
                         {
                             EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3438,7 +3438,7 @@ namespace LANNOTRA
         public static short SetPWMSynChannel(CIO io, ref CmdDebug p, short chIndex, short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3475,11 +3475,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3506,16 +3506,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3538,7 +3538,7 @@ namespace LANNOTRA
         public static short GetPWMSynChannel(CIO io, ref CmdDebug p, short chIndex, ref short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -3572,11 +3572,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3608,19 +3608,19 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     byte[] arrB = new byte[8];
                     Protocol.toBinary(respArr[3], 8, arrB);
                     enStatus = arrB[chIndex];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3638,7 +3638,7 @@ namespace LANNOTRA
         public static short SyncPWMStart(CIO io, ref CmdDebug p, short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3662,10 +3662,10 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                             if (retVal == 0)
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = ret1;
                                 if (ret1[0] == '?')
                                 {
@@ -3694,14 +3694,14 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
                         if (io.wdtTimeout)
                         {
                             EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
@@ -3711,7 +3711,7 @@ namespace LANNOTRA
                         {
                             EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3733,7 +3733,7 @@ namespace LANNOTRA
         public static short SavePWMConfig(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3768,11 +3768,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3796,16 +3796,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3829,7 +3829,7 @@ namespace LANNOTRA
         public static short GetPWMDIOStatus(CIO io, ref CmdDebug p, byte[] pwmBitArr, byte[] diBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -3851,11 +3851,11 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3884,17 +3884,17 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     Protocol.toBinary(respArr[3], io.module.pwmCh, pwmBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3905,17 +3905,17 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     Protocol.toBinary(respArr[3], io.module.diCh, diBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3933,7 +3933,7 @@ namespace LANNOTRA
         public static short EnableDICh(CIO io, ref CmdDebug p, uint ChStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3950,10 +3950,10 @@ namespace LANNOTRA
                             cmd1 = string.Format("${0:X2}D{1:X2}", io.netAddress, ChStatus);
                         }
                         p.cmd = cmd1;
-                        retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                        retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3989,7 +3989,7 @@ namespace LANNOTRA
         public static short GetEnableDICh(CIO io, ref CmdDebug p, ref uint ChStatus, byte[] ChBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = (int)ErrorCode.NotSupprot;
 
             if (io.useProtocol < 1)
@@ -4002,10 +4002,10 @@ namespace LANNOTRA
                     cmd1 = string.Format("${0:X2}D", io.netAddress);
                 }
                 p.cmd = cmd1;
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -4030,7 +4030,7 @@ namespace LANNOTRA
         public static short SetDIConnection(CIO io, ref CmdDebug p, short enableFlag)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4047,10 +4047,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4090,7 +4090,7 @@ namespace LANNOTRA
         public static short GetDIConnection(CIO io, ref CmdDebug p, ref short enableFlag)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4107,10 +4107,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4152,7 +4152,7 @@ namespace LANNOTRA
         public static short SetONDelayTime(CIO io, ref CmdDebug p, short delayTime)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4169,10 +4169,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4214,7 +4214,7 @@ namespace LANNOTRA
         public static short GetONDelayTime(CIO io, ref CmdDebug p, ref short delayTime)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4231,10 +4231,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4281,9 +4281,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short DisablePowerOnValue(CIO io, ref CmdDebug p)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
 
@@ -4298,21 +4298,19 @@ namespace LANNOTRA
 
                     cmd1 = string.Format("~{0:X2}S{1:X1}5PC", io.netAddress, io.slotLocate);
                     p.cmd = cmd1;
-                    // The arguments are in a different order from the other methods: the call's
-                    // result lands in retx, and retx is what is returned. Protocols other than the
-                    // ASCII ones leave retx at -1.
-                    retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+                    // Protocols other than the ASCII ones leave retVal at -1.
+                    retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-                    if (retx == 0)
+                    if (retVal == 0)
                     {
                         if (ret1[0] == '!')
-                            retx = 0;
+                            retVal = 0;
                         else
-                            retx = (int)ErrorCode.CIO_NotSupport;
+                            retVal = (int)ErrorCode.CIO_NotSupport;
                     }
                     break;
             }
-            return retx;
+            return retVal;
         }
 
         /// <summary>
@@ -4326,9 +4324,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetPowerONStatus(CIO io, ref CmdDebug p, ref short S)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
 
@@ -4343,24 +4341,24 @@ namespace LANNOTRA
 
                     cmd1 = string.Format("~{0:X2}S{1:X1}4PS", io.netAddress, io.slotLocate);
                     p.cmd = cmd1;
-                    // As in DisablePowerOnValue, the call's result is in retx. Modbus returns -1
+                    // As in DisablePowerOnValue, the call's result is in retVal. Modbus returns -1
                     // and leaves S unchanged.
-                    retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+                    retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-                    if (retx == 0)
+                    if (retVal == 0)
                     {
                         if (ret1[0] == '!')
                         {
                             S = Convert.ToInt16(ret1.Substring(3, 1));
-                            retx = 0;
+                            retVal = 0;
                         }
                         else
-                            retx = (int)ErrorCode.CIO_NotSupport;
+                            retVal = (int)ErrorCode.CIO_NotSupport;
                     }
                     break;
             }
 
-            return retx;
+            return retVal;
         }
 
         /// <summary>
@@ -4372,9 +4370,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short SetUIOConfig(CIO io, ref CmdDebug p, UInt16 UConfig)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
             if (io.module.moduleType == (int)ModuleType.IO_CUMM)
@@ -4384,18 +4382,18 @@ namespace LANNOTRA
 
             cmd1 = string.Format("#{0:X2}S{1:X1}U{2:X4}", io.netAddress, io.slotLocate, UConfig);
             p.cmd = cmd1;
-            retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+            retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-            if (retx == 0)
+            if (retVal == 0)
             {
                 // This command reports success with '>', not '!'.
                 if (ret1[0] == '>')
-                    retx = 0;
+                    retVal = 0;
                 else
-                    retx = (int)ErrorCode.CIO_NotSupport;
+                    retVal = (int)ErrorCode.CIO_NotSupport;
             }
 
-            return retx;
+            return retVal;
         }
 
         /// <summary>
@@ -4408,9 +4406,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetUIOConfig(CIO io, ref CmdDebug p, ref UInt16 UConfig, Byte[] UBitArr)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             short doByteLen = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
@@ -4422,22 +4420,22 @@ namespace LANNOTRA
 
             cmd1 = string.Format("${0:X2}S{1:X1}U2", io.netAddress, io.slotLocate);
             p.cmd = cmd1;
-            retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+            retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-            if (retx == 0)
+            if (retVal == 0)
             {
                 if (ret1[0] == '!')
                 {
                     // The config digits are parsed as hex, as SetUIOConfig sends them. Their width is 2*doByteLen.
                     UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2), 16);
                     Protocol.toBinary(UConfig, io.module.doCh, UBitArr);
-                    retx = 0;
+                    retVal = 0;
                 }
                 else
-                    retx = (int)ErrorCode.CIO_NotSupport;
+                    retVal = (int)ErrorCode.CIO_NotSupport;
             }
 
-            return retx;
+            return retVal;
         }
 
         #endregion
