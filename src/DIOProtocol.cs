@@ -553,7 +553,7 @@ namespace LANNOTRA
             short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
-            string s8 = string.Empty; short b7 = 0;
+            string firmware = string.Empty; short diReverseFlag = 0;
             doByteLen = toByte(io.module.doCh);
             // As in ReadDO, at least one byte is parsed when the module has fewer than 8 DO
             // channels.
@@ -631,13 +631,13 @@ namespace LANNOTRA
                                         // hex values of the parts are added together. With one
                                         // part, it is read as decimal. That sum is compared with
                                         // 41472.
-                                        Protocol.GetFirmware(io, ref s8);
-                                        string[] arr1 = s8.Split('.');
+                                        Protocol.GetFirmware(io, ref firmware);
+                                        string[] firmwareParts = firmware.Split('.');
                                         version = 0;
-                                        if (arr1.Length == 2)
-                                            version = Convert.ToUInt32(arr1[0], 16) + Convert.ToUInt32(arr1[1], 16);
-                                        else if (arr1.Length == 1)
-                                            version = Convert.ToUInt32(s8);
+                                        if (firmwareParts.Length == 2)
+                                            version = Convert.ToUInt32(firmwareParts[0], 16) + Convert.ToUInt32(firmwareParts[1], 16);
+                                        else if (firmwareParts.Length == 1)
+                                            version = Convert.ToUInt32(firmware);
                                     }
                                     // From firmware 41472 upward, the order follows bit 4 of the
                                     // DI reverse flag. With the bit set, the bytes are swapped, so
@@ -646,8 +646,8 @@ namespace LANNOTRA
                                     {
                                         #region DI反相旗標
                                         CmdDebug p2 = new CmdDebug("GetDIReverseFlag");
-                                        GetDIReverseFlag(io, ref p2, ref b7);
-                                        if ((b7 & 4) == 4)
+                                        GetDIReverseFlag(io, ref p2, ref diReverseFlag);
+                                        if ((diReverseFlag & 4) == 4)
                                         {
 
                                             // The two byte pairs are swapped back to the high byte
@@ -875,7 +875,7 @@ namespace LANNOTRA
             short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
-            string s8 = string.Empty; short b7 = 0;
+            string firmware = string.Empty; short diReverseFlag = 0;
             doByteLen = toByte(io.module.doCh);
             if (io.module.doCh < 8) doByteLen = 1;
             safeValue = 0;
@@ -943,20 +943,20 @@ namespace LANNOTRA
                                     }
                                     else
                                     {
-                                        Protocol.GetFirmware(io, ref s8);
-                                        string[] arr1 = s8.Split('.');
+                                        Protocol.GetFirmware(io, ref firmware);
+                                        string[] firmwareParts = firmware.Split('.');
                                         version = 0;
-                                        if (arr1.Length == 2)
-                                            version = Convert.ToUInt32(arr1[0], 16) + Convert.ToUInt32(arr1[1], 16);
-                                        else if (arr1.Length == 1)
-                                            version = Convert.ToUInt32(s8);
+                                        if (firmwareParts.Length == 2)
+                                            version = Convert.ToUInt32(firmwareParts[0], 16) + Convert.ToUInt32(firmwareParts[1], 16);
+                                        else if (firmwareParts.Length == 1)
+                                            version = Convert.ToUInt32(firmware);
                                     }
                                     if (version >= 41472)
                                     {
                                         #region DI反相旗標
                                         CmdDebug p2 = new CmdDebug("GetDIReverseFlag");
-                                        GetDIReverseFlag(io, ref p2, ref b7);
-                                        if ((b7 & 4) == 4)
+                                        GetDIReverseFlag(io, ref p2, ref diReverseFlag);
+                                        if ((diReverseFlag & 4) == 4)
                                         {
                                             safeValue = Convert.ToUInt32(ret1.Substring(5, 2) + ret1.Substring(3, 2), 16);
                                         }
