@@ -3373,7 +3373,7 @@ namespace LANNOTRA
                                 {
                                     if (io.wdtTimeout)
                                     {
-                                        EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                                        EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                                     }
                                     retVal = (int)ErrorCode.CIO_NotSupport;
                                 }
@@ -3401,7 +3401,7 @@ namespace LANNOTRA
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                         p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
@@ -3411,7 +3411,7 @@ namespace LANNOTRA
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                         p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
@@ -3671,7 +3671,7 @@ namespace LANNOTRA
                                 {
                                     if (io.wdtTimeout)
                                     {
-                                        EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                                        EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                                     }
                                     retVal = (int)ErrorCode.CIO_NotSupport;
                                 }
@@ -3699,7 +3699,7 @@ namespace LANNOTRA
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                         p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
@@ -3709,7 +3709,7 @@ namespace LANNOTRA
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
                         p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
