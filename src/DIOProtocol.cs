@@ -827,9 +827,9 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                // slot fills the function-code position: 15 is 0x0F, write multiple coils. addr
+                // func fills the function-code position: 15 is 0x0F, write multiple coils. addr
                 // 0x80 is split into its high and low bytes as the starting coil.
-                Int16 slot = 15; UInt16 addr = 0x80;
+                Int16 func = 15; UInt16 addr = 0x80;
                 string cmd1 = string.Empty;
                 for (int i = 0; i < doByteLen; i++)
                 {
@@ -841,7 +841,7 @@ namespace LANNOTRA
 
                 // Layout: address, function, start high, start low, quantity (doCh), byte count,
                 // then the data bytes from the loop above.
-                p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6}", io.netAddress, slot, addr / 256, addr % 256, io.module.doCh, doByteLen, cmd1);
+                p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6}", io.netAddress, func, addr / 256, addr % 256, io.module.doCh, doByteLen, cmd1);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
                 retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
@@ -1252,13 +1252,12 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                // slot is the function code: 3 reads holding registers and 4 reads input
-                // registers. It is named slot but it fills the function byte.
-                Int16 slot = 3; UInt16 addr = 0;
+                // func is the function code: 3 reads holding registers and 4 reads input registers.
+                Int16 func = 3; UInt16 addr = 0;
                 if (io.module.aiCh > 0 && io.module.ID != "Z2026")
                 {
                     #region AI模組(z7002在AI誤判為2026，所以採用7002格式)
-                    slot = 3;
+                    func = 3;
                     if (io.module.ID == "7002")
                         addr = (ushort)(0x60 + chIndex);
                     else if (io.module.ID == "tAD4P2C2")
@@ -1266,13 +1265,13 @@ namespace LANNOTRA
                     else
                         addr = 0x60;
 
-                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 01", io.netAddress, slot, addr / 256, addr % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 01", io.netAddress, func, addr / 256, addr % 256);
                     #endregion
                 }
                 else if (io.module.ID == "Z2026" || io.module.ID == "7024R" || io.module.ID == "ZT-2026" || io.module.ID == "7026")
                 {
                     #region 26系列模組
-                    slot = 3;
+                    func = 3;
                     // 26-series counters are 32 bits wide and use two registers each, so channel n
                     // starts at 128 + 2n. For example, channel 3 starts at 134.
                     if (io.module.ID.IndexOf("26") >= 0)
@@ -1280,14 +1279,14 @@ namespace LANNOTRA
                     else
                         addr = (ushort)(chIndex + 128);
 
-                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 02", io.netAddress, slot, addr / 256, addr % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 02", io.netAddress, func, addr / 256, addr % 256);
                     #endregion
                 }
                 else
                 {
                     #region 數位模組
-                    slot = 4;
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, slot, chIndex);
+                    func = 4;
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, chIndex);
                     #endregion
                 }
 
@@ -1392,9 +1391,9 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                // slot 5 is the write-single-coil function code. FF 00 on the chosen clear coil
+                // func 5 is the write-single-coil function code. FF 00 on the chosen clear coil
                 // triggers the clear.
-                Int16 slot = 5;
+                Int16 func = 5;
                 #region 數位模組
                 // Analog modules other than the 026 family share one clear coil at 0x0109. Only
                 // 7002 clears per channel.
@@ -1402,20 +1401,20 @@ namespace LANNOTRA
                 {
                     if (io.module.ID == "7002")
                     {
-                        p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, slot, chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, func, chIndex);
                     }
                     else
                     {
-                        p.cmd = string.Format("{0:X2} {1:X2} 01 09 FF 00", io.netAddress, slot);
+                        p.cmd = string.Format("{0:X2} {1:X2} 01 09 FF 00", io.netAddress, func);
                     }
                 }
                 else if (io.module.ID.IndexOf("7026") >= 0)
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 00 FF 00", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 00 FF 00", io.netAddress, func);
                 else if (io.module.ID.IndexOf("2026") >= 0)
-                    p.cmd = string.Format("{0:X2} {1:X2} 03 00 FF 00", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 00 FF 00", io.netAddress, func);
                 else
                 {
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, slot, chIndex);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, func, chIndex);
                 }
                 #endregion
 
@@ -1903,11 +1902,11 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                Int16 slot = 1;
-                slot = 1;
+                Int16 func = 1;
+                func = 1;
                 // Function 01 reads the single status coil at 0x010D. The same coil is pulsed on
                 // by ResetWDT.
-                p.cmd = string.Format("{0:X2} {1:X2} 01 0D 00 01", io.netAddress, slot);
+                p.cmd = string.Format("{0:X2} {1:X2} 01 0D 00 01", io.netAddress, func);
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
@@ -2063,16 +2062,16 @@ namespace LANNOTRA
                     break;
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
-                    Int16 slot;
+                    Int16 func;
                     // 7088 keeps its reverse flag on coil 0x0115. Other modules use the
                     // module-specific function 46.
                     if (io.module.ID == "7088")
                     {
-                        slot = 5;
+                        func = 5;
                         if (Flag == 1)
-                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 FF 00", io.netAddress, slot);
+                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 FF 00", io.netAddress, func);
                         else
-                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 00", io.netAddress, slot);
+                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 00", io.netAddress, func);
                     }
                     else
                     {
@@ -2180,11 +2179,11 @@ namespace LANNOTRA
             }
             else
             {
-                short slot;
+                short func;
                 if (io.module.ID == "7088")
                 {
-                    slot = 1;
-                    p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 01", io.netAddress, slot);
+                    func = 1;
+                    p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 01", io.netAddress, func);
                 }
                 else
                 {
@@ -2350,10 +2349,10 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 6;
+                    Int16 func = 6;
                     // Duty is sent in tenths as a high and a low byte. For example, 45.5 gives
                     // 455, which is 01 C7. The register is 0xC0 plus the channel index.
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0xc0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 0xc0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2458,9 +2457,9 @@ namespace LANNOTRA
             else
             {
                 #region Set command string
-                Int16 slot = 3;
+                Int16 func = 3;
                 // Duty registers start at 192 (0xC0) plus the channel index.
-                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01", io.netAddress, slot, 192 + chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01", io.netAddress, func, 192 + chIndex);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2554,13 +2553,13 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 16;
+                    Int16 func = 16;
                     UInt16 hiWord = (UInt16)(freq / 0x00010000);
                     UInt16 lowWord = (UInt16)(freq % 0x00010000);
                     // Each channel takes two registers starting at 0xE0 + 2*ch. The low word is
                     // written before the high word. For example, 100000 (0x186A0) gives 86 A0 00
                     // 01.
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, slot, 0xe0 + chIndex * 2, lowWord / 256, lowWord % 256, hiWord / 256, hiWord % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, func, 0xe0 + chIndex * 2, lowWord / 256, lowWord % 256, hiWord / 256, hiWord % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2661,8 +2660,8 @@ namespace LANNOTRA
             else
             {
                 #region Set command string
-                Int16 slot = 3;
-                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02", io.netAddress, slot, 224 + chIndex * 2);
+                Int16 func = 3;
+                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02", io.netAddress, func, 224 + chIndex * 2);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2755,13 +2754,13 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Function 05 on coil 0x60 + ch. FF 00 selects continuous output and 00 00
                     // selects a fixed pulse count.
                     if (mode == 1)
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0x60 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0x60 + chIndex);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0x60 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0x60 + chIndex);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2861,8 +2860,8 @@ namespace LANNOTRA
             else//ModBus
             {
                 #region Set command string
-                Int16 slot = 1;
-                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, slot, 0x60 + chIndex);
+                Int16 func = 1;
+                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, func, 0x60 + chIndex);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -2955,12 +2954,12 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 6;
+                    Int16 func = 6;
                     UInt16 hiWord = (UInt16)(cnt / 256);
                     UInt16 lowWord = (UInt16)(cnt % 256);
                     // The count is sent high byte first to register 0x20 + ch. For example, 300
                     // gives 01 2C. Counts are meant to fit in 16 bits.
-                    p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0x20 + chIndex, (UInt16)(cnt / 256), (UInt16)cnt % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 0x20 + chIndex, (UInt16)(cnt / 256), (UInt16)cnt % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3061,8 +3060,8 @@ namespace LANNOTRA
             else
             {
                 #region Set command string
-                Int16 slot = 3;
-                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, slot, 0x20 + chIndex);
+                Int16 func = 3;
+                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, func, 0x20 + chIndex);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3154,14 +3153,14 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Step one sets the enable coil at 0x80 + ch. Only when it succeeds and config
                     // is nonzero does step two pick the level on coil 0xA0 + ch: ON for config 1
                     // and OFF for config 2.
                     if (config == 0)
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0x80 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0x80 + chIndex);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0x80 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0x80 + chIndex);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3185,9 +3184,9 @@ namespace LANNOTRA
                         {
                             #region Set command string
                             if (config == 2)
-                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0xa0 + chIndex);
+                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0xa0 + chIndex);
                             else
-                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0xa0 + chIndex);
+                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0xa0 + chIndex);
                             #endregion
                             #region ModbusCmdExe
                             cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3291,11 +3290,11 @@ namespace LANNOTRA
             else//Modbus
             {
                 #region Set command string
-                Int16 slot = 1;
+                Int16 func = 1;
                 // Eight trigger coils are read from 0x80, then for an enabled channel the level
                 // coils from 0xA0 (ON for config 1, OFF for config 2). chIndex must be from 0 to 7,
                 // or arrB[chIndex] throws.
-                p.cmd = string.Format("{0:X2} {1:X2} 03 80 00 08", io.netAddress, slot);
+                p.cmd = string.Format("{0:X2} {1:X2} 03 80 00 08", io.netAddress, func);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3318,7 +3317,7 @@ namespace LANNOTRA
                 #endregion
                 if (retVal == 0 && config == 1)
                 {
-                    p.cmd = string.Format("{0:X2} {1:X2} 03 A0 00 08", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 A0 00 08", io.netAddress, func);
                     cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     p.responseTime = respTime;
@@ -3386,11 +3385,11 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 0x0f;
+                    Int16 func = 0x0f;
                     UInt16 addr = 0x00;
                     // Write multiple coils from 0, one per PWM channel, with a single data byte.
                     // Bit i of enStatus starts channel i.
-                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6:X2}", io.netAddress, slot, addr / 256, addr % 256,
+                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6:X2}", io.netAddress, func, addr / 256, addr % 256,
                         io.module.pwmCh, 1, enStatus & 0xff);
                     #endregion
                     #region ModbusCmdExe
@@ -3496,12 +3495,12 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // The sync flag for each channel is coil 0xC0 + ch.
                     if (enStatus == 1)
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0xc0 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0xc0 + chIndex);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0xc0 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0xc0 + chIndex);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3601,9 +3600,9 @@ namespace LANNOTRA
             else//Modbus
             {
                 #region Set command string
-                Int16 slot = 1;
+                Int16 func = 1;
                 // Eight coils are read from 0xC0, so chIndex must be from 0 to 7.
-                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 08", io.netAddress, slot, 0xc0);
+                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 08", io.netAddress, func, 0xc0);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3684,12 +3683,12 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Coil 0x0121 starts or stops all channels that have their sync flag set.
                     if (enStatus == 1)
-                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 ff 00", io.netAddress, slot);
+                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 ff 00", io.netAddress, func);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 00 00", io.netAddress, slot);
+                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 00 00", io.netAddress, func);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3789,9 +3788,9 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Coil 0x0120 asks the module to store the PWM settings.
-                    p.cmd = string.Format("{0:X2} {1:X2} 01 20 ff 00", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 01 20 ff 00", io.netAddress, func);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3876,10 +3875,10 @@ namespace LANNOTRA
             else//Modbus Protocol
             {
                 #region Set command string
-                short slot = 1;
+                short func = 1;
                 // The byte after the address fills the function code: 01 reads PWM coils from 0
                 // and then DI coils from 0x20. Each takes one byte of data.
-                p.cmd = string.Format("{0:X2} {1:X2} 00 00 00 {2:X2}", io.netAddress, slot, io.module.pwmCh);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 00 00 {2:X2}", io.netAddress, func, io.module.pwmCh);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
@@ -3899,8 +3898,8 @@ namespace LANNOTRA
                 }
                 #endregion
                 #region Set command string
-                slot = 1;
-                p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 {2:X2}", io.netAddress, slot, io.module.diCh);
+                func = 1;
+                p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 {2:X2}", io.netAddress, func, io.module.diCh);
                 #endregion
                 #region ModbusCmdExe
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
