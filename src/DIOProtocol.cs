@@ -1476,7 +1476,7 @@ namespace LANNOTRA
                 }
                 #endregion
                 p.cmd = cmd1;
-                // Offline, latchValue stays 0, and toBinary below then fills latchLowArr with
+                // Offline, latchValue stays 0, and toBinary below then fills latchBitArr with
                 // zeros.
                 if (io.isOffline)//使用離線資料
                 {
@@ -1903,7 +1903,6 @@ namespace LANNOTRA
             else//Modbus Protocol
             {
                 Int16 func = 1;
-                func = 1;
                 // Function 01 reads the single status coil at 0x010D. The same coil is pulsed on
                 // by ResetWDT.
                 p.cmd = string.Format("{0:X2} {1:X2} 01 0D 00 01", io.netAddress, func);
@@ -2955,8 +2954,6 @@ namespace LANNOTRA
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
                     Int16 func = 6;
-                    UInt16 hiWord = (UInt16)(cnt / 256);
-                    UInt16 lowWord = (UInt16)(cnt % 256);
                     // The count is sent high byte first to register 0x20 + ch. For example, 300
                     // gives 01 2C. Counts are meant to fit in 16 bits.
                     p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 0x20 + chIndex, (UInt16)(cnt / 256), (UInt16)cnt % 256);
@@ -4064,7 +4061,6 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     UInt16 addr = 0;
-                    UInt16[] coils = new UInt16[14];
                     addr = 0x0111;//273
                     retVal = ModFun.modWriteSingleCoil(io, ref p, addr, (enableFlag & 0x01) == 1);
                     if (retVal == 0)
@@ -4186,11 +4182,10 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     UInt16 addr = 0;
-                    UInt16[] coils = new UInt16[14];
                     addr = 0x01F1;//497
                     // The delay is written to holding register 0x01F1. The same register is read
                     // back by GetONDelayTime.
-                    retVal = ModFun.modWriteInt(io, ref p, addr, (Int16)delayTime);
+                    retVal = ModFun.modWriteInt(io, ref p, addr, delayTime);
                     if (retVal == 0)
                     {
                         retVal = (int)ErrorCode.Normal;
