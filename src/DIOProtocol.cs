@@ -26,7 +26,7 @@ namespace LANNOTRA
             // it through IOAPI, fill p with the command, reply and response time, and return 0 on
             // success or an ErrorCode value otherwise.
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
 
@@ -71,10 +71,10 @@ namespace LANNOTRA
                 // fails.
                 p.cmd = dcomCmd;
 
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = dcomRec;
                     // Only a '>' lead character counts as success for this command. Any other
                     // reply is reported as not supported.
@@ -108,10 +108,10 @@ namespace LANNOTRA
                 // FF ..." form.
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     // The watchdog event is raised on Modbus success as well, because the module
                     // can accept the write while still holding its safe value.
@@ -123,7 +123,7 @@ namespace LANNOTRA
                 {
                     if (io.wdtTimeout)
                         EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -141,7 +141,7 @@ namespace LANNOTRA
         public static short WriteDOBit(CIO io, ref CmdDebug p, int chIndex, int bitValue)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             // doByteLen is computed here but only the ASCII forms below use the channel index
@@ -183,10 +183,10 @@ namespace LANNOTRA
                 #endregion
                 p.cmd = dcomCmd;
 
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, dcomCmd, ref dcomRec, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = dcomRec;
                     if (dcomRec[0] == '>')
                     {
@@ -213,13 +213,13 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
 
                 if (retVal == 0)
                 {
                     if (io.wdtTimeout)
                         EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
@@ -227,7 +227,7 @@ namespace LANNOTRA
                 {
                     if (io.wdtTimeout)
                         EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -245,7 +245,7 @@ namespace LANNOTRA
         public static short ReadDO(CIO io, ref CmdDebug p, ref uint doValue, byte[] doBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             doByteLen = toByte(io.module.doCh);
@@ -306,11 +306,11 @@ namespace LANNOTRA
                 // therefore only decides the result while offline.
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (io.module.moduleType == (int)ModuleType.IO_CUMM)
                     {
@@ -358,7 +358,7 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 00 00 " + string.Format("{0:X2}", io.module.doCh);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The response data starts at byte 3, after the address, function and byte
@@ -367,13 +367,13 @@ namespace LANNOTRA
                     for (short i = 0; i < doByteLen; i++)
                         doValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(doValue, io.module.doCh, doBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -390,7 +390,7 @@ namespace LANNOTRA
         public static short SetDOPowerON(CIO io, ref CmdDebug p, uint poweron)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             doByteLen = toByte(io.module.doCh);
@@ -482,11 +482,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     // Substring(0, 1) throws on an empty reply, so this relies on a successful
                     // send always returning at least one character.
@@ -521,17 +521,17 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 46 27 " + cmd1;
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
 
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -550,10 +550,10 @@ namespace LANNOTRA
         public static short GetDOPowerON(CIO io, ref CmdDebug p, ref uint poweron, byte[] bitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
-            string s8 = string.Empty; short b7 = 0;
+            string firmware = string.Empty; short diReverseFlag = 0;
             doByteLen = toByte(io.module.doCh);
             // As in ReadDO, at least one byte is parsed when the module has fewer than 8 DO
             // channels.
@@ -597,11 +597,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
@@ -631,13 +631,13 @@ namespace LANNOTRA
                                         // hex values of the parts are added together. With one
                                         // part, it is read as decimal. That sum is compared with
                                         // 41472.
-                                        Protocol.GetFirmware(io, ref s8);
-                                        string[] arr1 = s8.Split('.');
+                                        Protocol.GetFirmware(io, ref firmware);
+                                        string[] firmwareParts = firmware.Split('.');
                                         version = 0;
-                                        if (arr1.Length == 2)
-                                            version = Convert.ToUInt32(arr1[0], 16) + Convert.ToUInt32(arr1[1], 16);
-                                        else if (arr1.Length == 1)
-                                            version = Convert.ToUInt32(s8);
+                                        if (firmwareParts.Length == 2)
+                                            version = Convert.ToUInt32(firmwareParts[0], 16) + Convert.ToUInt32(firmwareParts[1], 16);
+                                        else if (firmwareParts.Length == 1)
+                                            version = Convert.ToUInt32(firmware);
                                     }
                                     // From firmware 41472 upward, the order follows bit 4 of the
                                     // DI reverse flag. With the bit set, the bytes are swapped, so
@@ -646,8 +646,8 @@ namespace LANNOTRA
                                     {
                                         #region DI反相旗標
                                         CmdDebug p2 = new CmdDebug("GetDIReverseFlag");
-                                        GetDIReverseFlag(io, ref p2, ref b7);
-                                        if ((b7 & 4) == 4)
+                                        GetDIReverseFlag(io, ref p2, ref diReverseFlag);
+                                        if ((diReverseFlag & 4) == 4)
                                         {
 
                                             // The two byte pairs are swapped back to the high byte
@@ -697,19 +697,19 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 46 28";
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < doByteLen; i++)
                         poweron += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(poweron, io.module.doCh, bitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -727,7 +727,7 @@ namespace LANNOTRA
         public static short SetSafeValue(CIO io, ref CmdDebug p, uint safe)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
             doByteLen = toByte(io.module.doCh);
@@ -805,11 +805,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
@@ -827,9 +827,9 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                // slot fills the function-code position: 15 is 0x0F, write multiple coils. addr
+                // func fills the function-code position: 15 is 0x0F, write multiple coils. addr
                 // 0x80 is split into its high and low bytes as the starting coil.
-                Int16 slot = 15; UInt16 addr = 0x80;
+                Int16 func = 15; UInt16 addr = 0x80;
                 string cmd1 = string.Empty;
                 for (int i = 0; i < doByteLen; i++)
                 {
@@ -841,20 +841,20 @@ namespace LANNOTRA
 
                 // Layout: address, function, start high, start low, quantity (doCh), byte count,
                 // then the data bytes from the loop above.
-                p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6}", io.netAddress, slot, addr / 256, addr % 256, io.module.doCh, doByteLen, cmd1);
+                p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6}", io.netAddress, func, addr / 256, addr % 256, io.module.doCh, doByteLen, cmd1);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
 
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -872,10 +872,10 @@ namespace LANNOTRA
         public static short GetDOSafeValue(CIO io, ref CmdDebug p, ref uint safeValue, byte[] bitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short doByteLen = 0;
             short retVal = 0;
-            string s8 = string.Empty; short b7 = 0;
+            string firmware = string.Empty; short diReverseFlag = 0;
             doByteLen = toByte(io.module.doCh);
             if (io.module.doCh < 8) doByteLen = 1;
             safeValue = 0;
@@ -915,11 +915,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1.Substring(0, 1) == "!")
                     {
@@ -943,20 +943,20 @@ namespace LANNOTRA
                                     }
                                     else
                                     {
-                                        Protocol.GetFirmware(io, ref s8);
-                                        string[] arr1 = s8.Split('.');
+                                        Protocol.GetFirmware(io, ref firmware);
+                                        string[] firmwareParts = firmware.Split('.');
                                         version = 0;
-                                        if (arr1.Length == 2)
-                                            version = Convert.ToUInt32(arr1[0], 16) + Convert.ToUInt32(arr1[1], 16);
-                                        else if (arr1.Length == 1)
-                                            version = Convert.ToUInt32(s8);
+                                        if (firmwareParts.Length == 2)
+                                            version = Convert.ToUInt32(firmwareParts[0], 16) + Convert.ToUInt32(firmwareParts[1], 16);
+                                        else if (firmwareParts.Length == 1)
+                                            version = Convert.ToUInt32(firmware);
                                     }
                                     if (version >= 41472)
                                     {
                                         #region DI反相旗標
                                         CmdDebug p2 = new CmdDebug("GetDIReverseFlag");
-                                        GetDIReverseFlag(io, ref p2, ref b7);
-                                        if ((b7 & 4) == 4)
+                                        GetDIReverseFlag(io, ref p2, ref diReverseFlag);
+                                        if ((diReverseFlag & 4) == 4)
                                         {
                                             safeValue = Convert.ToUInt32(ret1.Substring(5, 2) + ret1.Substring(3, 2), 16);
                                         }
@@ -1003,19 +1003,19 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 00 80 00 " + string.Format("{0:X2}", io.module.doCh);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < doByteLen; i++)
                         safeValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(safeValue, io.module.doCh, bitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1033,7 +1033,7 @@ namespace LANNOTRA
         public static short ReadDI(CIO io, ref CmdDebug p, ref uint diValue, byte[] diBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short diByteLen = 0;
             short doByteLen = 0;
             short retVal = 0;
@@ -1072,10 +1072,10 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (io.module.moduleType == (int)ModuleType.IO_CUMM)
                         {
@@ -1141,19 +1141,19 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < diByteLen; i++)
                         diValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(diValue, io.module.diCh, diBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1171,7 +1171,7 @@ namespace LANNOTRA
         public static short ReadDICnt(CIO io, ref CmdDebug p, int chIndex, ref uint diCnt)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
             diCnt = 0;
@@ -1226,10 +1226,10 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == (int)ErrorCode.Normal)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1252,13 +1252,12 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                // slot is the function code: 3 reads holding registers and 4 reads input
-                // registers. It is named slot but it fills the function byte.
-                Int16 slot = 3; UInt16 addr = 0;
+                // func is the function code: 3 reads holding registers and 4 reads input registers.
+                Int16 func = 3; UInt16 addr = 0;
                 if (io.module.aiCh > 0 && io.module.ID != "Z2026")
                 {
                     #region AI模組(z7002在AI誤判為2026，所以採用7002格式)
-                    slot = 3;
+                    func = 3;
                     if (io.module.ID == "7002")
                         addr = (ushort)(0x60 + chIndex);
                     else if (io.module.ID == "tAD4P2C2")
@@ -1266,13 +1265,13 @@ namespace LANNOTRA
                     else
                         addr = 0x60;
 
-                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 01", io.netAddress, slot, addr / 256, addr % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 01", io.netAddress, func, addr / 256, addr % 256);
                     #endregion
                 }
                 else if (io.module.ID == "Z2026" || io.module.ID == "7024R" || io.module.ID == "ZT-2026" || io.module.ID == "7026")
                 {
                     #region 26系列模組
-                    slot = 3;
+                    func = 3;
                     // 26-series counters are 32 bits wide and use two registers each, so channel n
                     // starts at 128 + 2n. For example, channel 3 starts at 134.
                     if (io.module.ID.IndexOf("26") >= 0)
@@ -1280,34 +1279,34 @@ namespace LANNOTRA
                     else
                         addr = (ushort)(chIndex + 128);
 
-                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 02", io.netAddress, slot, addr / 256, addr % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 02", io.netAddress, func, addr / 256, addr % 256);
                     #endregion
                 }
                 else
                 {
                     #region 數位模組
-                    slot = 4;
-                    p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, slot, chIndex);
+                    func = 4;
+                    p.cmd = string.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, func, chIndex);
                     #endregion
                 }
 
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     if (io.module.ID.IndexOf("26") >= 0)
                         diCnt = (UInt32)(((respArr[3] * 256 + respArr[4]) + (respArr[5] * 256 * 256 * 256) + (respArr[6] * 256 * 256)));
                     else
                         diCnt = (UInt32)(((respArr[4]) + (respArr[3] << 8)));
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1325,7 +1324,7 @@ namespace LANNOTRA
         public static short ClearDICnt(CIO io, ref CmdDebug p, int chIndex)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1374,10 +1373,10 @@ namespace LANNOTRA
                     retVal = 0;
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1392,9 +1391,9 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                // slot 5 is the write-single-coil function code. FF 00 on the chosen clear coil
+                // func 5 is the write-single-coil function code. FF 00 on the chosen clear coil
                 // triggers the clear.
-                Int16 slot = 5;
+                Int16 func = 5;
                 #region 數位模組
                 // Analog modules other than the 026 family share one clear coil at 0x0109. Only
                 // 7002 clears per channel.
@@ -1402,36 +1401,36 @@ namespace LANNOTRA
                 {
                     if (io.module.ID == "7002")
                     {
-                        p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, slot, chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, func, chIndex);
                     }
                     else
                     {
-                        p.cmd = string.Format("{0:X2} {1:X2} 01 09 FF 00", io.netAddress, slot);
+                        p.cmd = string.Format("{0:X2} {1:X2} 01 09 FF 00", io.netAddress, func);
                     }
                 }
                 else if (io.module.ID.IndexOf("7026") >= 0)
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 00 FF 00", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 00 FF 00", io.netAddress, func);
                 else if (io.module.ID.IndexOf("2026") >= 0)
-                    p.cmd = string.Format("{0:X2} {1:X2} 03 00 FF 00", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 00 FF 00", io.netAddress, func);
                 else
                 {
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, slot, chIndex);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} FF 00", io.netAddress, func, chIndex);
                 }
                 #endregion
 
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1451,7 +1450,7 @@ namespace LANNOTRA
         public static short ReadDILatch(CIO io, ref CmdDebug p, int HiLo, ref uint latchValue, byte[] latchBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short diByteLen = 0;
             short doByteLen = 0;
             short retVal = 0;
@@ -1477,7 +1476,7 @@ namespace LANNOTRA
                 }
                 #endregion
                 p.cmd = cmd1;
-                // Offline, latchValue stays 0, and toBinary below then fills latchLowArr with
+                // Offline, latchValue stays 0, and toBinary below then fills latchBitArr with
                 // zeros.
                 if (io.isOffline)//使用離線資料
                 {
@@ -1487,10 +1486,10 @@ namespace LANNOTRA
 
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1516,19 +1515,19 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     for (short i = 0; i < diByteLen; i++)
                         latchValue += (uint)respArr[3 + i] << (i * 8);
                     Protocol.toBinary(latchValue, io.module.diCh, latchBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1544,7 +1543,7 @@ namespace LANNOTRA
         public static short ClearDILatch(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1569,10 +1568,10 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -1596,16 +1595,16 @@ namespace LANNOTRA
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1623,7 +1622,7 @@ namespace LANNOTRA
         public static short SetWDTTimer(CIO io, ref CmdDebug p, short wdtTime, short wdtEnable)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1662,11 +1661,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1687,16 +1686,16 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 06 01 E8 00 " + string.Format("{0:X2}", wdtTime);
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1711,16 +1710,16 @@ namespace LANNOTRA
                     p.cmd = string.Format("{0:X2}", io.netAddress) + " 0F 01 03 00 02 01 00";
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1738,7 +1737,7 @@ namespace LANNOTRA
         public static short GetWDTTimer(CIO io, ref CmdDebug p, ref short wdtTime, ref short wdtEnable)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1772,11 +1771,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1809,18 +1808,18 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 03 01 E8 00 01";
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The register value arrives high byte first in bytes 3 and 4.
                     wdtTime = (short)((respArr[3] << 8) + respArr[4]);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1830,17 +1829,17 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 01 01 04 00 01";
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     wdtEnable = respArr[3];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1857,7 +1856,7 @@ namespace LANNOTRA
         public static short GetWDTStatus(CIO io, ref CmdDebug p, ref bool wdtStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -1880,11 +1879,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1903,28 +1902,27 @@ namespace LANNOTRA
             }
             else//Modbus Protocol
             {
-                Int16 slot = 1;
-                slot = 1;
+                Int16 func = 1;
                 // Function 01 reads the single status coil at 0x010D. The same coil is pulsed on
                 // by ResetWDT.
-                p.cmd = string.Format("{0:X2} {1:X2} 01 0D 00 01", io.netAddress, slot);
+                p.cmd = string.Format("{0:X2} {1:X2} 01 0D 00 01", io.netAddress, func);
 
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     if (respArr[3] > 0)
                         wdtStatus = true;
                     else
                         wdtStatus = false;
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -1940,7 +1938,7 @@ namespace LANNOTRA
         public static short ResetWDT(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             //DCON Protocol
@@ -1960,11 +1958,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -1981,16 +1979,16 @@ namespace LANNOTRA
                 p.cmd = string.Format("{0:X2}", io.netAddress) + " 05 01 0D FF 00";
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     return retVal;
                 }
@@ -2006,7 +2004,7 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short SetDIReverseFlag(CIO io, ref CmdDebug p, short Flag)
         {
-            short retx = 0, rlen = 0;
+            short retx = 0, respTime = 0;
             short retVal = 0;
 
             // Default and DCON share the ASCII path. Only single modules (IO_CUMM) are handled
@@ -2044,11 +2042,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2063,16 +2061,16 @@ namespace LANNOTRA
                     break;
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
-                    Int16 slot;
+                    Int16 func;
                     // 7088 keeps its reverse flag on coil 0x0115. Other modules use the
                     // module-specific function 46.
                     if (io.module.ID == "7088")
                     {
-                        slot = 5;
+                        func = 5;
                         if (Flag == 1)
-                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 FF 00", io.netAddress, slot);
+                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 FF 00", io.netAddress, func);
                         else
-                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 00", io.netAddress, slot);
+                            p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 00", io.netAddress, func);
                     }
                     else
                     {
@@ -2088,16 +2086,16 @@ namespace LANNOTRA
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         return 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2119,7 +2117,7 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetDIReverseFlag(CIO io, ref CmdDebug p, ref short DIFlag)
         {
-            short retx = 0, rlen = 0;
+            short retx = 0, respTime = 0;
             short retVal = 0;
             if (io.useProtocol < 1)
             {
@@ -2149,11 +2147,11 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2180,11 +2178,11 @@ namespace LANNOTRA
             }
             else
             {
-                short slot;
+                short func;
                 if (io.module.ID == "7088")
                 {
-                    slot = 1;
-                    p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 01", io.netAddress, slot);
+                    func = 1;
+                    p.cmd = string.Format("{0:X2} {1:X2} 01 15 00 01", io.netAddress, func);
                 }
                 else
                 {
@@ -2200,17 +2198,17 @@ namespace LANNOTRA
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     DIFlag = respArr[3];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2228,7 +2226,7 @@ namespace LANNOTRA
         public static short HostOK(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             // Broadcast means no reply is awaited. The "~**" command is addressed to every module
             // at once.
@@ -2246,7 +2244,7 @@ namespace LANNOTRA
                 // This changes the delay on the shared CIO object, so later commands through io
                 // keep the 20.
                 io.delayTime = 20;
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
             }
             else//Modbus Protocol
             {
@@ -2291,7 +2289,7 @@ namespace LANNOTRA
         public static short SetPWMDuty(CIO io, ref CmdDebug p, short chIndex, float duty)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2329,11 +2327,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2350,24 +2348,24 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 6;
+                    Int16 func = 6;
                     // Duty is sent in tenths as a high and a low byte. For example, 45.5 gives
                     // 455, which is 01 C7. The register is 0xC0 plus the channel index.
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0xc0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 0xc0 + chIndex, (int)(duty * 10 / 256), (int)(duty * 10) % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2389,7 +2387,7 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetPWMDuty(CIO io, ref CmdDebug p, short chIndex, ref float duty)
         {
-            short retx = 0, rlen = 0;
+            short retx = 0, respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -2426,11 +2424,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2458,25 +2456,25 @@ namespace LANNOTRA
             else
             {
                 #region Set command string
-                Int16 slot = 3;
+                Int16 func = 3;
                 // Duty registers start at 192 (0xC0) plus the channel index.
-                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01", io.netAddress, slot, 192 + chIndex);
+                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 01", io.netAddress, func, 192 + chIndex);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The register holds tenths. For example, 01 C7 is 455, which gives 45.5.
                     duty = (float)((respArr[3] * 256 + respArr[4]) / 10.0);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2495,7 +2493,7 @@ namespace LANNOTRA
         public static short SetPWMFrequency(CIO io, ref CmdDebug p, short chIndex, uint freq)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2533,11 +2531,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2554,27 +2552,27 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 16;
+                    Int16 func = 16;
                     UInt16 hiWord = (UInt16)(freq / 0x00010000);
                     UInt16 lowWord = (UInt16)(freq % 0x00010000);
                     // Each channel takes two registers starting at 0xE0 + 2*ch. The low word is
                     // written before the high word. For example, 100000 (0x186A0) gives 86 A0 00
                     // 01.
-                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, slot, 0xe0 + chIndex * 2, lowWord / 256, lowWord % 256, hiWord / 256, hiWord % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, func, 0xe0 + chIndex * 2, lowWord / 256, lowWord % 256, hiWord / 256, hiWord % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2597,7 +2595,7 @@ namespace LANNOTRA
         public static short GetPWMFrequency(CIO io, ref CmdDebug p, short chIndex, ref uint freq)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -2631,11 +2629,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2661,25 +2659,25 @@ namespace LANNOTRA
             else
             {
                 #region Set command string
-                Int16 slot = 3;
-                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02", io.netAddress, slot, 224 + chIndex * 2);
+                Int16 func = 3;
+                p.cmd = string.Format("{0:X2} {1:X2} 02 {2:X2} 00 02", io.netAddress, func, 224 + chIndex * 2);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     // The low word comes first in the reply, the same order SetPWMFrequency
                     // writes.
                     freq = (uint)(respArr[3] * 256 + respArr[4] + respArr[5] * 256 * 256 * 256 + respArr[6] * 256 * 256);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2698,7 +2696,7 @@ namespace LANNOTRA
         public static short SetPWMContinueMode(CIO io, ref CmdDebug p, short chIndex, short mode)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2734,11 +2732,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2755,27 +2753,27 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Function 05 on coil 0x60 + ch. FF 00 selects continuous output and 00 00
                     // selects a fixed pulse count.
                     if (mode == 1)
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0x60 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0x60 + chIndex);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0x60 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0x60 + chIndex);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2798,7 +2796,7 @@ namespace LANNOTRA
         public static short GetPWMContinueMode(CIO io, ref CmdDebug p, short chIndex, ref short mode)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -2832,11 +2830,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -2861,24 +2859,24 @@ namespace LANNOTRA
             else//ModBus
             {
                 #region Set command string
-                Int16 slot = 1;
-                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, slot, 0x60 + chIndex);
+                Int16 func = 1;
+                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, func, 0x60 + chIndex);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     //respArr[3]即Mode值
                     mode = respArr[3];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -2897,7 +2895,7 @@ namespace LANNOTRA
         public static short SetPWMPulseCount(CIO io, ref CmdDebug p, short chIndex, int cnt)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -2934,11 +2932,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -2955,26 +2953,24 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 6;
-                    UInt16 hiWord = (UInt16)(cnt / 256);
-                    UInt16 lowWord = (UInt16)(cnt % 256);
+                    Int16 func = 6;
                     // The count is sent high byte first to register 0x20 + ch. For example, 300
                     // gives 01 2C. Counts are meant to fit in 16 bits.
-                    p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} {3:X2} {4:X2}", io.netAddress, slot, 0x20 + chIndex, (UInt16)(cnt / 256), (UInt16)cnt % 256);
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} {3:X2} {4:X2}", io.netAddress, func, 0x20 + chIndex, (UInt16)(cnt / 256), (UInt16)cnt % 256);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -2997,7 +2993,7 @@ namespace LANNOTRA
         public static short GetPWMPulseCount(CIO io, ref CmdDebug p, short chIndex, ref int cnt)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -3031,11 +3027,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3061,23 +3057,23 @@ namespace LANNOTRA
             else
             {
                 #region Set command string
-                Int16 slot = 3;
-                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, slot, 0x20 + chIndex);
+                Int16 func = 3;
+                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 01", io.netAddress, func, 0x20 + chIndex);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     cnt = respArr[3] * 256 + respArr[4];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3097,7 +3093,7 @@ namespace LANNOTRA
         public static short SetPWMDITriggerConfig(CIO io, ref CmdDebug p, short chIndex, short config)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3133,11 +3129,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3154,28 +3150,28 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Step one sets the enable coil at 0x80 + ch. Only when it succeeds and config
                     // is nonzero does step two pick the level on coil 0xA0 + ch: ON for config 1
                     // and OFF for config 2.
                     if (config == 0)
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0x80 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0x80 + chIndex);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0x80 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0x80 + chIndex);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3185,23 +3181,23 @@ namespace LANNOTRA
                         {
                             #region Set command string
                             if (config == 2)
-                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0xa0 + chIndex);
+                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0xa0 + chIndex);
                             else
-                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0xa0 + chIndex);
+                                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0xa0 + chIndex);
                             #endregion
                             #region ModbusCmdExe
                             cmdArr = Protocol.ModbusStrToByte(p.cmd);
                             respArr = new byte[1024];
-                            retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                            retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                             if (retVal == 0)
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = Protocol.ModbusByteToStr(respArr, retx);
                                 retVal = 0;
                             }
                             else
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = Protocol.ModbusByteToStr(respArr, retx);
                             }
                             #endregion
@@ -3228,7 +3224,7 @@ namespace LANNOTRA
         public static short GetPWMDITriggerConfig(CIO io, ref CmdDebug p, short chIndex, ref short config)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -3262,11 +3258,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3291,37 +3287,37 @@ namespace LANNOTRA
             else//Modbus
             {
                 #region Set command string
-                Int16 slot = 1;
+                Int16 func = 1;
                 // Eight trigger coils are read from 0x80, then for an enabled channel the level
                 // coils from 0xA0 (ON for config 1, OFF for config 2). chIndex must be from 0 to 7,
                 // or arrB[chIndex] throws.
-                p.cmd = string.Format("{0:X2} {1:X2} 03 80 00 08", io.netAddress, slot);
+                p.cmd = string.Format("{0:X2} {1:X2} 03 80 00 08", io.netAddress, func);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     byte[] arrB = new byte[8];
                     Protocol.toBinary(respArr[3], 8, arrB);
                     config = arrB[chIndex];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
                 if (retVal == 0 && config == 1)
                 {
-                    p.cmd = string.Format("{0:X2} {1:X2} 03 A0 00 08", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 03 A0 00 08", io.netAddress, func);
                     cmdArr = Protocol.ModbusStrToByte(p.cmd);
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
-                    p.responseTime = rlen;
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     if (retVal == 0 && ((respArr[3] >> chIndex) & 1) == 0)
                         config = 2;
@@ -3340,7 +3336,7 @@ namespace LANNOTRA
         public static short SetPWMStart(CIO io, ref CmdDebug p, short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3364,16 +3360,16 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                             if (retVal == 0)
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = ret1;
                                 if (ret1[0] == '?')
                                 {
                                     if (io.wdtTimeout)
                                     {
-                                        EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                                        EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                                     }
                                     retVal = (int)ErrorCode.CIO_NotSupport;
                                 }
@@ -3386,24 +3382,24 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 0x0f;
+                    Int16 func = 0x0f;
                     UInt16 addr = 0x00;
                     // Write multiple coils from 0, one per PWM channel, with a single data byte.
                     // Bit i of enStatus starts channel i.
-                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6:X2}", io.netAddress, slot, addr / 256, addr % 256,
+                    p.cmd = string.Format("{0:X2} {1:X2} {2:X2} {3:X2} 00 {4:X2} {5:X2} {6:X2}", io.netAddress, func, addr / 256, addr % 256,
                         io.module.pwmCh, 1, enStatus & 0xff);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
@@ -3411,9 +3407,9 @@ namespace LANNOTRA
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3438,7 +3434,7 @@ namespace LANNOTRA
         public static short SetPWMSynChannel(CIO io, ref CmdDebug p, short chIndex, short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3475,11 +3471,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3496,26 +3492,26 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // The sync flag for each channel is coil 0xC0 + ch.
                     if (enStatus == 1)
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, slot, 0xc0 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} ff 00", io.netAddress, func, 0xc0 + chIndex);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, slot, 0xc0 + chIndex);
+                        p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 00", io.netAddress, func, 0xc0 + chIndex);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3538,7 +3534,7 @@ namespace LANNOTRA
         public static short GetPWMSynChannel(CIO io, ref CmdDebug p, short chIndex, ref short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             if (io.useProtocol < 1)
@@ -3572,11 +3568,11 @@ namespace LANNOTRA
                 #endregion
                 if (!io.isOffline)
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3601,26 +3597,26 @@ namespace LANNOTRA
             else//Modbus
             {
                 #region Set command string
-                Int16 slot = 1;
+                Int16 func = 1;
                 // Eight coils are read from 0xC0, so chIndex must be from 0 to 7.
-                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 08", io.netAddress, slot, 0xc0);
+                p.cmd = string.Format("{0:X2} {1:X2} 03 {2:X2} 00 08", io.netAddress, func, 0xc0);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     byte[] arrB = new byte[8];
                     Protocol.toBinary(respArr[3], 8, arrB);
                     enStatus = arrB[chIndex];
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3638,7 +3634,7 @@ namespace LANNOTRA
         public static short SyncPWMStart(CIO io, ref CmdDebug p, short enStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3662,16 +3658,16 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                             if (retVal == 0)
                             {
-                                p.responseTime = rlen;
+                                p.responseTime = respTime;
                                 p.rec = ret1;
                                 if (ret1[0] == '?')
                                 {
                                     if (io.wdtTimeout)
                                     {
-                                        EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                                        EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                                     }
                                     retVal = (int)ErrorCode.CIO_NotSupport;
                                 }
@@ -3684,24 +3680,24 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Coil 0x0121 starts or stops all channels that have their sync flag set.
                     if (enStatus == 1)
-                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 ff 00", io.netAddress, slot);
+                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 ff 00", io.netAddress, func);
                     else
-                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 00 00", io.netAddress, slot);
+                        p.cmd = string.Format("{0:X2} {1:X2} 01 21 00 00", io.netAddress, func);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
@@ -3709,9 +3705,9 @@ namespace LANNOTRA
                     {
                         if (io.wdtTimeout)
                         {
-                            EventCenter.ConfigEvent(1, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
+                            EventCenter.ConfigEvent((int)ConfigEventLevel.Cautious, "Host WDT Timeout", "Module Enter Safe Value,Clear WDT Status Before Output");
                         }
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3733,7 +3729,7 @@ namespace LANNOTRA
         public static short SavePWMConfig(CIO io, ref CmdDebug p)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3768,11 +3764,11 @@ namespace LANNOTRA
                         #endregion
                         if (!io.isOffline)
                         {
-                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref rlen);
+                            retVal = IOAPI.doDCONCmd(io, p, ref retx, p.cmd, ref ret1, ref respTime);
                         }
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3789,23 +3785,23 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     #region Set command string
-                    Int16 slot = 5;
+                    Int16 func = 5;
                     // Coil 0x0120 asks the module to store the PWM settings.
-                    p.cmd = string.Format("{0:X2} {1:X2} 01 20 ff 00", io.netAddress, slot);
+                    p.cmd = string.Format("{0:X2} {1:X2} 01 20 ff 00", io.netAddress, func);
                     #endregion
                     #region ModbusCmdExe
                     byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                     byte[] respArr = new byte[1024];
-                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                    retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                         retVal = 0;
                     }
                     else
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     }
                     #endregion
@@ -3829,7 +3825,7 @@ namespace LANNOTRA
         public static short GetPWMDIOStatus(CIO io, ref CmdDebug p, byte[] pwmBitArr, byte[] diBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -3851,11 +3847,11 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 }
                 if (retVal == 0)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -3876,46 +3872,46 @@ namespace LANNOTRA
             else//Modbus Protocol
             {
                 #region Set command string
-                short slot = 1;
+                short func = 1;
                 // The byte after the address fills the function code: 01 reads PWM coils from 0
                 // and then DI coils from 0x20. Each takes one byte of data.
-                p.cmd = string.Format("{0:X2} {1:X2} 00 00 00 {2:X2}", io.netAddress, slot, io.module.pwmCh);
+                p.cmd = string.Format("{0:X2} {1:X2} 00 00 00 {2:X2}", io.netAddress, func, io.module.pwmCh);
                 #endregion
                 #region ModbusCmdExe
                 byte[] cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 byte[] respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     Protocol.toBinary(respArr[3], io.module.pwmCh, pwmBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
                 #region Set command string
-                slot = 1;
-                p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 {2:X2}", io.netAddress, slot, io.module.diCh);
+                func = 1;
+                p.cmd = string.Format("{0:X2} {1:X2} 00 20 00 {2:X2}", io.netAddress, func, io.module.diCh);
                 #endregion
                 #region ModbusCmdExe
                 cmdArr = Protocol.ModbusStrToByte(p.cmd);
                 respArr = new byte[1024];
-                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref rlen);
+                retVal = IOAPI.doModbusCmd(io, p, (short)cmdArr.Length, cmdArr, ref retx, respArr, ref respTime);
                 if (retVal == 0)
                 {
                     Protocol.toBinary(respArr[3], io.module.diCh, diBitArr);
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                     retVal = 0;
                 }
                 else
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(respArr, retx);
                 }
                 #endregion
@@ -3933,7 +3929,7 @@ namespace LANNOTRA
         public static short EnableDICh(CIO io, ref CmdDebug p, uint ChStatus)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
 
             switch (io.useProtocol)
@@ -3950,10 +3946,10 @@ namespace LANNOTRA
                             cmd1 = string.Format("${0:X2}D{1:X2}", io.netAddress, ChStatus);
                         }
                         p.cmd = cmd1;
-                        retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                        retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                         if (retVal == 0)
                         {
-                            p.responseTime = rlen;
+                            p.responseTime = respTime;
                             p.rec = ret1;
                             if (ret1[0] == '!')
                             {
@@ -3989,7 +3985,7 @@ namespace LANNOTRA
         public static short GetEnableDICh(CIO io, ref CmdDebug p, ref uint ChStatus, byte[] ChBitArr)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = (int)ErrorCode.NotSupprot;
 
             if (io.useProtocol < 1)
@@ -4002,10 +3998,10 @@ namespace LANNOTRA
                     cmd1 = string.Format("${0:X2}D", io.netAddress);
                 }
                 p.cmd = cmd1;
-                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                 if (retVal == (int)ErrorCode.Normal)
                 {
-                    p.responseTime = rlen;
+                    p.responseTime = respTime;
                     p.rec = ret1;
                     if (ret1[0] == '!')
                     {
@@ -4030,7 +4026,7 @@ namespace LANNOTRA
         public static short SetDIConnection(CIO io, ref CmdDebug p, short enableFlag)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4047,10 +4043,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4065,7 +4061,6 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     UInt16 addr = 0;
-                    UInt16[] coils = new UInt16[14];
                     addr = 0x0111;//273
                     retVal = ModFun.modWriteSingleCoil(io, ref p, addr, (enableFlag & 0x01) == 1);
                     if (retVal == 0)
@@ -4090,7 +4085,7 @@ namespace LANNOTRA
         public static short GetDIConnection(CIO io, ref CmdDebug p, ref short enableFlag)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4107,10 +4102,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4152,7 +4147,7 @@ namespace LANNOTRA
         public static short SetONDelayTime(CIO io, ref CmdDebug p, short delayTime)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4169,10 +4164,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4187,11 +4182,10 @@ namespace LANNOTRA
                 case (int)useProtocol.Modbus:
                 case (int)useProtocol.ModbusTCP:
                     UInt16 addr = 0;
-                    UInt16[] coils = new UInt16[14];
                     addr = 0x01F1;//497
                     // The delay is written to holding register 0x01F1. The same register is read
                     // back by GetONDelayTime.
-                    retVal = ModFun.modWriteInt(io, ref p, addr, (Int16)delayTime);
+                    retVal = ModFun.modWriteInt(io, ref p, addr, delayTime);
                     if (retVal == 0)
                     {
                         retVal = (int)ErrorCode.Normal;
@@ -4214,7 +4208,7 @@ namespace LANNOTRA
         public static short GetONDelayTime(CIO io, ref CmdDebug p, ref short delayTime)
         {
             short retx = 0;
-            short rlen = 0;
+            short respTime = 0;
             short retVal = 0;
             p.cmdType = (int)DCONCmdType.Need_Response;
 
@@ -4231,10 +4225,10 @@ namespace LANNOTRA
                     }
                     #endregion
                     p.cmd = cmd1;
-                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref rlen);
+                    retVal = IOAPI.doDCONCmd(io, p, ref retx, cmd1, ref ret1, ref respTime);
                     if (retVal == 0)
                     {
-                        p.responseTime = rlen;
+                        p.responseTime = respTime;
                         p.rec = ret1;
                         if (ret1[0] == '!')
                         {
@@ -4281,9 +4275,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short DisablePowerOnValue(CIO io, ref CmdDebug p)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
 
@@ -4298,21 +4292,19 @@ namespace LANNOTRA
 
                     cmd1 = string.Format("~{0:X2}S{1:X1}5PC", io.netAddress, io.slotLocate);
                     p.cmd = cmd1;
-                    // The arguments are in a different order from the other methods: the call's
-                    // result lands in retx, and retx is what is returned. Protocols other than the
-                    // ASCII ones leave retx at -1.
-                    retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+                    // Protocols other than the ASCII ones leave retVal at -1.
+                    retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-                    if (retx == 0)
+                    if (retVal == 0)
                     {
                         if (ret1[0] == '!')
-                            retx = 0;
+                            retVal = 0;
                         else
-                            retx = (int)ErrorCode.CIO_NotSupport;
+                            retVal = (int)ErrorCode.CIO_NotSupport;
                     }
                     break;
             }
-            return retx;
+            return retVal;
         }
 
         /// <summary>
@@ -4326,9 +4318,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetPowerONStatus(CIO io, ref CmdDebug p, ref short S)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
 
@@ -4343,24 +4335,24 @@ namespace LANNOTRA
 
                     cmd1 = string.Format("~{0:X2}S{1:X1}4PS", io.netAddress, io.slotLocate);
                     p.cmd = cmd1;
-                    // As in DisablePowerOnValue, the call's result is in retx. Modbus returns -1
+                    // As in DisablePowerOnValue, the call's result is in retVal. Modbus returns -1
                     // and leaves S unchanged.
-                    retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+                    retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-                    if (retx == 0)
+                    if (retVal == 0)
                     {
                         if (ret1[0] == '!')
                         {
                             S = Convert.ToInt16(ret1.Substring(3, 1));
-                            retx = 0;
+                            retVal = 0;
                         }
                         else
-                            retx = (int)ErrorCode.CIO_NotSupport;
+                            retVal = (int)ErrorCode.CIO_NotSupport;
                     }
                     break;
             }
 
-            return retx;
+            return retVal;
         }
 
         /// <summary>
@@ -4372,9 +4364,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short SetUIOConfig(CIO io, ref CmdDebug p, UInt16 UConfig)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
             if (io.module.moduleType == (int)ModuleType.IO_CUMM)
@@ -4384,18 +4376,18 @@ namespace LANNOTRA
 
             cmd1 = string.Format("#{0:X2}S{1:X1}U{2:X4}", io.netAddress, io.slotLocate, UConfig);
             p.cmd = cmd1;
-            retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+            retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-            if (retx == 0)
+            if (retVal == 0)
             {
                 // This command reports success with '>', not '!'.
                 if (ret1[0] == '>')
-                    retx = 0;
+                    retVal = 0;
                 else
-                    retx = (int)ErrorCode.CIO_NotSupport;
+                    retVal = (int)ErrorCode.CIO_NotSupport;
             }
 
-            return retx;
+            return retVal;
         }
 
         /// <summary>
@@ -4408,9 +4400,9 @@ namespace LANNOTRA
         /// <returns>回傳值</returns>
         public static short GetUIOConfig(CIO io, ref CmdDebug p, ref UInt16 UConfig, Byte[] UBitArr)
         {
-            short retx = -1;
+            short retVal = -1;
             short rlen = 0;
-            short retVal = 0;
+            short respTime = 0;
             short doByteLen = 0;
             string cmd1 = string.Empty;
             string ret1 = string.Empty;
@@ -4422,22 +4414,22 @@ namespace LANNOTRA
 
             cmd1 = string.Format("${0:X2}S{1:X1}U2", io.netAddress, io.slotLocate);
             p.cmd = cmd1;
-            retx = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref retVal);
+            retVal = IOAPI.doDCONCmd(io, p, ref rlen, cmd1, ref ret1, ref respTime);
 
-            if (retx == 0)
+            if (retVal == 0)
             {
                 if (ret1[0] == '!')
                 {
                     // The config digits are parsed as hex, as SetUIOConfig sends them. Their width is 2*doByteLen.
                     UConfig = Convert.ToUInt16(ret1.Substring(3, doByteLen * 2), 16);
                     Protocol.toBinary(UConfig, io.module.doCh, UBitArr);
-                    retx = 0;
+                    retVal = 0;
                 }
                 else
-                    retx = (int)ErrorCode.CIO_NotSupport;
+                    retVal = (int)ErrorCode.CIO_NotSupport;
             }
 
-            return retx;
+            return retVal;
         }
 
         #endregion
