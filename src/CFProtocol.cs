@@ -20,9 +20,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetCounter_Freq_CF(CIO io, ref CmdDebug p, short chIndex, short fmt, ref int CFVal)
         {
-            // keep receives the reply length from the transport; it is later used to turn the
-            // Modbus reply bytes back into text for p.rec.
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             // Setting cmdType to -1 here marks the command for the transport. Read methods do
@@ -58,7 +56,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     // A transport error is returned before resp is read, because resp may be empty
                     // and resp[0] would throw.
                     if (cmdErr != (short)0) return cmdErr;
@@ -90,7 +88,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, chIndex * 2);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
                     // The low 16-bit word comes first in the reply (rsp[3], rsp[4]) and the high
@@ -101,13 +99,13 @@ namespace LANNOTRA
                     p.responseTime = respTime;
                     // p.rec is filled on both success and failure so the raw reply can be
                     // inspected even after an error.
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -123,7 +121,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetSynEncoderData_CF(CIO io, ref CmdDebug p, short chIndex, ref int CFVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -150,7 +148,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     if (cmdErr != (short)0) return cmdErr;
 
                     if (cmdErr == (short)0)
@@ -177,20 +175,20 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, chIndex * 2);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
                     // Same word order as GetCounter_Freq_CF: low word first, then high word.
                     CFVal = (int)(((uint)rsp[3] << 8) + (uint)rsp[4] + ((uint)rsp[5] << 24) + ((uint)rsp[6] << 16));
                     cmdErr = 0;
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -206,7 +204,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short FloatFreq_CF(CIO io, ref CmdDebug p, short chIndex, ref float CFVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -233,7 +231,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     if (cmdErr != (short)0) return cmdErr;
 
                     if (cmdErr == (short)0)
@@ -262,7 +260,7 @@ namespace LANNOTRA
                 byte[] rsp = new byte[1024];
                 float[] fTemp = new float[1];
                 uint[] iTemp = new uint[1];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
 
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
@@ -276,13 +274,13 @@ namespace LANNOTRA
                     CFVal = fTemp[0];
                     cmdErr = 0;
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -299,7 +297,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short Get_CF_Overflow(CIO io, ref CmdDebug p, short chIndex, short fmt, ref short OVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -346,7 +344,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     
                     if (cmdErr != (short)0) return cmdErr;
                     if (cmdErr == (short)0)
@@ -390,7 +388,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, cmdtemp, 64+chIndex); 
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
                     // Only the first data byte is used. Bit 0 holds the single coil that was
@@ -398,13 +396,13 @@ namespace LANNOTRA
                     OVal = rsp[3];
                     cmdErr = 0;
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -420,7 +418,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetPresetCounterValue_CF(CIO io, ref CmdDebug p, short chIndex, uint preset)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -472,7 +470,7 @@ namespace LANNOTRA
                         if (!io.isOffline)
                         {
                             // doDCONCmd gets p.cmd, which is the same text as cmd at this point.
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -507,17 +505,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, cmdtemp, 0x60 + (chIndex * 2), onebyte1, onebyte2, onebyte3, onebyte4);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -538,7 +536,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetPresetCounterValue_CF(CIO io, ref CmdDebug p, short chIndex, ref uint preset)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -588,7 +586,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -627,7 +625,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, 0x60 + (chIndex * 2));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -638,13 +636,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     preset = (uint)(rsp[3] * 256 + rsp[4] + (rsp[5] * 16777216) + (rsp[6] * 65536));
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -660,7 +658,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetMaxCounter_CF(CIO io, ref CmdDebug p, short chIndex, uint max)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -701,7 +699,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -730,17 +728,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, cmdtemp, 0x40 + (chIndex * 2), onebyte1, onebyte2, onebyte3, onebyte4);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -760,7 +758,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetMaxCounter_CF(CIO io, ref CmdDebug p, short chIndex, ref uint max)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -798,7 +796,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -833,7 +831,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, 0x40 + (chIndex * 2));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -844,13 +842,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     max = (uint)(rsp[3] * 256 + rsp[4] + (rsp[5] * 16777216) + (rsp[6] * 65536));
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -868,7 +866,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetModuleMode_CF(CIO io, ref CmdDebug p, short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -903,7 +901,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -927,17 +925,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8B FF 00", io.netAddress, cmdtemp);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -956,7 +954,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetModuleMode_CF(CIO io, ref CmdDebug p, ref short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -997,7 +995,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
 
                 if (cmdErr == (short)0)
@@ -1034,7 +1032,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8B 00 01", io.netAddress, cmdtemp);
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -1045,13 +1043,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     mode = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -1065,7 +1063,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short ClearAlarmLatch_CF(CIO io, ref CmdDebug p)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1094,7 +1092,7 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 
                             if (cmdErr == (short)0)
                             {
@@ -1115,17 +1113,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 8C FF 00", io.netAddress, cmdtemp);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1144,7 +1142,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short ClearCounter_CF(CIO io, ref CmdDebug p, short chIndex)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1178,7 +1176,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -1205,17 +1203,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} FF 00", io.netAddress, cmdtemp, 0x84 + (byte)chIndex);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1235,7 +1233,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetAlarmHiLimit_CF(CIO io, ref CmdDebug p, short chIndex, uint limit)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1284,7 +1282,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -1313,17 +1311,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, cmdtemp, 0x80 + (chIndex * 2), onebyte1, onebyte2, onebyte3, onebyte4);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1343,7 +1341,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetAlarmHiLimit_CF(CIO io, ref CmdDebug p, short chIndex, ref uint limit)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -1396,7 +1394,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -1436,7 +1434,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, (byte)(0x80 + (chIndex * 2)));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -1447,13 +1445,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     limit = (uint)(rsp[3] * 256 + rsp[4] + (rsp[5] * 16777216) + (rsp[6] * 65536));
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -1468,7 +1466,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetDOOutput_CF(CIO io, ref CmdDebug p, short DOut)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1502,7 +1500,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -1523,17 +1521,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 00 00 {2:X2} 01 {3:X2}", io.netAddress, cmdtemp, io.module.doCh, (byte)(DOut & 0x00FF));
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1553,7 +1551,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetAlarmStatus_CF(CIO io, ref CmdDebug p, byte mode, byte status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1609,7 +1607,7 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
                                 {
@@ -1638,7 +1636,7 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
+                                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd2, ref resp2, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
                                 {
@@ -1678,7 +1676,7 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
                                 {
@@ -1712,7 +1710,7 @@ namespace LANNOTRA
                                         break;
                                 }
                                 p.cmd = cmd;
-                                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                                 if (cmdErr == (short)0)
                                 {
                                     p.responseTime = respTime;
@@ -1722,7 +1720,7 @@ namespace LANNOTRA
                                 short cmdErr0 = cmdErr;
                                 System.Threading.Thread.Sleep(10);
                                 p.cmd = cmd2;
-                                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
+                                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd2, ref resp2, ref respTime);
                                 if (cmdErr == (short)0)
                                 {
                                     p.responseTime = respTime;
@@ -1746,7 +1744,7 @@ namespace LANNOTRA
                                     cmd = String.Format("@{0:X2}S{1:X1}EAL", io.netAddress, io.slotLocate);
                                 }
                                 p.cmd = cmd;
-                                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                                 if (cmdErr == (short)0)
                                 {
                                     p.responseTime = respTime;
@@ -1780,17 +1778,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1811,7 +1809,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetOutputAlarmState_CF(CIO io, ref CmdDebug p, short mode, ref short status, byte[] DOBitArr)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -1853,7 +1851,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -1982,7 +1980,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 00 00 02", io.netAddress, cmdtemp);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -1993,13 +1991,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     Protocol.toBinary(rsp[3], io.module.doCh, DOBitArr);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
 
                 short cmdErr0 = cmdErr;
@@ -2012,7 +2010,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02", io.netAddress, cmdtemp);
                 byte[] cmd2 = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp2 = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd2.Length, cmd2, ref keep, rsp2, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd2.Length, cmd2, ref rlen, rsp2, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -2037,13 +2035,13 @@ namespace LANNOTRA
                         status = rsp2[3];
                     }
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp2, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp2, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp2, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp2, rlen);
                 }
                 if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
@@ -2061,7 +2059,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetCounterStatus_CF(CIO io, ref CmdDebug p, short chIndex, short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2114,7 +2112,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2150,17 +2148,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2179,7 +2177,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetCounterStatus_CF(CIO io, ref CmdDebug p, short chIndex, ref short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2236,7 +2234,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2297,7 +2295,7 @@ namespace LANNOTRA
                 }
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // A register read (function 0x03, used for "7084") returns a 16-bit value. A
@@ -2307,13 +2305,13 @@ namespace LANNOTRA
                     else
                         status = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -2328,7 +2326,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetInputSignalMode_CF(CIO io, ref CmdDebug p, short chIndex, short isolate)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2368,7 +2366,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2404,17 +2402,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2433,7 +2431,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetInputSignalMode_CF(CIO io, ref CmdDebug p, short chIndex, ref short signal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2471,7 +2469,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2502,7 +2500,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, (byte)0x80);
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // Reverse mapping of SetInputSignalMode_CF: pattern 1 is isolate 3 and pattern
@@ -2527,13 +2525,13 @@ namespace LANNOTRA
                     }
 
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -2549,7 +2547,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetTriggerLevelVolt_CF(CIO io, ref CmdDebug p, byte hilo, float trigger)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2616,7 +2614,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2637,17 +2635,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, cmdtemp, (byte)(0xA2 + hilo), (byte)((uint)volt / 256) & 0xFF, (byte)((uint)volt % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2667,7 +2665,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetTriggerLevelVolt_CF(CIO io, ref CmdDebug p, byte hilo, ref float trigger)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2723,7 +2721,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2769,7 +2767,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, cmdtemp, (byte)(0xA2 + hilo)); ;
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     ushort tempResult = (ushort)((ushort)(rsp[3] * 256) + rsp[4]);
@@ -2777,13 +2775,13 @@ namespace LANNOTRA
                     trigger = (float)tempResult / 10;
 
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -2799,7 +2797,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetMinSignalWidth_CF(CIO io, ref CmdDebug p, byte hilo, uint width)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2855,7 +2853,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2876,17 +2874,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, cmdtemp, (byte)(0xA0 + hilo), (byte)(width / 256) & 0xFF, (byte)(width % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2906,7 +2904,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetMinSignalWidth_CF(CIO io, ref CmdDebug p, byte hilo, ref uint width)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2962,7 +2960,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -3007,19 +3005,19 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, cmdtemp, (byte)(0xA0 + hilo));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // The 16-bit register is read big-endian. For example, 03 E8 gives 1000 µs.
                     width = (uint)(rsp[3] * 256 + rsp[4]);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3037,7 +3035,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetGateMode_CF(CIO io, ref CmdDebug p, short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3070,7 +3068,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -3090,17 +3088,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 82 00 02 01 {2:X2}", io.netAddress, cmdtemp, (byte)(mode & 0xFF));
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3119,7 +3117,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetGateMode_CF(CIO io, ref CmdDebug p, ref short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -3159,7 +3157,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -3193,7 +3191,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 82 00 02", io.netAddress, cmdtemp);
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -3204,13 +3202,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     mode = (short)rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3225,7 +3223,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFilterStatus_CF(CIO io, ref CmdDebug p, short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3268,7 +3266,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -3306,17 +3304,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3335,7 +3333,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFilterStatus_CF(CIO io, ref CmdDebug p, ref short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -3381,7 +3379,7 @@ namespace LANNOTRA
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -3431,18 +3429,18 @@ namespace LANNOTRA
                 }
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     status = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3457,7 +3455,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFreqGateTime_CF(CIO io, ref CmdDebug p, short gateTimeType)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3479,17 +3477,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8D FF 00", io.netAddress, cmdtemp);
                     byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3508,7 +3506,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFreqGateTime_CF(CIO io, ref CmdDebug p, ref short gateTimeType)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             if (io.useProtocol < 1)
@@ -3524,7 +3522,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8D 00 01", io.netAddress, cmdtemp); ;
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -3535,13 +3533,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     gateTimeType = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3556,7 +3554,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetLEDMode_CF(CIO io, ref CmdDebug p, short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3578,7 +3576,7 @@ namespace LANNOTRA
                         }
 
                         p.cmd = cmd;
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         if (cmdErr == (short)0)
                         {
                             p.responseTime = respTime;
@@ -3601,17 +3599,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8E FF 00", io.netAddress, cmdtemp);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3630,7 +3628,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetLEDMode_CF(CIO io, ref CmdDebug p, ref short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             if (io.useProtocol < 1)
@@ -3647,7 +3645,7 @@ namespace LANNOTRA
                 }
 
                 p.cmd = cmd;
-                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     p.responseTime = respTime;
@@ -3669,7 +3667,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8E 00 01", io.netAddress, cmdtemp);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -3680,13 +3678,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     mode = (short)rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3701,7 +3699,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetLEDData_CF(CIO io, ref CmdDebug p, String data)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3722,7 +3720,7 @@ namespace LANNOTRA
                         }
 
                         p.cmd = cmd;
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         if (cmdErr == (short)0)
                         {
                             p.responseTime = respTime;
@@ -3748,7 +3746,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetLEDData_CF(CIO io, ref CmdDebug p, ref short ledData)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3769,7 +3767,7 @@ namespace LANNOTRA
                             }
 
                             p.cmd = cmd;
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                             if (cmdErr == (short)0)
                             {
                                 p.responseTime = respTime;
@@ -3803,7 +3801,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFreqMode_CF(CIO io, ref CmdDebug p, short freqMode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3839,7 +3837,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -3863,17 +3861,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF, tempByte, freqMode);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3892,7 +3890,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFreqMode_CF(CIO io, ref CmdDebug p, ref short freqMode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -3933,7 +3931,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
 
                         if (cmdErr == (short)0)
@@ -3969,18 +3967,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         freqMode = rsp[3];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3999,7 +3997,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFreqTimeout_CF(CIO io, ref CmdDebug p, short freqTimeout)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4033,7 +4031,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4055,17 +4053,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)(freqTimeout / 256) & 0xFF, (byte)(freqTimeout % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4083,7 +4081,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFreqTimeout_CF(CIO io, ref CmdDebug p, ref short freqTimeout)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4124,7 +4122,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
 
                         if (cmdErr == (short)0)
@@ -4160,19 +4158,19 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         // A register value above 0x7FFF becomes negative in the short cast.
                         freqTimeout = (short)(rsp[3] * 256 + rsp[4]);
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4191,7 +4189,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetXOR_CF(CIO io, ref CmdDebug p, short xor)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4226,7 +4224,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4249,17 +4247,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF, tempByte, xor);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4278,7 +4276,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetXOR_CF(CIO io, ref CmdDebug p, ref short xor)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4319,7 +4317,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4354,18 +4352,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         xor = rsp[3];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4384,7 +4382,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetStopCntOnOvflow_CF(CIO io, ref CmdDebug p, short ovf)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4419,7 +4417,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4442,17 +4440,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF, tempByte, ovf);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4470,7 +4468,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetStopCntOnOvflow_CF(CIO io, ref CmdDebug p, ref short ovf)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4512,7 +4510,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4547,18 +4545,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         ovf = rsp[3];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4578,7 +4576,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetLowPassFilter_CF(CIO io, ref CmdDebug p, short chIndex, int filter)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4618,7 +4616,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4659,17 +4657,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)(filter / 256) & 0xFF, (byte)(filter % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4689,7 +4687,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetLowPassFilter_CF(CIO io, ref CmdDebug p, short chIndex, ref int filter)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4730,7 +4728,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4784,18 +4782,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         filter = rsp[3] * 256 + rsp[4];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4813,7 +4811,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short RecoverDefault_CF(CIO io, ref CmdDebug p)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4835,7 +4833,7 @@ namespace LANNOTRA
                         }
 
                         p.cmd = cmd;
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         if (cmdErr == (short)0)
                         {
                             p.responseTime = respTime;
@@ -4871,7 +4869,7 @@ namespace LANNOTRA
 		/// <returns>命令執行的結果</returns>
 		public static short SetEncoderMode_CF(CIO io, ref CmdDebug p, short chIndex ,byte mode)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -4892,7 +4890,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
 							p.responseTime = respTime;
@@ -4928,7 +4926,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
 		public static short SetSync(CIO io,ref CmdDebug p)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4952,7 +4950,7 @@ namespace LANNOTRA
 						p.cmd = cmd;
                         p.cmdType = (int)DCONCmdType.Broadcast;
                         // No reply is parsed; only the transport result is returned.
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         return cmdErr;
 					}
 					break;
@@ -4981,7 +4979,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
 		public static short GetWriteCnt(CIO io,ref CmdDebug p,ref ushort cnt)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -5001,7 +4999,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
                             p.responseTime = respTime;
@@ -5026,7 +5024,7 @@ namespace LANNOTRA
 
 		public static short Get93ZIndex(CIO io, ref CmdDebug p,short chIndex ,ref short status)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -5046,7 +5044,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
 							p.responseTime = respTime;
@@ -5075,7 +5073,7 @@ namespace LANNOTRA
 
 		public static short GetEncoderMode_CF(CIO io, ref CmdDebug p,short chIndex ,byte[] mode,byte[] status)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -5097,7 +5095,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
 							p.responseTime = respTime;
@@ -5138,7 +5136,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short ReadDI_XOR_LPF(CIO io, ref CmdDebug p, ref uint diXOR, ref uint diLPF, byte[] diXORBit, byte[] diLPFBit)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -5160,7 +5158,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                 }
 
                 if (cmdErr == (short)0)
@@ -5199,19 +5197,19 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     diXOR = rsp[3];
                     Protocol.toBinary(diXOR, io.module.cfCh, diXORBit);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
 
                 short cmdErr0 = cmdErr;
@@ -5224,19 +5222,19 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
                 cmd = Protocol.ModbusStrToByte(p.cmd);
                 rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     diLPF = rsp[3];
                     Protocol.toBinary(diLPF, io.module.cfCh, diLPFBit);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
                 if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
@@ -5252,7 +5250,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short EnableBatteryBackup_CF(CIO io, ref CmdDebug p, short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -5283,7 +5281,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -5327,7 +5325,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetBatteryBackup_CF(CIO io, ref CmdDebug p, ref int status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -5365,7 +5363,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -5423,7 +5421,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetSync_Encode(CIO io, ref CmdDebug p,short chIndex ,ref int EncoderVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -5447,7 +5445,7 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -5478,7 +5476,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetSyncData(CIO io, ref CmdDebug p)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             // Broadcast: the transport awaits no reply to the sync command.
@@ -5501,7 +5499,7 @@ namespace LANNOTRA
                         p.cmd = cmd;
 
                         // Modules do not response after Sync command recieved: the broadcast awaits no reply.
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
 
                         // Success is always reported, because the sync broadcast may get no reply
                         // to check.
