@@ -573,14 +573,14 @@ namespace LANNOTRA
                     {
                         // The reply prefix character is rebuilt from the two hex digits just
                         // before the last character of the stored entry.
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         // The stored value is read from offset 4, length 8, because the stored
                         // body keeps the command letter and channel digit in front of the value.
                         String tempValue = tempData.Substring(4, 8);
                         // The rebuilt text takes the same shape as a live reply: prefix, two
                         // address digits, value. The parsing below then works the same in both
                         // modes.
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -788,9 +788,9 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 8);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -985,11 +985,11 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         // The stored mode is one character at offset 3, right after the stored
                         // "~", address and "A" layout.
                         String tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -1386,9 +1386,9 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 8);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -1840,12 +1840,12 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         output = tempData.Substring(4, 2);
                         // A '0' is put in front of the stored DO byte to fill the status digit
                         // position that a live "@AADI" reply has at offset 3.
                         String tempValue = "0" + output;
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -1958,10 +1958,10 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 output = tempData.Substring(4, 2);
                                 String tempValue = "0" + output;
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -2220,7 +2220,7 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = String.Empty;
                         // chIndex -1 reads two characters from offset 3. A single channel reads
                         // one character from offset 4, after its channel digit.
@@ -2228,7 +2228,7 @@ namespace LANNOTRA
                             tempValue = tempData.Substring(3, 2);
                         else
                             tempValue = tempData.Substring(4, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -2461,9 +2461,9 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -2713,9 +2713,9 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 2);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -2952,9 +2952,9 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 5);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -3149,9 +3149,9 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -3365,7 +3365,7 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = string.Empty;
                         // For 8-channel modules two characters are stored, otherwise one, matching
                         // the widths in SetFilterStatus_CF.
@@ -3373,7 +3373,7 @@ namespace LANNOTRA
                             tempValue = tempData.Substring(3, 2);
                         else
                             tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
@@ -3923,9 +3923,9 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -4114,9 +4114,9 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -4309,9 +4309,9 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(3, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -4502,9 +4502,9 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -4720,9 +4720,9 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 5);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -5355,9 +5355,9 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
