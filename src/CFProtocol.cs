@@ -5189,12 +5189,12 @@ namespace LANNOTRA
             else
             {
                 // Modbus start-----------------------------------------
-                short slaveAddr = 0x01;  // 讀取bit狀態
+                short cmdtemp = 0x01;  // 讀取bit狀態
                 
                 // The XOR bits are read as cfCh coils from 0x20.
                 ushort startAddr = 0x0020;
-                ushort countAddr = (ushort)io.module.cfCh;
-                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
+                ushort tempAmount = (ushort)io.module.cfCh;
+                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, startAddr / 256, startAddr % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
                 cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
@@ -5213,13 +5213,13 @@ namespace LANNOTRA
                 }
 
                 short cmdErr0 = cmdErr;
-                slaveAddr = 0x01;  // 讀取bit狀態
+                cmdtemp = 0x01;  // 讀取bit狀態
 
                 // The LPF bits are read as cfCh coils from 0x28. A failure of the XOR read is kept
                 // below.
                 startAddr = 0x0028;
-                countAddr = (ushort)io.module.cfCh;
-                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
+                tempAmount = (ushort)io.module.cfCh;
+                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, startAddr / 256, startAddr % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                 cmd = Protocol.ModbusStrToByte(p.cmd);
                 rsp = new byte[1024];
                 cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
