@@ -2251,23 +2251,23 @@ namespace LANNOTRA
                         if (io.slotLocate >= 0)
                         {
                             offLinekeep = -1;
-                            tempData = String.Empty;
+                            tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
                             String tempStatus = String.Empty;
-                            tempCmd = string.Empty;
+                            tempData = string.Empty;
                             if (chIndex == -1)
                             {
-                                tempData = "ENABLE_COUNTSTATUS";
-                                tempCmd = OffLineIO.GetCmd(io.slotLocate, tempData, ref offLinekeep);
-                                tempCmd = "245" + tempValue + "21F";
+                                tempCmd = "ENABLE_COUNTSTATUS";
+                                tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
+                                tempData = "245" + tempValue + "21F";
                             }
                             else
                             {
-                                tempData = String.Format("CH{0}_COUNT_STATUS", chIndex);
-                                tempCmd = OffLineIO.GetCmd(io.slotLocate, tempData, ref offLinekeep);
-                                tempCmd = "245" + chIndex.ToString() + tempValue + "21F";
+                                tempCmd = String.Format("CH{0}_COUNT_STATUS", chIndex);
+                                tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
+                                tempData = "245" + chIndex.ToString() + tempValue + "21F";
                             }
-                            String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempData, tempCmd);
+                            String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                         }
                         cmdErr = (short)0;
                     }
