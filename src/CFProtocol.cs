@@ -305,8 +305,6 @@ namespace LANNOTRA
 
             // The module ID string is checked for substrings below to pick the command and reply
             // layout.
-            string idModule = io.module.ID;
-
             if (io.useProtocol < 1)
             {
                 String cmd = String.Empty;
@@ -317,7 +315,7 @@ namespace LANNOTRA
                     // "7088". Other 8-channel modules report all channels with one command.
                     if (io.module.cfCh == 8)
                     {
-                        if (idModule.IndexOf("7088") >= 0)
+                        if (io.module.ID.IndexOf("7088") >= 0)
                         {
                             cmd = String.Format("${0:X2}7{1:X1}", io.netAddress, chIndex);
                         }
@@ -356,7 +354,7 @@ namespace LANNOTRA
                         else
                         {
                             // IDs containing "84" always parse two hex digits, whatever fmt says.
-                            if (idModule.IndexOf("84") >= 0)
+                            if (io.module.ID.IndexOf("84") >= 0)
                             {
                                 OVal = Convert.ToInt16(resp.Substring(3, 2), 16);
                             }
@@ -960,7 +958,6 @@ namespace LANNOTRA
             String cmd, resp;
             int offLinekeep;
             String tempData;
-            String tempCmd;
 
             if (io.useProtocol < 1)
             {
@@ -1827,7 +1824,6 @@ namespace LANNOTRA
                 }
                 p.cmd = cmd;
                 String output = String.Empty;
-                String oOutput = String.Empty;
                 int offLinekeep;
                 // The DO value is preloaded from the "CF_DO_OUTPUT" entry so that offline reads
                 // return the last value set.
@@ -2253,7 +2249,6 @@ namespace LANNOTRA
                             offLinekeep = -1;
                             tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             tempData = string.Empty;
                             if (chIndex == -1)
                             {
@@ -2437,7 +2432,6 @@ namespace LANNOTRA
             String cmd, resp;
             int offLinekeep;
             String tempData;
-            String tempCmd;
             String cmdName = "INPUT_MODE";
 
             if (io.useProtocol < 1)
@@ -2553,7 +2547,6 @@ namespace LANNOTRA
             String cmd, resp;
             int offLinekeep;
             String tempCmd;
-            String cmdName;
 
             // The voltage is sent in tenths of a volt and truncated. For example, 2.57 V becomes
             // 25 and is sent as "25".
@@ -2737,7 +2730,6 @@ namespace LANNOTRA
                             tempData = String.Empty;
                             tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             if (hilo == 0)
                             {
                                 tempCmd = "LOW_TRIGGER_LEVEL";
@@ -2803,7 +2795,6 @@ namespace LANNOTRA
             String cmd, resp;
             int offLinekeep;
             String tempCmd;
-            String cmdName;
 
             switch (io.useProtocol)
             {
@@ -2975,7 +2966,6 @@ namespace LANNOTRA
                             tempData = String.Empty;
                             tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             if (hilo == 0)
                             {
                                 tempCmd = "LOW_LEVEL_MIN_WIDTH";
@@ -3398,7 +3388,6 @@ namespace LANNOTRA
                             tempCmd = "FILTER_STATUS";
                             tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             tempData = "244" + tempValue + "21F";
                             String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                         }
@@ -5294,10 +5283,7 @@ namespace LANNOTRA
                     return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
-                    short cmdtemp = 0x0F;  // 立即命令
                     ushort tempval = 0x300;
-                    short tempAmount = io.module.cfCh;
-                    byte tempByte = 0x01;
                     byte[] data = new byte[1];
                     data[0] = (byte)status;
                     // Writes cfCh coils from 0x300 using one data byte. Each bit of status applies
