@@ -52,7 +52,7 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     cmdErr = (short)0;
-                    CFVal = (int)0;
+                    CFVal = 0;
                 }
                 else
                 {
@@ -144,7 +144,7 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     cmdErr = (short)0;
-                    CFVal = (int)0;
+                    CFVal = 0;
                 }
                 else
                 {
@@ -338,7 +338,7 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     cmdErr = (short)0;
-                    OVal = (short)0;
+                    OVal = 0;
                 }
                 else
                 {
@@ -3190,7 +3190,7 @@ namespace LANNOTRA
                     // 3. cmd[2] 回應資料長度
                     // 4. cmd[3] 高位元資料
                     // 5. cmd[4] 低位元資料
-                    mode = (short)rsp[3];
+                    mode = rsp[3];
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
@@ -3665,7 +3665,7 @@ namespace LANNOTRA
                     // 3. cmd[2] 回應資料長度
                     // 4. cmd[3] 高位元資料
                     // 5. cmd[4] 低位元資料
-                    mode = (short)rsp[3];
+                    mode = rsp[3];
                     p.responseTime = respTime;
                     p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
