@@ -20,9 +20,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetCounter_Freq_CF(CIO io, ref CmdDebug p, short chIndex, short fmt, ref int CFVal)
         {
-            // keep receives the reply length from the transport; it is later used to turn the
-            // Modbus reply bytes back into text for p.rec.
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             // Setting cmdType to -1 here marks the command for the transport. Read methods do
@@ -54,11 +52,11 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     cmdErr = (short)0;
-                    CFVal = (int)0;
+                    CFVal = 0;
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     // A transport error is returned before resp is read, because resp may be empty
                     // and resp[0] would throw.
                     if (cmdErr != (short)0) return cmdErr;
@@ -90,7 +88,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, chIndex * 2);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
                     // The low 16-bit word comes first in the reply (rsp[3], rsp[4]) and the high
@@ -101,13 +99,13 @@ namespace LANNOTRA
                     p.responseTime = respTime;
                     // p.rec is filled on both success and failure so the raw reply can be
                     // inspected even after an error.
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -123,7 +121,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetSynEncoderData_CF(CIO io, ref CmdDebug p, short chIndex, ref int CFVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -146,11 +144,11 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     cmdErr = (short)0;
-                    CFVal = (int)0;
+                    CFVal = 0;
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     if (cmdErr != (short)0) return cmdErr;
 
                     if (cmdErr == (short)0)
@@ -177,20 +175,20 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, chIndex * 2);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
                     // Same word order as GetCounter_Freq_CF: low word first, then high word.
                     CFVal = (int)(((uint)rsp[3] << 8) + (uint)rsp[4] + ((uint)rsp[5] << 24) + ((uint)rsp[6] << 16));
                     cmdErr = 0;
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -206,7 +204,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short FloatFreq_CF(CIO io, ref CmdDebug p, short chIndex, ref float CFVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -233,7 +231,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     if (cmdErr != (short)0) return cmdErr;
 
                     if (cmdErr == (short)0)
@@ -262,7 +260,7 @@ namespace LANNOTRA
                 byte[] rsp = new byte[1024];
                 float[] fTemp = new float[1];
                 uint[] iTemp = new uint[1];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
 
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
@@ -276,13 +274,13 @@ namespace LANNOTRA
                     CFVal = fTemp[0];
                     cmdErr = 0;
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -299,7 +297,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short Get_CF_Overflow(CIO io, ref CmdDebug p, short chIndex, short fmt, ref short OVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -307,8 +305,6 @@ namespace LANNOTRA
 
             // The module ID string is checked for substrings below to pick the command and reply
             // layout.
-            string idModule = io.module.ID;
-
             if (io.useProtocol < 1)
             {
                 String cmd = String.Empty;
@@ -319,7 +315,7 @@ namespace LANNOTRA
                     // "7088". Other 8-channel modules report all channels with one command.
                     if (io.module.cfCh == 8)
                     {
-                        if (idModule.IndexOf("7088") >= 0)
+                        if (io.module.ID.IndexOf("7088") >= 0)
                         {
                             cmd = String.Format("${0:X2}7{1:X1}", io.netAddress, chIndex);
                         }
@@ -342,11 +338,11 @@ namespace LANNOTRA
                 if (io.isOffline)
                 {
                     cmdErr = (short)0;
-                    OVal = (short)0;
+                    OVal = 0;
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                     
                     if (cmdErr != (short)0) return cmdErr;
                     if (cmdErr == (short)0)
@@ -358,7 +354,7 @@ namespace LANNOTRA
                         else
                         {
                             // IDs containing "84" always parse two hex digits, whatever fmt says.
-                            if (idModule.IndexOf("84") >= 0)
+                            if (io.module.ID.IndexOf("84") >= 0)
                             {
                                 OVal = Convert.ToInt16(resp.Substring(3, 2), 16);
                             }
@@ -390,7 +386,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, cmdtemp, 64+chIndex); 
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)ErrCode.SUCCESS)
                 {
                     // Only the first data byte is used. Bit 0 holds the single coil that was
@@ -398,13 +394,13 @@ namespace LANNOTRA
                     OVal = rsp[3];
                     cmdErr = 0;
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return 0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     return cmdErr;
                 }
             }
@@ -420,7 +416,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetPresetCounterValue_CF(CIO io, ref CmdDebug p, short chIndex, uint preset)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -472,7 +468,7 @@ namespace LANNOTRA
                         if (!io.isOffline)
                         {
                             // doDCONCmd gets p.cmd, which is the same text as cmd at this point.
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -507,17 +503,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, cmdtemp, 0x60 + (chIndex * 2), onebyte1, onebyte2, onebyte3, onebyte4);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -538,7 +534,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetPresetCounterValue_CF(CIO io, ref CmdDebug p, short chIndex, ref uint preset)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -575,20 +571,20 @@ namespace LANNOTRA
                     {
                         // The reply prefix character is rebuilt from the two hex digits just
                         // before the last character of the stored entry.
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         // The stored value is read from offset 4, length 8, because the stored
                         // body keeps the command letter and channel digit in front of the value.
                         String tempValue = tempData.Substring(4, 8);
                         // The rebuilt text takes the same shape as a live reply: prefix, two
                         // address digits, value. The parsing below then works the same in both
                         // modes.
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -627,7 +623,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, 0x60 + (chIndex * 2));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -638,13 +634,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     preset = (uint)(rsp[3] * 256 + rsp[4] + (rsp[5] * 16777216) + (rsp[6] * 65536));
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -660,7 +656,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetMaxCounter_CF(CIO io, ref CmdDebug p, short chIndex, uint max)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -701,7 +697,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -730,17 +726,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, cmdtemp, 0x40 + (chIndex * 2), onebyte1, onebyte2, onebyte3, onebyte4);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -760,7 +756,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetMaxCounter_CF(CIO io, ref CmdDebug p, short chIndex, ref uint max)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -790,15 +786,15 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 8);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -833,7 +829,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, 0x40 + (chIndex * 2));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -844,13 +840,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     max = (uint)(rsp[3] * 256 + rsp[4] + (rsp[5] * 16777216) + (rsp[6] * 65536));
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -868,7 +864,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetModuleMode_CF(CIO io, ref CmdDebug p, short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -903,7 +899,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -927,17 +923,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8B FF 00", io.netAddress, cmdtemp);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -956,13 +952,12 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetModuleMode_CF(CIO io, ref CmdDebug p, ref short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
             int offLinekeep;
             String tempData;
-            String tempCmd;
 
             if (io.useProtocol < 1)
             {
@@ -987,17 +982,17 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         // The stored mode is one character at offset 3, right after the stored
                         // "~", address and "A" layout.
                         String tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
 
                 if (cmdErr == (short)0)
@@ -1034,7 +1029,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8B 00 01", io.netAddress, cmdtemp);
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -1045,13 +1040,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     mode = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -1065,7 +1060,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short ClearAlarmLatch_CF(CIO io, ref CmdDebug p)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1094,7 +1089,7 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 
                             if (cmdErr == (short)0)
                             {
@@ -1115,17 +1110,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 8C FF 00", io.netAddress, cmdtemp);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1144,7 +1139,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short ClearCounter_CF(CIO io, ref CmdDebug p, short chIndex)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1178,7 +1173,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -1205,17 +1200,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} FF 00", io.netAddress, cmdtemp, 0x84 + (byte)chIndex);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1235,7 +1230,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetAlarmHiLimit_CF(CIO io, ref CmdDebug p, short chIndex, uint limit)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1284,7 +1279,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -1313,17 +1308,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02 04 {3:X2} {4:X2} {5:X2} {6:X2}", io.netAddress, cmdtemp, 0x80 + (chIndex * 2), onebyte1, onebyte2, onebyte3, onebyte4);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1343,7 +1338,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetAlarmHiLimit_CF(CIO io, ref CmdDebug p, short chIndex, ref uint limit)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -1388,15 +1383,15 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 8);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -1436,7 +1431,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, (byte)(0x80 + (chIndex * 2)));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -1447,13 +1442,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     limit = (uint)(rsp[3] * 256 + rsp[4] + (rsp[5] * 16777216) + (rsp[6] * 65536));
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -1468,7 +1463,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetDOOutput_CF(CIO io, ref CmdDebug p, short DOut)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1502,7 +1497,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -1523,17 +1518,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 00 00 {2:X2} 01 {3:X2}", io.netAddress, cmdtemp, io.module.doCh, (byte)(DOut & 0x00FF));
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1553,7 +1548,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetAlarmStatus_CF(CIO io, ref CmdDebug p, byte mode, byte status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -1609,7 +1604,7 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
                                 {
@@ -1638,7 +1633,7 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
+                                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd2, ref resp2, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
                                 {
@@ -1678,7 +1673,7 @@ namespace LANNOTRA
                                 }
                                 if (!io.isOffline)
                                 {
-                                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                                 }
                                 if (cmdErr == (short)0)
                                 {
@@ -1712,7 +1707,7 @@ namespace LANNOTRA
                                         break;
                                 }
                                 p.cmd = cmd;
-                                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                                 if (cmdErr == (short)0)
                                 {
                                     p.responseTime = respTime;
@@ -1722,7 +1717,7 @@ namespace LANNOTRA
                                 short cmdErr0 = cmdErr;
                                 System.Threading.Thread.Sleep(10);
                                 p.cmd = cmd2;
-                                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd2, ref resp2, ref respTime);
+                                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd2, ref resp2, ref respTime);
                                 if (cmdErr == (short)0)
                                 {
                                     p.responseTime = respTime;
@@ -1746,7 +1741,7 @@ namespace LANNOTRA
                                     cmd = String.Format("@{0:X2}S{1:X1}EAL", io.netAddress, io.slotLocate);
                                 }
                                 p.cmd = cmd;
-                                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                                 if (cmdErr == (short)0)
                                 {
                                     p.responseTime = respTime;
@@ -1780,17 +1775,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -1811,7 +1806,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetOutputAlarmState_CF(CIO io, ref CmdDebug p, short mode, ref short status, byte[] DOBitArr)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -1829,7 +1824,6 @@ namespace LANNOTRA
                 }
                 p.cmd = cmd;
                 String output = String.Empty;
-                String oOutput = String.Empty;
                 int offLinekeep;
                 // The DO value is preloaded from the "CF_DO_OUTPUT" entry so that offline reads
                 // return the last value set.
@@ -1842,18 +1836,18 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         output = tempData.Substring(4, 2);
                         // A '0' is put in front of the stored DO byte to fill the status digit
                         // position that a live "@AADI" reply has at offset 3.
                         String tempValue = "0" + output;
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -1960,10 +1954,10 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 output = tempData.Substring(4, 2);
                                 String tempValue = "0" + output;
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
@@ -1982,7 +1976,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 00 00 02", io.netAddress, cmdtemp);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -1993,13 +1987,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     Protocol.toBinary(rsp[3], io.module.doCh, DOBitArr);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
 
                 short cmdErr0 = cmdErr;
@@ -2012,7 +2006,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 88 00 02", io.netAddress, cmdtemp);
                 byte[] cmd2 = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp2 = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd2.Length, cmd2, ref keep, rsp2, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd2.Length, cmd2, ref rlen, rsp2, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -2037,13 +2031,13 @@ namespace LANNOTRA
                         status = rsp2[3];
                     }
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp2, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp2, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp2, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp2, rlen);
                 }
                 if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
@@ -2061,7 +2055,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetCounterStatus_CF(CIO io, ref CmdDebug p, short chIndex, short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2114,7 +2108,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2150,17 +2144,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2179,7 +2173,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetCounterStatus_CF(CIO io, ref CmdDebug p, short chIndex, ref short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2222,7 +2216,7 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = String.Empty;
                         // chIndex -1 reads two characters from offset 3. A single channel reads
                         // one character from offset 4, after its channel digit.
@@ -2230,13 +2224,13 @@ namespace LANNOTRA
                             tempValue = tempData.Substring(3, 2);
                         else
                             tempValue = tempData.Substring(4, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2253,23 +2247,22 @@ namespace LANNOTRA
                         if (io.slotLocate >= 0)
                         {
                             offLinekeep = -1;
-                            tempData = String.Empty;
+                            tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
-                            tempCmd = string.Empty;
+                            tempData = string.Empty;
                             if (chIndex == -1)
                             {
-                                tempData = "ENABLE_COUNTSTATUS";
-                                tempCmd = OffLineIO.GetCmd(io.slotLocate, tempData, ref offLinekeep);
-                                tempCmd = "245" + tempValue + "21F";
+                                tempCmd = "ENABLE_COUNTSTATUS";
+                                tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
+                                tempData = "245" + tempValue + "21F";
                             }
                             else
                             {
-                                tempData = String.Format("CH{0}_COUNT_STATUS", chIndex);
-                                tempCmd = OffLineIO.GetCmd(io.slotLocate, tempData, ref offLinekeep);
-                                tempCmd = "245" + chIndex.ToString() + tempValue + "21F";
+                                tempCmd = String.Format("CH{0}_COUNT_STATUS", chIndex);
+                                tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
+                                tempData = "245" + chIndex.ToString() + tempValue + "21F";
                             }
-                            String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempData, tempCmd);
+                            String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                         }
                         cmdErr = (short)0;
                     }
@@ -2297,7 +2290,7 @@ namespace LANNOTRA
                 }
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // A register read (function 0x03, used for "7084") returns a 16-bit value. A
@@ -2307,13 +2300,13 @@ namespace LANNOTRA
                     else
                         status = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -2328,7 +2321,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetInputSignalMode_CF(CIO io, ref CmdDebug p, short chIndex, short isolate)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2368,7 +2361,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2404,17 +2397,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2433,13 +2426,12 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetInputSignalMode_CF(CIO io, ref CmdDebug p, short chIndex, ref short signal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
             int offLinekeep;
             String tempData;
-            String tempCmd;
             String cmdName = "INPUT_MODE";
 
             if (io.useProtocol < 1)
@@ -2463,15 +2455,15 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2502,7 +2494,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 02", io.netAddress, cmdtemp, (byte)0x80);
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // Reverse mapping of SetInputSignalMode_CF: pattern 1 is isolate 3 and pattern
@@ -2527,13 +2519,13 @@ namespace LANNOTRA
                     }
 
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -2549,13 +2541,12 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetTriggerLevelVolt_CF(CIO io, ref CmdDebug p, byte hilo, float trigger)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
             int offLinekeep;
             String tempCmd;
-            String cmdName;
 
             // The voltage is sent in tenths of a volt and truncated. For example, 2.57 V becomes
             // 25 and is sent as "25".
@@ -2616,7 +2607,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2637,17 +2628,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, cmdtemp, (byte)(0xA2 + hilo), (byte)((uint)volt / 256) & 0xFF, (byte)((uint)volt % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2667,7 +2658,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetTriggerLevelVolt_CF(CIO io, ref CmdDebug p, byte hilo, ref float trigger)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2715,15 +2706,15 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 2);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2739,7 +2730,6 @@ namespace LANNOTRA
                             tempData = String.Empty;
                             tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             if (hilo == 0)
                             {
                                 tempCmd = "LOW_TRIGGER_LEVEL";
@@ -2769,7 +2759,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, cmdtemp, (byte)(0xA2 + hilo)); ;
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     ushort tempResult = (ushort)((ushort)(rsp[3] * 256) + rsp[4]);
@@ -2777,13 +2767,13 @@ namespace LANNOTRA
                     trigger = (float)tempResult / 10;
 
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -2799,13 +2789,12 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetMinSignalWidth_CF(CIO io, ref CmdDebug p, byte hilo, uint width)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
             int offLinekeep;
             String tempCmd;
-            String cmdName;
 
             switch (io.useProtocol)
             {
@@ -2855,7 +2844,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -2876,17 +2865,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} {3:X2} {4:X2}", io.netAddress, cmdtemp, (byte)(0xA0 + hilo), (byte)(width / 256) & 0xFF, (byte)(width % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -2906,7 +2895,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetMinSignalWidth_CF(CIO io, ref CmdDebug p, byte hilo, ref uint width)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -2954,15 +2943,15 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(4, 5);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -2977,7 +2966,6 @@ namespace LANNOTRA
                             tempData = String.Empty;
                             tempCmd = String.Empty;
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             if (hilo == 0)
                             {
                                 tempCmd = "LOW_LEVEL_MIN_WIDTH";
@@ -3007,19 +2995,19 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 {2:X2} 00 01", io.netAddress, cmdtemp, (byte)(0xA0 + hilo));
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // The 16-bit register is read big-endian. For example, 03 E8 gives 1000 µs.
                     width = (uint)(rsp[3] * 256 + rsp[4]);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3037,7 +3025,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetGateMode_CF(CIO io, ref CmdDebug p, short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3070,7 +3058,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -3090,17 +3078,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} 00 82 00 02 01 {2:X2}", io.netAddress, cmdtemp, (byte)(mode & 0xFF));
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3119,7 +3107,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetGateMode_CF(CIO io, ref CmdDebug p, ref short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -3151,15 +3139,15 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -3193,7 +3181,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 82 00 02", io.netAddress, cmdtemp);
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -3202,15 +3190,15 @@ namespace LANNOTRA
                     // 3. cmd[2] 回應資料長度
                     // 4. cmd[3] 高位元資料
                     // 5. cmd[4] 低位元資料
-                    mode = (short)rsp[3];
+                    mode = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3225,7 +3213,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFilterStatus_CF(CIO io, ref CmdDebug p, short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3268,7 +3256,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -3306,17 +3294,17 @@ namespace LANNOTRA
                     }
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3335,7 +3323,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFilterStatus_CF(CIO io, ref CmdDebug p, ref short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -3367,7 +3355,7 @@ namespace LANNOTRA
                         cmdErr = (short)15;
                     else
                     {
-                        String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                        String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                         String tempValue = string.Empty;
                         // For 8-channel modules two characters are stored, otherwise one, matching
                         // the widths in SetFilterStatus_CF.
@@ -3375,13 +3363,13 @@ namespace LANNOTRA
                             tempValue = tempData.Substring(3, 2);
                         else
                             tempValue = tempData.Substring(3, 1);
-                        resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                        resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                         cmdErr = (short)0;
                     }
                 }
                 if (!io.isOffline)
                 {
-                    cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                    cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                 }
                 if (cmdErr == (short)0)
                 {
@@ -3400,7 +3388,6 @@ namespace LANNOTRA
                             tempCmd = "FILTER_STATUS";
                             tempData = OffLineIO.GetCmd(io.slotLocate, tempCmd, ref offLinekeep);
                             String tempValue = resp.Substring(3);
-                            String tempStatus = String.Empty;
                             tempData = "244" + tempValue + "21F";
                             String temp = OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offLinekeep, tempCmd, tempData);
                         }
@@ -3431,18 +3418,18 @@ namespace LANNOTRA
                 }
                 byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     status = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3457,7 +3444,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFreqGateTime_CF(CIO io, ref CmdDebug p, short gateTimeType)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3479,17 +3466,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8D FF 00", io.netAddress, cmdtemp);
                     byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3508,7 +3495,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFreqGateTime_CF(CIO io, ref CmdDebug p, ref short gateTimeType)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             if (io.useProtocol < 1)
@@ -3524,7 +3511,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8D 00 01", io.netAddress, cmdtemp); ;
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -3535,13 +3522,13 @@ namespace LANNOTRA
                     // 5. cmd[4] 低位元資料
                     gateTimeType = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3556,7 +3543,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetLEDMode_CF(CIO io, ref CmdDebug p, short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3578,7 +3565,7 @@ namespace LANNOTRA
                         }
 
                         p.cmd = cmd;
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         if (cmdErr == (short)0)
                         {
                             p.responseTime = respTime;
@@ -3601,17 +3588,17 @@ namespace LANNOTRA
                         p.cmd = String.Format("{0:X2} {1:X2} 00 8E FF 00", io.netAddress, cmdtemp);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3630,7 +3617,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetLEDMode_CF(CIO io, ref CmdDebug p, ref short mode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             if (io.useProtocol < 1)
@@ -3647,7 +3634,7 @@ namespace LANNOTRA
                 }
 
                 p.cmd = cmd;
-                cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     p.responseTime = respTime;
@@ -3669,7 +3656,7 @@ namespace LANNOTRA
                 p.cmd = String.Format("{0:X2} {1:X2} 00 8E 00 01", io.netAddress, cmdtemp);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     // 為正解譯:
@@ -3678,15 +3665,15 @@ namespace LANNOTRA
                     // 3. cmd[2] 回應資料長度
                     // 4. cmd[3] 高位元資料
                     // 5. cmd[4] 低位元資料
-                    mode = (short)rsp[3];
+                    mode = rsp[3];
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
             }
             return cmdErr;
@@ -3701,7 +3688,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetLEDData_CF(CIO io, ref CmdDebug p, String data)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3722,7 +3709,7 @@ namespace LANNOTRA
                         }
 
                         p.cmd = cmd;
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         if (cmdErr == (short)0)
                         {
                             p.responseTime = respTime;
@@ -3748,7 +3735,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetLEDData_CF(CIO io, ref CmdDebug p, ref short ledData)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3769,7 +3756,7 @@ namespace LANNOTRA
                             }
 
                             p.cmd = cmd;
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                             if (cmdErr == (short)0)
                             {
                                 p.responseTime = respTime;
@@ -3803,7 +3790,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFreqMode_CF(CIO io, ref CmdDebug p, short freqMode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -3839,7 +3826,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -3863,17 +3850,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF, tempByte, freqMode);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3892,7 +3879,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFreqMode_CF(CIO io, ref CmdDebug p, ref short freqMode)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -3925,15 +3912,15 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
 
                         if (cmdErr == (short)0)
@@ -3969,18 +3956,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         freqMode = rsp[3];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -3999,7 +3986,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetFreqTimeout_CF(CIO io, ref CmdDebug p, short freqTimeout)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4033,7 +4020,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4055,17 +4042,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)(freqTimeout / 256) & 0xFF, (byte)(freqTimeout % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4083,7 +4070,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetFreqTimeout_CF(CIO io, ref CmdDebug p, ref short freqTimeout)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4116,15 +4103,15 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
 
                         if (cmdErr == (short)0)
@@ -4160,19 +4147,19 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         // A register value above 0x7FFF becomes negative in the short cast.
                         freqTimeout = (short)(rsp[3] * 256 + rsp[4]);
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4191,7 +4178,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetXOR_CF(CIO io, ref CmdDebug p, short xor)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4226,7 +4213,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4249,17 +4236,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF, tempByte, xor);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4278,7 +4265,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetXOR_CF(CIO io, ref CmdDebug p, ref short xor)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4311,15 +4298,15 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(3, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4354,18 +4341,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         xor = rsp[3];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4384,7 +4371,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetStopCntOnOvflow_CF(CIO io, ref CmdDebug p, short ovf)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4419,7 +4406,7 @@ namespace LANNOTRA
 
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4442,17 +4429,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2} {6:X2} {7:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF, tempByte, ovf);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4470,7 +4457,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetStopCntOnOvflow_CF(CIO io, ref CmdDebug p, ref short ovf)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4504,15 +4491,15 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4547,18 +4534,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         ovf = rsp[3];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4578,7 +4565,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetLowPassFilter_CF(CIO io, ref CmdDebug p, short chIndex, int filter)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4618,7 +4605,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4659,17 +4646,17 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)(filter / 256) & 0xFF, (byte)(filter % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)ErrCode.SUCCESS)
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4689,7 +4676,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetLowPassFilter_CF(CIO io, ref CmdDebug p, short chIndex, ref int filter)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -4722,15 +4709,15 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 5);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr= IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr= IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -4784,18 +4771,18 @@ namespace LANNOTRA
                     p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, tempval / 256, tempval % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                     byte[] cmdBytes = Protocol.ModbusStrToByte(p.cmd);
                     byte[] rsp = new byte[1024];
-                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref keep, rsp, ref respTime);
+                    cmdErr = IOAPI.doModbusCmd(io, p, (short)cmdBytes.Length, cmdBytes, ref rlen, rsp, ref respTime);
                     if (cmdErr == (short)0)
                     {
                         filter = rsp[3] * 256 + rsp[4];
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                         cmdErr = (short)0;
                     }
                     else
                     {
                         p.responseTime = respTime;
-                        p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                        p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     }
                     break;
                 default:
@@ -4813,7 +4800,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short RecoverDefault_CF(CIO io, ref CmdDebug p)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4835,7 +4822,7 @@ namespace LANNOTRA
                         }
 
                         p.cmd = cmd;
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         if (cmdErr == (short)0)
                         {
                             p.responseTime = respTime;
@@ -4871,7 +4858,7 @@ namespace LANNOTRA
 		/// <returns>命令執行的結果</returns>
 		public static short SetEncoderMode_CF(CIO io, ref CmdDebug p, short chIndex ,byte mode)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -4892,7 +4879,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
 							p.responseTime = respTime;
@@ -4928,7 +4915,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
 		public static short SetSync(CIO io,ref CmdDebug p)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -4952,7 +4939,7 @@ namespace LANNOTRA
 						p.cmd = cmd;
                         p.cmdType = (int)DCONCmdType.Broadcast;
                         // No reply is parsed; only the transport result is returned.
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                         return cmdErr;
 					}
 					break;
@@ -4981,7 +4968,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
 		public static short GetWriteCnt(CIO io,ref CmdDebug p,ref ushort cnt)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -5001,7 +4988,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
                             p.responseTime = respTime;
@@ -5026,7 +5013,7 @@ namespace LANNOTRA
 
 		public static short Get93ZIndex(CIO io, ref CmdDebug p,short chIndex ,ref short status)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -5046,7 +5033,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
 							p.responseTime = respTime;
@@ -5075,7 +5062,7 @@ namespace LANNOTRA
 
 		public static short GetEncoderMode_CF(CIO io, ref CmdDebug p,short chIndex ,byte[] mode,byte[] status)
 		{
-			short keep = 0;
+			short rlen = 0;
 			short cmdErr = 0;
 			short respTime = 0;
 			switch(io.useProtocol)
@@ -5097,7 +5084,7 @@ namespace LANNOTRA
 						}
 
 						p.cmd = cmd;
-						cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+						cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
 						if (cmdErr == (short)0)
 						{
 							p.responseTime = respTime;
@@ -5138,7 +5125,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short ReadDI_XOR_LPF(CIO io, ref CmdDebug p, ref uint diXOR, ref uint diLPF, byte[] diXORBit, byte[] diLPFBit)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             p.cmdType = -1;
@@ -5160,7 +5147,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    cmdErr = IOAPI.doDCONCmd(io, p, ref keep, cmd, ref resp, ref respTime);
+                    cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, cmd, ref resp, ref respTime);
                 }
 
                 if (cmdErr == (short)0)
@@ -5191,52 +5178,52 @@ namespace LANNOTRA
             else
             {
                 // Modbus start-----------------------------------------
-                short slaveAddr = 0x01;  // 讀取bit狀態
+                short cmdtemp = 0x01;  // 讀取bit狀態
                 
                 // The XOR bits are read as cfCh coils from 0x20.
                 ushort startAddr = 0x0020;
-                ushort countAddr = (ushort)io.module.cfCh;
-                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
+                ushort tempAmount = (ushort)io.module.cfCh;
+                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, startAddr / 256, startAddr % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                 byte[] cmd = Protocol.ModbusStrToByte(p.cmd);
                 byte[] rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     diXOR = rsp[3];
                     Protocol.toBinary(diXOR, io.module.cfCh, diXORBit);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
 
                 short cmdErr0 = cmdErr;
-                slaveAddr = 0x01;  // 讀取bit狀態
+                cmdtemp = 0x01;  // 讀取bit狀態
 
                 // The LPF bits are read as cfCh coils from 0x28. A failure of the XOR read is kept
                 // below.
                 startAddr = 0x0028;
-                countAddr = (ushort)io.module.cfCh;
-                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, slaveAddr, startAddr / 256, startAddr % 256, (byte)((uint)countAddr / 256) & 0xFF, (byte)((uint)countAddr % 256) & 0xFF);
+                tempAmount = (ushort)io.module.cfCh;
+                p.cmd = String.Format("{0:X2} {1:X2} {2:X2} {3:X2} {4:X2} {5:X2}", io.netAddress, cmdtemp, startAddr / 256, startAddr % 256, (byte)((uint)tempAmount / 256) & 0xFF, (byte)((uint)tempAmount % 256) & 0xFF);
                 cmd = Protocol.ModbusStrToByte(p.cmd);
                 rsp = new byte[1024];
-                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref keep, rsp, ref respTime);
+                cmdErr = IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rlen, rsp, ref respTime);
                 if (cmdErr == (short)0)
                 {
                     diLPF = rsp[3];
                     Protocol.toBinary(diLPF, io.module.cfCh, diLPFBit);
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                     cmdErr = (short)0;
                 }
                 else
                 {
                     p.responseTime = respTime;
-                    p.rec = Protocol.ModbusByteToStr(rsp, keep);
+                    p.rec = Protocol.ModbusByteToStr(rsp, rlen);
                 }
                 if (cmdErr0 != (short)0) cmdErr = cmdErr0;
             }
@@ -5252,7 +5239,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short EnableBatteryBackup_CF(CIO io, ref CmdDebug p, short status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -5283,7 +5270,7 @@ namespace LANNOTRA
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -5296,10 +5283,7 @@ namespace LANNOTRA
                     return 13;  // a slot module: no slot command is built here, nothing is sent
                 case 1:
                 case 3:
-                    short cmdtemp = 0x0F;  // 立即命令
                     ushort tempval = 0x300;
-                    short tempAmount = io.module.cfCh;
-                    byte tempByte = 0x01;
                     byte[] data = new byte[1];
                     data[0] = (byte)status;
                     // Writes cfCh coils from 0x300 using one data byte. Each bit of status applies
@@ -5327,7 +5311,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetBatteryBackup_CF(CIO io, ref CmdDebug p, ref int status)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             String cmd, resp;
@@ -5357,15 +5341,15 @@ namespace LANNOTRA
                                 cmdErr = (short)15;
                             else
                             {
-                                String tempAddr = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
+                                String replyLead = Convert.ToChar(Convert.ToByte(tempData.Substring(tempData.Length - 3, 2), 16)).ToString();
                                 String tempValue = tempData.Substring(4, 2);
-                                resp = String.Format("{0}{1:X2}{2}", tempAddr, io.netAddress, tempValue);
+                                resp = String.Format("{0}{1:X2}{2}", replyLead, io.netAddress, tempValue);
                                 cmdErr = (short)0;
                             }
                         }
                         if (!io.isOffline)
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -5423,7 +5407,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short GetSync_Encode(CIO io, ref CmdDebug p,short chIndex ,ref int EncoderVal)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             switch (io.useProtocol)
@@ -5447,7 +5431,7 @@ namespace LANNOTRA
                         }
                         else
                         {
-                            cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                            cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
                         }
                         if (cmdErr == (short)0)
                         {
@@ -5478,7 +5462,7 @@ namespace LANNOTRA
         /// <returns>命令執行的結果</returns>
         public static short SetSyncData(CIO io, ref CmdDebug p)
         {
-            short keep = 0;
+            short rlen = 0;
             short cmdErr = 0;
             short respTime = 0;
             // Broadcast: the transport awaits no reply to the sync command.
@@ -5501,7 +5485,7 @@ namespace LANNOTRA
                         p.cmd = cmd;
 
                         // Modules do not response after Sync command recieved: the broadcast awaits no reply.
-                        cmdErr = IOAPI.doDCONCmd(io, p, ref keep, p.cmd, ref resp, ref respTime);
+                        cmdErr = IOAPI.doDCONCmd(io, p, ref rlen, p.cmd, ref resp, ref respTime);
 
                         // Success is always reported, because the sync broadcast may get no reply
                         // to check.
